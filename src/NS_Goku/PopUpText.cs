@@ -1,0 +1,4 @@
+internal struct PopUpText
+{
+    public string TextToDisplay;
+}
