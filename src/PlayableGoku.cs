@@ -1,42 +1,24 @@
 using BepInEx;
 using BepInEx.Configuration;
 using EntityStates;
-using EntityStates.LunarIcewisp;
-using EUU;
-using HarmonyLib;
 using KinematicCharacterController;
-using LimbHandling;
 using MiniRpcLib;
 using MiniRpcLib.Action;
-using MiniRpcLib.Func;
-using Mono.Cecil;
-using Mono.Cecil.Cil;
-using MonoMod.RuntimeDetour;
 using NS_Goku;
 using R2API;
-using R2API.Networking;
-using R2API.Networking.Interfaces;
 using RoR2;
-using RoR2.CharacterAI;
 using RoR2.Navigation;
 using RoR2.Networking;
 using RoR2.Orbs;
 using RoR2.Projectile;
 using RoR2.Skills;
 using R2API.Utils;
-using RoR2.EntitlementManagement;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.Networking;
-using UnityEngine.Playables;
-using UnityEngine.Rendering;
-using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.SceneManagement;
-using static EUU.CharacterMainPlugin;
-using static RoR2.RoR2Content.Items;
+using static NS_Goku.CharacterMainPlugin;
 using static UnityEngine.ParticleSystem;
-using static UnityEngine.UI.Dropdown;
 
 
 namespace NS_Goku

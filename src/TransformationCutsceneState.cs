@@ -1,6 +1,5 @@
 using EntityStates;
 using RoR2;
-using RoR2.CharacterAI;
 using RoR2.Networking;
 using UnityEngine;
 using UnityEngine.Networking;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using EntityStates;
-using KingEnums;
 using RoR2;
 using RoR2.Projectile;
 using UnityEngine;

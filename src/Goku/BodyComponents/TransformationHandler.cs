@@ -1,5 +1,4 @@
 using EntityStates;
-using R2API.Networking.Interfaces;
 using RoR2;
 using RoR2.Skills;
 using System.Linq;
@@ -13,9 +12,9 @@ namespace NS_Goku
 
         // ========================================
 
-        int[] m_currentTransformationStateIdx = new int[ (int)ETransformationType.COUNT ]; // index of negative 1 means no transformation currently! If no transformations available, use null
-        TransformationState[] m_currentTransformationState = new TransformationState[ (int)ETransformationType.COUNT ]; // negative 1 index should return null
-        uint[] m_currentAuraSoundEventID = new uint[ (int)ETransformationType.COUNT ];
+        int[] m_currentTransformationStateIdx = new int[ (int)ETransformationType.MAX_COUNT ]; // index of negative 1 means no transformation currently! If no transformations available, use null
+        TransformationState[] m_currentTransformationState = new TransformationState[ (int)ETransformationType.MAX_COUNT ]; // negative 1 index should return null
+        uint[] m_currentAuraSoundEventID = new uint[ (int)ETransformationType.MAX_COUNT ];
 
         float m_currentSkinColourRedIntensity = 0.0f;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using BepInEx;
 using BepInEx.Configuration;
 using EntityStates;
-using Modules;
 using R2API;
 using RoR2;
 using RoR2.Networking;
@@ -13,7 +12,6 @@ using RoR2.Skills;
 using RoR2.UI;
 using UnityEngine;
 using UnityEngine.Networking;
-using UnityEngine.Rendering;
 
 namespace NS_Goku
 {
@@ -181,7 +179,7 @@ namespace NS_Goku
         private void Awake()
         {
             //Create Asset Bundle
-            Modules.Assets.PopulateAssets();
+            Assets.PopulateAssets();
             //Init Configs
             InitConfig();
             InitInput();
@@ -246,14 +244,14 @@ namespace NS_Goku
             //Create New Projectile Networked : KiBlast
             var KiBlastProjectileClone = PrefabAPI.InstantiateClone(Resources.Load<GameObject>("prefabs/projectiles/MageLightningBombProjectile"), "KiBlastProjectile");
             InitProjectileImpactData(ref KiBlastProjectileClone, true, 0.8f);
-            CreateNewProjectile("KiBlastProjectile", DamageType.Generic, KiBlastProjectileClone, Modules.Assets.KiblastGO, Modules.Assets.KiblastExplosion_FX);
+            CreateNewProjectile("KiBlastProjectile", DamageType.Generic, KiBlastProjectileClone, Assets.KiblastGO, Assets.KiblastExplosion_FX);
 
 
             //Create New Projectile Networked : SPIRITBOMB
             var SpiritBombProjectileClone = PrefabAPI.InstantiateClone(Resources.Load<GameObject>("prefabs/projectiles/MageLightningBombProjectile"), "SpiritbombProjectile");
             SpiritBombProjectileClone.AddComponent<SpiritBombProjectile>();
             InitProjectileImpactData(ref SpiritBombProjectileClone, false, 4.0f);
-            CreateNewProjectile("SpiritbombProjectile", DamageType.Generic, SpiritBombProjectileClone, Modules.Assets.SpiritbombGO, Modules.Assets.SpiritbombExplosionFX);
+            CreateNewProjectile("SpiritbombProjectile", DamageType.Generic, SpiritBombProjectileClone, Assets.SpiritbombGO, Assets.SpiritbombExplosionFX);
         }
 
         private void CharacterBody_OnSkillActivated_Hook(On.RoR2.CharacterBody.orig_OnSkillActivated orig, CharacterBody self, GenericSkill skill)
@@ -362,7 +360,7 @@ namespace NS_Goku
                     }
                 }
 
-                if (entityStateMachine != null && entityStateMachine.state.GetType() == typeof(Modules.CharacterMainState))
+                if (entityStateMachine != null && entityStateMachine.state.GetType() == typeof(CharacterMainState))
                 {
                     var objEntityState = entityStateMachine.state as EntityStates.GenericCharacterMain;
                     if (objEntityState != null)
@@ -1062,7 +1060,7 @@ namespace NS_Goku
             public float objParticleScale;
             public void Execute()
             {
-                GameObject loadedGOToSpawn = Modules.Assets.MainAssetBundle.LoadAsset<GameObject>(objToSpawnName);
+                GameObject loadedGOToSpawn = Assets.MainAssetBundle.LoadAsset<GameObject>(objToSpawnName);
                 if (loadedGOToSpawn != null)
                 {
                     GameObject loadedGOSpawned = CharacterMainPlugin.SpawnGO(loadedGOToSpawn, objLocation, objRotation);
@@ -1415,8 +1413,8 @@ namespace NS_Goku
                 mr.gameObject.SetActive(false);
             }
 
-            sephPrefab.AddComponent<Modules.CharacterModelSwap>();
-            var displayModel = sephDisplayPrefab.AddComponent<Modules.CharacterModelSwap>();
+            sephPrefab.AddComponent<CharacterModelSwap>();
+            var displayModel = sephDisplayPrefab.AddComponent<CharacterModelSwap>();
             displayModel.m_isDisplayModel = true;
         }
         //Register Character
@@ -1463,13 +1461,13 @@ namespace NS_Goku
 
 
 
-            sephBody.GetComponent<EntityStateMachine>().mainStateType = new SerializableEntityStateType(typeof(Modules.CharacterMainState));
+            sephBody.GetComponent<EntityStateMachine>().mainStateType = new SerializableEntityStateType(typeof(CharacterMainState));
 
 
             //Set character select icon
-            charBody.portraitIcon = Modules.Assets.CharacterIcon.texture;
+            charBody.portraitIcon = Assets.CharacterIcon.texture;
             //register survivor
-            SurvivorAPI.AddSurvivor(new SurvivorDef { name = "SEPHIROTH_BODY", bodyPrefab = sephBody, descriptionToken = "", displayPrefab = sephDisplayPrefab, primaryColor = Modules.CustomColors.Blue, unlockableName = CharacterName, survivorIndex = SurvivorIndex.Count });
+            SurvivorAPI.AddSurvivor(new SurvivorDef { name = "SEPHIROTH_BODY", bodyPrefab = sephBody, descriptionToken = "", displayPrefab = sephDisplayPrefab, primaryColor = CustomColors.Blue, unlockableName = CharacterName, survivorIndex = SurvivorIndex.Count });
 
 
             //Setup BodyPrefab baseNameToken
@@ -1579,7 +1577,7 @@ namespace NS_Goku
             skillLocator_SephPrefab.passiveSkill.enabled = true;
             skillLocator_SephPrefab.passiveSkill.skillDescriptionToken = "Goku has no cooldowns; Instead, he has a " + ColorText("Ki", CharacterMainPlugin.KI_HEX_COLOUR) + " based resource system.\nPerform a " + ColorText("Main Transformation", CharacterMainPlugin.TRANSFORMATION_HEX_COLOUR) + " by tapping " + ColorText(Input_TransformKey.ToString(), CharacterMainPlugin.EXTRAINFO_HEX_COLOUR) + " (View Transformations Tab for more info).\nPerform a " + ColorText("Kaioken Transformation", CharacterMainPlugin.TRANSFORMATION_HEX_COLOUR) + " by holding " + ColorText(Input_TransformKey.ToString(), CharacterMainPlugin.EXTRAINFO_HEX_COLOUR) + ".\n" + ColorText("Power down", CharacterMainPlugin.TRANSFORMATION_HEX_COLOUR) + " by tapping " + ColorText(Input_PowerDownKey.ToString(), CharacterMainPlugin.EXTRAINFO_HEX_COLOUR) + ".\n" + ColorText("Fly", CharacterMainPlugin.TRANSFORMATION_HEX_COLOUR) + " by holding " + ColorText("Jump", CharacterMainPlugin.EXTRAINFO_HEX_COLOUR) + ".";
             skillLocator_SephPrefab.passiveSkill.skillNameToken = "Saiyan Blood";
-            skillLocator_SephPrefab.passiveSkill.icon = Modules.Assets.TransformationSkillIcon;
+            skillLocator_SephPrefab.passiveSkill.icon = Assets.TransformationSkillIcon;
             #endregion
 
             #region Primary

@@ -1,7 +1,4 @@
-using BepInEx.Bootstrap;
 using EntityStates;
-using R2API.Networking;
-using R2API.Networking.Interfaces;
 using R2API.Utils;
 using RoR2;
 using RoR2.Networking;

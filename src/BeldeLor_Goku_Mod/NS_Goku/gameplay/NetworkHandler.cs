@@ -1,8 +1,4 @@
-using BepInEx.Bootstrap;
-using R2API.Networking;
-using R2API.Networking.Interfaces;
 using RoR2;
-using RoR2.Hologram;
 using System;
 using System.Linq;
 using UnityEngine;

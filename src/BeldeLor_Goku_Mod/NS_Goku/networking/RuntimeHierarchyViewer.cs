@@ -1,14 +1,10 @@
 using System;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
-using RoR2.ExpansionManagement;
 using UnityEngine;
 
-using BepInEx.Bootstrap;
 using On.RoR2.Networking;
 using R2API;
-using R2API.Networking;
-using R2API.Networking.Interfaces;
 using R2API.Utils;
 using RoR2;
 using RoR2.Networking;

@@ -1,7 +1,5 @@
 using EntityStates;
-using R2API.Networking.Interfaces;
 using RoR2;
-using RoR2.CharacterAI;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using EntityStates;
-using R2API.Networking.Interfaces;
 using RoR2;
 using RoR2.Skills;
 using RoR2.UI;

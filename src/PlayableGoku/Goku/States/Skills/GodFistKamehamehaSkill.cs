@@ -6,7 +6,6 @@ using UnityEngine;
 using static NS_Goku.CharacterMainPlugin;
 using System.Linq;
 using System.Collections.Generic;
-using RoR2.ExpansionManagement;
 
 namespace NS_Goku
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using RoR2;
-using RoR2.Stats;
 using RoR2.Networking;
 
 using UnityEngine;

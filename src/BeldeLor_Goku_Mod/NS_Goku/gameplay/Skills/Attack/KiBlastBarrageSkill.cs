@@ -1,7 +1,4 @@
-using BepInEx.Bootstrap;
 using EntityStates;
-using R2API.Networking;
-using R2API.Networking.Interfaces;
 using R2API.Utils;
 using RoR2;
 using RoR2.Networking;
@@ -11,7 +8,6 @@ using System;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using Object = UnityEngine.Object;
-using RoR2.ExpansionManagement;
 using Random = UnityEngine.Random;
 
 namespace NS_Goku {

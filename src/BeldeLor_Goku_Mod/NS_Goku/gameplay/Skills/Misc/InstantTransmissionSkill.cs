@@ -1,7 +1,4 @@
-using BepInEx.Bootstrap;
 using EntityStates;
-using R2API.Networking;
-using R2API.Networking.Interfaces;
 using R2API.Utils;
 using RoR2;
 using RoR2.Networking;
@@ -13,7 +10,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using Object = UnityEngine.Object;
-using RoR2.ExpansionManagement;
 using static RoR2.DotController;
 
 namespace NS_Goku {
