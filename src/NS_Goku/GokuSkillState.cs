@@ -144,7 +144,7 @@ namespace NS_Goku
                     }
                     else
                     {
-                        CharacterMainPlugin.AnimatorPlayAnimation(this.characterDirection.modelAnimator, this.netPlayAnimationContainer.animName, this.netPlayAnimationContainer.transitionTime);
+                        CharacterMainPlugin.AnimatorPlayAnimation(this.characterDirection.modelAnimator, this.netPlayAnimationContainer.animName, this.netPlayAnimationContainer.transitionTime, this.netPlayAnimationContainer.layerIdx);
                         CharacterMainPlugin.NetServerRequestAnimatorPlayAnimation.Invoke(netPlayAnimationContainer, thisUser);
                     }
                 }

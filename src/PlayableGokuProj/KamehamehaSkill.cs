@@ -203,7 +203,7 @@ namespace NS_Goku
             base.FixedUpdate();
             if (m_hasKamehamehaFinished && isAuthority)
             {
-                PlayAnimationNetworked(this.IdleUpperAnimationStateName, 0f, 1);
+                PlayAnimationNetworked(IdleUpperAnimationStateName, 0f, 1);
                 this.outer.SetNextStateToMain();
                 return;
             }

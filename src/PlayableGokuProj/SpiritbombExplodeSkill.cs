@@ -65,7 +65,7 @@ namespace NS_Goku
 
             if(this.isAuthority)
             {
-                PlayAnimationNetworked(this.IdleUpperAnimationStateName, 0f, 1);
+                PlayAnimationNetworked(IdleUpperAnimationStateName, 0f, 1);
             }
         }
 
@@ -81,7 +81,7 @@ namespace NS_Goku
                     frequency = 180,
                     cycleOffset = 0,
                 };
-                GameObject go = ShakeEmitter.CreateSimpleShakeEmitter(m_spiritbombHandler.m_currentSpiritBombProjectile.transform.position, wave, 1.1f, frequency * m_spiritbombHandler.m_latestScaleValue, false);
+                GameObject go = ShakeEmitter.CreateSimpleShakeEmitter(m_spiritbombHandler.m_currentSpiritBombProjectile.transform.position, wave, 1.1f, frequency * m_spiritbombHandler.m_latestScaleValue, false).gameObject;
                 Object.Destroy(go, 5);
             }
         }

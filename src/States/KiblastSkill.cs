@@ -83,7 +83,7 @@ namespace NS_Goku
                 Vector3 rayRotatedAimDirection = RotateAroundPoint(Vector3.zero, GetAimRayDirection(), Quaternion.Euler(0, m_currentDirectionY, 0));
                 m_characterModelSwap.SetChestTargetLookAt(transform.position + rayRotatedAimDirection * 10f);
 
-                ProcessMainStateMovement(move: true);
+                ProcessMainStateMovement();
 
                 if (base.fixedAge >= m_currentAnimDuration * 1f)
                 {

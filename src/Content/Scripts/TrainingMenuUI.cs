@@ -9,6 +9,11 @@ using System.Security.Permissions;
 using UnityEngine;
 
 namespace NS_Goku {
+    //Character select header index of the Overview tab, renamed Transformations while Goku is selected
+    public enum EEndMenuHeaders {
+        TRANSFORMATIONSELECT = 0
+    }
+
     //the main goal of this class was to move all the gui code to its own class so the main CharacterMain class wouldn't be cluttered
 
     public class TrainingMenuUI {

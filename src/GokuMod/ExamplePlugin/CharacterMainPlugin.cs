@@ -5,6 +5,7 @@ using BepInEx;
 using BepInEx.Configuration;
 using EntityStates;
 using R2API;
+using R2API.Utils;
 using RoR2;
 using RoR2.Networking;
 using RoR2.Projectile;

@@ -2,6 +2,23 @@ using System.Collections.Generic;
 
 namespace NS_Goku
 {
+    public static class BONUS_STAT_NAMES
+    {
+        public static string ConvertStatNameToDisplayName(string statName)
+        {
+            switch (statName)
+            {
+                case "damage": return "Damage";
+                case "armor": return "Armor";
+                case "attackSpeed": return "Attack Speed";
+                case "moveSpeed": return "Move Speed";
+                case "regen": return "Health Regen";
+                case "maxHealth": return "Max Health";
+            }
+            return statName;
+        }
+    }
+
     public struct BonusStat
     {
         public string StatName;

@@ -31,6 +31,8 @@ namespace NS_Goku
         public bool m_canBeStunned = true;
         public bool m_allowHover = false;
 
+        public const float baseDamageMult = 100f;//Damage multiplier shown as a percentage in skill descriptions
+        protected const float FXDuration = 2f;
         public const string IdleAnimationStateName = "Idle";
         public const string IdleUpperAnimationStateName = "UpperIdle";
 

@@ -41,7 +41,7 @@ namespace NS_Goku
 
         public static string GetDisplayBaseDamage()
         {
-            return (SkillDamageMult * base_dmg).ToString();
+            return (SkillDamageMult * baseDamageMult).ToString();
         }
 
         private bool m_launched;

@@ -34,7 +34,7 @@ namespace NS_Goku
 
         public static string GetDisplayBaseDamage()
         {
-            return (SkillDamageMult * base_dmg).ToString();
+            return (SkillDamageMult * baseDamageMult).ToString();
         }
 
         public override void OnEnter()

@@ -12,6 +12,11 @@ using RoR2.Projectile;
 using RoR2.Skills;
 
 namespace NS_Goku {
+    //Character select header index of the Loadout tab, where the skin selection shows
+    public enum CHeaderSectionIDs {
+        SKINS = 2
+    }
+
     public class SkinSelectionUI {
         private bool m_isCurrentlyDisplaying = false;
 

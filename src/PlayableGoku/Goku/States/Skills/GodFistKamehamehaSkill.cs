@@ -206,7 +206,7 @@ namespace NS_Goku
                         FireKamehameha();
                     }
 
-                    ProcessMainStateMovement(ignoreCharacterDirectionMovement: true);
+                    ProcessMainStateMovement();
                 }
                 else
                 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 
+using R2API.Utils;
 using RoR2;
 using RoR2.Networking;
 

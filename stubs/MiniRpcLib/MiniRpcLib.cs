@@ -1,0 +1,77 @@
+// Stand-in for MiniRpcLib (dev.wildbook.libminirpc): actions registered per side; invoking one serialises the message with
+// its own Serialize, then hands a fresh copy made by Deserialize to the target side's handler, in this one process
+// (which is both the server and the local client).
+using System;
+using System.Linq;
+using System.Runtime.Serialization;
+using MiniRpcLib.Action;
+using RoR2;
+using UnityEngine.Networking;
+
+namespace MiniRpcLib
+{
+    public enum Target { Server, Client }
+
+    public static class MiniRpc
+    {
+        public static MiniRpcInstance CreateInstance(string guid)
+        {
+            return new MiniRpcInstance(guid);
+        }
+    }
+
+    public class MiniRpcInstance
+    {
+        private readonly string m_guid;
+
+        internal MiniRpcInstance(string guid) { m_guid = guid; }
+
+        public IRpcAction<TRequest> RegisterAction<TRequest>(Target target, Action<NetworkUser, TRequest> action)
+        {
+            return new RpcAction<TRequest>(target, action);
+        }
+    }
+
+    internal class RpcAction<TRequest> : IRpcAction<TRequest>
+    {
+        private readonly Target m_target;
+        private readonly Action<NetworkUser, TRequest> m_action;
+
+        public RpcAction(Target target, Action<NetworkUser, TRequest> action)
+        {
+            m_target = target;
+            m_action = action;
+        }
+
+        // To the server: its handler gets the sending (local) user. To clients: the target user's handler, or every user's.
+        public void Invoke(TRequest argument, NetworkUser target = null)
+        {
+            if (m_target == Target.Server)
+            {
+                m_action(NetworkUser.readOnlyInstancesList.FirstOrDefault(user => user.isLocalPlayer), Transfer(argument));
+                return;
+            }
+            foreach (NetworkUser user in target != null ? new[] { target } : NetworkUser.readOnlyInstancesList.ToArray())
+            {
+                m_action(user, Transfer(argument));
+            }
+        }
+
+        private static TRequest Transfer(TRequest argument)
+        {
+            NetworkWriter writer = new NetworkWriter();
+            ((MessageBase)(object)argument).Serialize(writer);
+            MessageBase copy = (MessageBase)FormatterServices.GetUninitializedObject(argument.GetType());
+            copy.Deserialize(new NetworkReader(writer.ToArray()));
+            return (TRequest)(object)copy;
+        }
+    }
+}
+
+namespace MiniRpcLib.Action
+{
+    public interface IRpcAction<TRequest>
+    {
+        void Invoke(TRequest argument, NetworkUser target = null);
+    }
+}

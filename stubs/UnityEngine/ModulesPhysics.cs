@@ -1,0 +1,341 @@
+// Stand-in for Unity's physics module (UnityEngine.PhysicsModule): colliders, rigidbodies and queries computed
+// against the enabled colliders of the live scene plus a ground plane at y = 0 on the "World" layer.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Collider : Component
+    {
+        public bool enabled = true;
+
+        public virtual Vector3 ClosestPoint(Vector3 position)
+        {
+            return transform.position;
+        }
+
+        internal virtual Vector3 WorldCenter()
+        {
+            return transform.position;
+        }
+
+        internal virtual bool RayHit(Ray ray, float maxDistance, out float distance)
+        {
+            distance = 0f;
+            return false;
+        }
+
+        internal static float MaxScale(Transform t)
+        {
+            Vector3 s = t.lossyScale;
+            return Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
+        }
+
+        internal static Vector3 ClosestOnSegment(Vector3 a, Vector3 b, Vector3 p)
+        {
+            Vector3 ab = b - a;
+            float len2 = Vector3.Dot(ab, ab);
+            if (len2 <= 0f)
+            {
+                return a;
+            }
+            return a + ab * Mathf.Clamp01(Vector3.Dot(p - a, ab) / len2);
+        }
+
+        internal static bool RaySphere(Ray ray, Vector3 c, float r, float maxDistance, out float distance)
+        {
+            Vector3 d = ray.direction.normalized;
+            Vector3 m = ray.origin - c;
+            float b = Vector3.Dot(m, d);
+            float cc = Vector3.Dot(m, m) - r * r;
+            distance = 0f;
+            if (cc > 0f && b > 0f)
+            {
+                return false;
+            }
+            float disc = b * b - cc;
+            if (disc < 0f)
+            {
+                return false;
+            }
+            distance = Mathf.Max(0f, -b - Mathf.Sqrt(disc));
+            return distance <= maxDistance;
+        }
+    }
+
+    public class SphereCollider : Collider
+    {
+        public float radius = 0.5f;
+        public Vector3 center;
+
+        internal override Vector3 WorldCenter()
+        {
+            return transform.TransformPoint(center);
+        }
+
+        public override Vector3 ClosestPoint(Vector3 position)
+        {
+            Vector3 c = WorldCenter();
+            float r = radius * MaxScale(transform);
+            Vector3 d = position - c;
+            return d.magnitude <= r ? position : c + d.normalized * r;
+        }
+
+        internal override bool RayHit(Ray ray, float maxDistance, out float distance)
+        {
+            return RaySphere(ray, WorldCenter(), radius * MaxScale(transform), maxDistance, out distance);
+        }
+    }
+
+    public class CapsuleCollider : Collider
+    {
+        public float radius = 0.5f;
+        public float height = 2f;
+        public int direction = 1;
+        public Vector3 center;
+
+        internal override Vector3 WorldCenter()
+        {
+            return transform.TransformPoint(center);
+        }
+
+        private void Segment(out Vector3 a, out Vector3 b, out float r)
+        {
+            float scale = MaxScale(transform);
+            r = radius * scale;
+            Vector3 axis = direction == 0 ? new Vector3(1f, 0f, 0f) : direction == 2 ? new Vector3(0f, 0f, 1f) : new Vector3(0f, 1f, 0f);
+            axis = transform.rotation * axis;
+            float half = Mathf.Max(0f, height * 0.5f * scale - r);
+            Vector3 c = WorldCenter();
+            a = c - axis * half;
+            b = c + axis * half;
+        }
+
+        public override Vector3 ClosestPoint(Vector3 position)
+        {
+            Segment(out Vector3 a, out Vector3 b, out float r);
+            Vector3 s = ClosestOnSegment(a, b, position);
+            Vector3 d = position - s;
+            return d.magnitude <= r ? position : s + d.normalized * r;
+        }
+
+        internal override bool RayHit(Ray ray, float maxDistance, out float distance)
+        {
+            // Marches the ray against the capsule's distance to its axis.
+            Segment(out Vector3 a, out Vector3 b, out float r);
+            Vector3 d = ray.direction.normalized;
+            float t = 0f;
+            distance = 0f;
+            for (int i = 0; i < 128 && t <= maxDistance; i++)
+            {
+                Vector3 p = ray.origin + d * t;
+                float gap = (p - ClosestOnSegment(a, b, p)).magnitude - r;
+                if (gap <= 0.001f)
+                {
+                    distance = t;
+                    return true;
+                }
+                t += gap;
+            }
+            return false;
+        }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 size = Vector3.one;
+        public Vector3 center;
+
+        internal override Vector3 WorldCenter()
+        {
+            return transform.TransformPoint(center);
+        }
+
+        public override Vector3 ClosestPoint(Vector3 position)
+        {
+            Vector3 local = transform.InverseTransformPoint(position) - center;
+            Vector3 h = size * 0.5f;
+            local = new Vector3(Mathf.Clamp(local.x, -h.x, h.x), Mathf.Clamp(local.y, -h.y, h.y), Mathf.Clamp(local.z, -h.z, h.z));
+            return transform.TransformPoint(local + center);
+        }
+
+        internal override bool RayHit(Ray ray, float maxDistance, out float distance)
+        {
+            // Slab test in the box's local space.
+            Vector3 o = transform.InverseTransformPoint(ray.origin) - center;
+            Vector3 e = transform.InverseTransformPoint(ray.origin + ray.direction.normalized) - center - o;
+            float[] os = { o.x, o.y, o.z };
+            float[] es = { e.x, e.y, e.z };
+            float[] hs = { size.x * 0.5f, size.y * 0.5f, size.z * 0.5f };
+            float tMin = 0f;
+            float tMax = float.MaxValue;
+            distance = 0f;
+            for (int i = 0; i < 3; i++)
+            {
+                if (Mathf.Abs(es[i]) < 1e-6f)
+                {
+                    if (os[i] < -hs[i] || os[i] > hs[i])
+                    {
+                        return false;
+                    }
+                    continue;
+                }
+                float t1 = (-hs[i] - os[i]) / es[i];
+                float t2 = (hs[i] - os[i]) / es[i];
+                tMin = Mathf.Max(tMin, Mathf.Min(t1, t2));
+                tMax = Mathf.Min(tMax, Mathf.Max(t1, t2));
+                if (tMin > tMax)
+                {
+                    return false;
+                }
+            }
+            distance = tMin;
+            return distance <= maxDistance;
+        }
+    }
+
+    public class Rigidbody : Component
+    {
+        public Vector3 velocity;
+
+        private void FixedUpdate()
+        {
+            transform.position += velocity * Time.fixedDeltaTime;
+        }
+    }
+
+    public struct Ray
+    {
+        public Vector3 origin;
+        public Vector3 direction;
+
+        public Ray(Vector3 origin, Vector3 direction)
+        {
+            this.origin = origin;
+            this.direction = direction.normalized;
+        }
+    }
+
+    public struct RaycastHit
+    {
+        public Vector3 point;
+        public Vector3 normal;
+        public float distance;
+        public Collider collider;
+    }
+
+    public struct LayerMask
+    {
+        private static readonly List<string> s_names = new List<string> { "Default" };
+
+        public int value;
+
+        public static implicit operator int(LayerMask mask)
+        {
+            return mask.value;
+        }
+
+        public static implicit operator LayerMask(int value)
+        {
+            return new LayerMask { value = value };
+        }
+
+        // Layers are numbered by name in the order the game first asks for them.
+        public static int NameToLayer(string layerName)
+        {
+            int index = s_names.IndexOf(layerName);
+            if (index < 0)
+            {
+                s_names.Add(layerName);
+                index = s_names.Count - 1;
+            }
+            return index;
+        }
+    }
+
+    public static class Physics
+    {
+        private static List<Collider> Live(int layerMask)
+        {
+            var result = new List<Collider>();
+            foreach (Collider c in Object.FindObjectsOfType<Collider>())
+            {
+                if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0)
+                {
+                    result.Add(c);
+                }
+            }
+            return result;
+        }
+
+        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = -1)
+        {
+            var result = new List<Collider>();
+            foreach (Collider c in Live(layerMask))
+            {
+                if ((c.ClosestPoint(position) - position).magnitude <= radius)
+                {
+                    result.Add(c);
+                }
+            }
+            return result.ToArray();
+        }
+
+        public static Collider[] OverlapCapsule(Vector3 point0, Vector3 point1, float radius, int layerMask)
+        {
+            var result = new List<Collider>();
+            foreach (Collider c in Live(layerMask))
+            {
+                Vector3 s = Collider.ClosestOnSegment(point0, point1, c.WorldCenter());
+                if ((c.ClosestPoint(s) - s).magnitude <= radius)
+                {
+                    result.Add(c);
+                }
+            }
+            return result.ToArray();
+        }
+
+        public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask)
+        {
+            var result = new List<Collider>();
+            Quaternion inverse = Quaternion.Inverse(orientation);
+            foreach (Collider c in Live(layerMask))
+            {
+                Vector3 local = inverse * (c.ClosestPoint(center) - center);
+                if (Mathf.Abs(local.x) <= halfExtents.x && Mathf.Abs(local.y) <= halfExtents.y && Mathf.Abs(local.z) <= halfExtents.z)
+                {
+                    result.Add(c);
+                }
+            }
+            return result.ToArray();
+        }
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        {
+            var ray = new Ray(origin, direction);
+            hitInfo = default(RaycastHit);
+            bool hit = false;
+            float best = maxDistance;
+            if ((layerMask & (1 << LayerMask.NameToLayer("World"))) != 0 && ray.direction.y < 0f && origin.y >= 0f)
+            {
+                float t = origin.y / -ray.direction.y;
+                if (t <= best)
+                {
+                    best = t;
+                    hit = true;
+                    hitInfo = new RaycastHit { point = ray.origin + ray.direction * t, normal = Vector3.up, distance = t };
+                }
+            }
+            foreach (Collider c in Live(layerMask))
+            {
+                if (c.RayHit(ray, best, out float t))
+                {
+                    best = t;
+                    hit = true;
+                    Vector3 point = ray.origin + ray.direction * t;
+                    hitInfo = new RaycastHit { point = point, normal = (point - c.WorldCenter()).normalized, distance = t, collider = c };
+                }
+            }
+            return hit;
+        }
+    }
+}
