@@ -94,6 +94,7 @@ namespace RoR2.UI
 
         public CharacterPad[] characterDisplayPads = new CharacterPad[1];
         public SurvivorIndex selectedSurvivorIndex { get; private set; } = SurvivorIndex.None;
+        private SurvivorIndex m_shownSurvivor = SurvivorIndex.None;
 
         private void Start()
         {
@@ -126,9 +127,16 @@ namespace RoR2.UI
                     ? Object.Instantiate(survivorDef.displayPrefab, pad.position, pad.rotation, pad)
                     : Object.Instantiate(survivorDef.displayPrefab);
             }
+        }
+
+        // The loadout panel follows the selected survivor's body, rebuilt in the frame after the selection changes.
+        private void Update()
+        {
+            SurvivorDef survivorDef = SurvivorCatalog.GetSurvivorDef(selectedSurvivorIndex);
             LoadoutPanelController loadoutPanel = GetComponentInChildren<LoadoutPanelController>();
-            if (loadoutPanel != null && survivorDef.bodyPrefab != null)
+            if (survivorDef != null && survivorDef.bodyPrefab != null && loadoutPanel != null && m_shownSurvivor != selectedSurvivorIndex)
             {
+                m_shownSurvivor = selectedSurvivorIndex;
                 loadoutPanel.SetDisplayData(new LoadoutPanelController.DisplayData { bodyIndex = BodyCatalog.FindBodyIndex(survivorDef.bodyPrefab.name) });
             }
         }

@@ -575,7 +575,6 @@ namespace UnityEngine
         {
             string line = message?.ToString() ?? "Null";
             Logs.Add(line);
-            Console.WriteLine(line);
         }
 
         public static void LogError(object message) => Log("Error: " + message);

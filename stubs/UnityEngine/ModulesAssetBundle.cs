@@ -1,5 +1,5 @@
 // Stand-in for Unity's asset bundles (UnityEngine.AssetBundleModule), reading the placeholder bundle's plain text:
-// one asset a line `Type Name`; below a GameObject, indented `child <Name>`, `component <Type> [material names]`
+// one asset a line `Type Name`; below a GameObject, indented `child <Name> [inactive]`, `component <Type> [material names]`
 // and `clip <Name> <seconds>` lines build the prefab (not in the scene, like a prefab asset).
 using System;
 using System.Collections.Generic;
@@ -61,6 +61,7 @@ namespace UnityEngine
                 {
                     var child = new GameObject(words[1]);
                     child.transform.SetParent(owner.transform);
+                    child.SetActive(words.Length < 3 || words[2] != "inactive");
                     stack.Add(new KeyValuePair<int, GameObject>(indent, child));
                 }
                 else if (words[0] == "component")

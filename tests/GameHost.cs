@@ -1,0 +1,46 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+namespace PlayableGoku.Tests
+{
+    // Starts the game (stubs/Host, which loads the plug-in as BepInEx does) in its own process and working folder,
+    // plays a script of player actions and returns what the game printed.
+    public static class GameHost
+    {
+        public static string Play(string script, string workDir = null)
+        {
+            workDir ??= Directory.CreateTempSubdirectory("goku").FullName;
+            var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll"))
+            {
+                WorkingDirectory = workDir,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            using Process process = Process.Start(start);
+            process.StandardInput.Write(script);
+            process.StandardInput.Close();
+            var error = process.StandardError.ReadToEndAsync();
+            string output = process.StandardOutput.ReadToEnd();
+            Assert.True(process.WaitForExit(120000), "the game did not finish");
+            Assert.True(process.ExitCode == 0, output + error.Result);
+            return output;
+        }
+
+        // The lines printed for the n-th occurrence (from 0) of a command, up to the next command.
+        public static string After(string output, string command, int occurrence = 0)
+        {
+            int at = -1;
+            for (int i = 0; i <= occurrence; i++)
+            {
+                at = output.IndexOf("> " + command + "\n", at + 1, StringComparison.Ordinal);
+                Assert.True(at >= 0, "no output for " + command + " in:\n" + output);
+            }
+            int start = at + command.Length + 3;
+            int end = output.IndexOf("\n> ", start, StringComparison.Ordinal);
+            return end < 0 ? output.Substring(start) : output.Substring(start, end - start + 1);
+        }
+    }
+}
