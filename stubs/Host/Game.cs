@@ -85,7 +85,8 @@ namespace Host
                 case "hit": Hit(Number(words[1])); break;
                 case "move": m_move = new Vector3(Number(words[1]), 0f, Number(words[2])); break;
                 case "aim": m_aimPoint = Vector(words, 1); break;
-                case "hold": Hold(words[1], Number(words[2])); break;
+                case "hold": if (words.Length > 2) { Hold(words[1], Number(words[2])); } else { SetButton(words[1], true); } break;
+                case "release": SetButton(words[1], false); break;
                 case "press": Hold(words[1], 1f / FramesPerSecond); break;
                 case "wait": Tick(Seconds(Number(words[1]))); break;
                 case "pause": Pause(); break;
@@ -159,6 +160,7 @@ namespace Host
                 {
                     Object.Destroy(m_mainMenu);
                 }
+                EndRun();
                 m_characterSelect = GameContent.CreateCharacterSelect();
                 Tick(1);
             }
@@ -256,6 +258,27 @@ namespace Host
             System.Console.WriteLine("Run started: " + string.Join(", ", m_players.Select(p => p.GetBody().name)) + " spawned");
         }
 
+        // Back to the lobby: the run in progress ends with its players' and monsters' bodies.
+        private void EndRun()
+        {
+            if (RoR2.Run.instance == null)
+            {
+                return;
+            }
+            foreach (CharacterMaster master in m_players.Concat(m_monsters))
+            {
+                if (master.GetBody() != null)
+                {
+                    Object.Destroy(master.GetBody().gameObject);
+                }
+                Object.Destroy(master.gameObject);
+            }
+            m_players.Clear();
+            m_monsters.Clear();
+            Object.Destroy(RoR2.Run.instance.gameObject);
+            Tick(1);
+        }
+
         private void AddPlayer(NetworkUser user)
         {
             GameObject masterObject = new GameObject("PlayerMaster");
@@ -336,25 +359,31 @@ namespace Host
 
         private void Hold(string button, float seconds)
         {
+            SetButton(button, true);
+            Tick(Seconds(seconds) - 1);
+            SetButton(button, false);
+        }
+
+        // A button or key goes down (and stays down until released) or up; one frame passes.
+        private void SetButton(string button, bool down)
+        {
             bool isButton = Buttons.Contains(button);
             KeyCode key = KeyCode.None;
             if (!isButton && !Enum.TryParse(button, out key))
             {
                 throw new GameException("no button or key " + button);
             }
-            if (isButton)
+            if (!isButton)
+            {
+                Input.SetKey(key, down);
+            }
+            else if (down)
             {
                 m_held.Add(button);
             }
             else
             {
-                Input.SetKey(key, true);
-            }
-            Tick(Seconds(seconds));
-            m_held.Remove(button);
-            if (!isButton)
-            {
-                Input.SetKey(key, false);
+                m_held.Remove(button);
             }
             Tick(1);
         }
@@ -376,7 +405,7 @@ namespace Host
                 Object.Destroy(m_pauseScreen.gameObject);
                 m_pauseScreen = null;
             }
-            Tick(1);
+            Tick(2);
             System.Console.WriteLine("Unpaused");
         }
 
@@ -406,7 +435,30 @@ namespace Host
             System.Console.WriteLine("Buffs: " + string.Join(", ", Enumerable.Range(0, 1100).Where(i => body.HasBuff((BuffIndex)i)).Select(i => ((BuffIndex)i).ToString() + " x" + body.GetBuffCount((BuffIndex)i))));
             System.Console.WriteLine("States: " + string.Join(", ", body.GetComponents<EntityStateMachine>().Select(m => m.customName + " " + (m.state != null ? m.state.GetType().FullName : "none"))));
             System.Console.WriteLine("Position " + Format(body.transform.position) + ", velocity " + Format(body.characterMotor.velocity) + (body.characterMotor.isGrounded ? ", grounded" : ", airborne"));
+            System.Console.WriteLine("Model: " + Looks(body.gameObject));
             System.Console.WriteLine("Skills: " + string.Join(", ", body.GetComponents<GenericSkill>().Select(s => (s.skillFamily != null ? s.skillFamily.name : s.skillName) + " = " + (s.skillDef != null ? s.skillDef.skillNameToken : "none"))));
+            SkillLocator locator = body.GetComponent<SkillLocator>();
+            GenericSkill[] slots = { locator.primary, locator.secondary, locator.utility, locator.special };
+            System.Console.WriteLine("Skill slots: " + string.Join(", ", slots.Select((s, i) => SlotNames[i] + " = " + (s != null && s.skillDef != null ? s.skillDef.skillNameToken : "none"))));
+        }
+
+        // What the player sees of a model: its shown skin and transformation parts, hair and eye materials, and the aura
+        // beside it (auras are placed under the model's root).
+        private static string Looks(GameObject model)
+        {
+            List<string> looks = model.GetComponentsInChildren<Transform>().Select(t => t.name).Where(n => (n.StartsWith("Skin_") && !n.Contains("_BP_")) || n.StartsWith("T_")).ToList();
+            foreach (Renderer renderer in model.GetComponentsInChildren<Renderer>().Where(r => r.name.EndsWith("Hair") || r.name.EndsWith("_BP_HAIR") || r.name.EndsWith("_BP_EYES")))
+            {
+                looks.Add((renderer.name.EndsWith("_BP_EYES") ? "eyes " : "hair " + renderer.name + " ") + string.Join("/", renderer.sharedMaterials.Where(m => m != null).Select(m => m.name).Distinct()));
+            }
+            Material skin = model.GetComponentsInChildren<Renderer>().Where(r => r.name.EndsWith("_BP_HANDS")).SelectMany(r => r.sharedMaterials).FirstOrDefault(m => m != null);
+            if (skin != null && (skin.color.g < 1f || skin.color.b < 1f))
+            {
+                looks.Add(string.Format(CultureInfo.InvariantCulture, "skin tint {0:0.##},{1:0.##},{2:0.##}", skin.color.r, skin.color.g, skin.color.b));
+            }
+            Transform root = model.transform.root;
+            looks.AddRange(Enumerable.Range(0, root.childCount).Select(i => root.GetChild(i)).Where(t => t.name.StartsWith("Aura") && t.gameObject.activeInHierarchy).Select(t => "aura " + t.name));
+            return string.Join(", ", looks);
         }
 
         private void Enemies()
@@ -439,6 +491,11 @@ namespace Host
                 foreach (string row in m_characterSelect.GetComponentInChildren<LoadoutPanelController>().rowTexts)
                 {
                     System.Console.WriteLine("  " + row);
+                }
+                GameObject display = m_characterSelect.characterDisplayPads[0].displayInstance;
+                if (display != null)
+                {
+                    System.Console.WriteLine("  Display " + display.name + ": " + Looks(display));
                 }
             }
             if (m_pauseScreen != null)

@@ -110,7 +110,9 @@ namespace Host
             EntityStateMachine weaponMachine = body.AddComponent<EntityStateMachine>();
             weaponMachine.customName = "Weapon";
             weaponMachine.mainStateType = new SerializableEntityStateType(typeof(EntityState));
-            body.AddComponent<CharacterDeathBehavior>().deathStateMachine = bodyMachine;
+            CharacterDeathBehavior death = body.AddComponent<CharacterDeathBehavior>();
+            death.deathStateMachine = bodyMachine;
+            death.deathState = new SerializableEntityStateType(typeof(EntityState)); // the dead body no longer acts
             body.AddComponent<SetStateOnHurt>().targetStateMachine = bodyMachine;
             body.AddComponent<CapsuleCollider>();
 

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Runtime.Serialization;
 using MiniRpcLib.Action;
 using RoR2;
+using UnityEngine;
 using UnityEngine.Networking;
 
 namespace MiniRpcLib
@@ -48,21 +49,30 @@ namespace MiniRpcLib
         {
             if (m_target == Target.Server)
             {
-                m_action(NetworkUser.readOnlyInstancesList.FirstOrDefault(user => user.isLocalPlayer), Transfer(argument));
+                NetworkUser sender = NetworkUser.readOnlyInstancesList.FirstOrDefault(user => user.isLocalPlayer);
+                m_action(sender, Transfer(argument, "the server from player " + PlayerNumber(sender)));
                 return;
             }
             foreach (NetworkUser user in target != null ? new[] { target } : NetworkUser.readOnlyInstancesList.ToArray())
             {
-                m_action(user, Transfer(argument));
+                m_action(user, Transfer(argument, "the client of player " + PlayerNumber(user)));
             }
         }
 
-        private static TRequest Transfer(TRequest argument)
+        private static int PlayerNumber(NetworkUser user) => NetworkUser.readOnlyInstancesList.IndexOf(user) + 1;
+
+        // With more than one player, the network layer's debug output records each delivery in the game log.
+        private static TRequest Transfer(TRequest argument, string destination)
         {
             NetworkWriter writer = new NetworkWriter();
             ((MessageBase)(object)argument).Serialize(writer);
+            byte[] bytes = writer.ToArray();
+            if (NetworkUser.readOnlyInstancesList.Count > 1)
+            {
+                Debug.Log("MiniRpc: " + argument.GetType().Name + " (" + bytes.Length + " bytes) to " + destination);
+            }
             MessageBase copy = (MessageBase)FormatterServices.GetUninitializedObject(argument.GetType());
-            copy.Deserialize(new NetworkReader(writer.ToArray()));
+            copy.Deserialize(new NetworkReader(bytes));
             return (TRequest)(object)copy;
         }
     }

@@ -36,6 +36,7 @@ namespace RoR2
             beam.listClearInterval = 1f;
             beam.lightningType = LightningOrb.LightningType.MageLightning;
             projectile.AddComponent<SphereCollider>().radius = 0.5f;
+            projectile.AddComponent<Rigidbody>();
             projectile.AddComponent<AkEvent>();
             Resources.Register("prefabs/projectiles/MageLightningBombProjectile", projectile);
             return projectile;

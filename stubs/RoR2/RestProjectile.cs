@@ -163,9 +163,19 @@ namespace RoR2.Projectile
         public bool enableVelocityOverLifetime;
         private float stopwatch;
 
+        // The projectile's Rigidbody flies at the velocity given when fired (kept up while updateAfterFiring or
+        // enableVelocityOverLifetime), so setting the Rigidbody's velocity stops or turns it.
+        private void Start()
+        {
+            GetComponent<Rigidbody>().velocity = transform.forward * velocity;
+        }
+
         private void FixedUpdate()
         {
-            transform.position += transform.forward * (velocity * Time.fixedDeltaTime);
+            if (updateAfterFiring || enableVelocityOverLifetime)
+            {
+                GetComponent<Rigidbody>().velocity = transform.forward * velocity;
+            }
             stopwatch += Time.fixedDeltaTime;
             if (stopwatch > lifetime)
             {

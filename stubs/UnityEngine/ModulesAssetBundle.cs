@@ -1,5 +1,5 @@
 // Stand-in for Unity's asset bundles (UnityEngine.AssetBundleModule), reading the placeholder bundle's plain text:
-// one asset a line `Type Name`; below a GameObject, indented `child <Name> [inactive]`, `component <Type> [material names]`
+// one asset a line `Type Name`; below a GameObject, indented `child <Name> [inactive] [at <x> <y> <z>]` (local position), `component <Type> [material names]`
 // and `clip <Name> <seconds>` lines build the prefab (not in the scene, like a prefab asset).
 using System;
 using System.Collections.Generic;
@@ -61,7 +61,12 @@ namespace UnityEngine
                 {
                     var child = new GameObject(words[1]);
                     child.transform.SetParent(owner.transform);
-                    child.SetActive(words.Length < 3 || words[2] != "inactive");
+                    child.SetActive(!words.Contains("inactive"));
+                    int at = Array.IndexOf(words, "at");
+                    if (at > 0)
+                    {
+                        child.transform.localPosition = new Vector3(Number(words[at + 1]), Number(words[at + 2]), Number(words[at + 3]));
+                    }
                     stack.Add(new KeyValuePair<int, GameObject>(indent, child));
                 }
                 else if (words[0] == "component")
@@ -93,6 +98,8 @@ namespace UnityEngine
             }
             return bundle;
         }
+
+        private static float Number(string word) => float.Parse(word, CultureInfo.InvariantCulture);
 
         private static Object CreateAsset(string type, string name)
         {

@@ -145,6 +145,12 @@ namespace UnityEngine
             Record("Label", position, Plain(text));
         }
 
+        public static void Label(Rect position, string text, GUIStyle style)
+        {
+            Color c = style.normal.textColor;
+            Record("Label", position, Plain(text) + string.Format(CultureInfo.InvariantCulture, " colour {0:0.##},{1:0.##},{2:0.##}", c.r, c.g, c.b));
+        }
+
         public static void Box(Rect position, string text)
         {
             Record("Box", position, Plain(text));
@@ -178,7 +184,8 @@ namespace UnityEngine
         public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend, float imageAspect,
             Color color, float borderWidth, float borderRadius)
         {
-            DrawTexture(position, image);
+            string tint = string.Format(CultureInfo.InvariantCulture, "{0:0.##},{1:0.##},{2:0.##}", color.r, color.g, color.b);
+            Record("Texture", position, (image == null ? "null" : image.name) + (tint == "1,1,1" ? "" : " tint " + tint));
         }
 
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, bool alwaysShowHorizontal,

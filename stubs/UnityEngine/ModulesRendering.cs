@@ -54,6 +54,8 @@ namespace UnityEngine
             }
         }
 
+        public Material[] sharedMaterials => (Material[])m_materials.Clone();
+
         public void SetMaterials(Material[] materials, int count)
         {
             m_materials = new Material[count];

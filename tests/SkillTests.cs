@@ -1,0 +1,92 @@
+using System.Globalization;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace PlayableGoku.Tests
+{
+    // Jobs 19 to 23: Goku's primary, secondary and utility skills played against a GolemBody (480 health, armor 20,
+    // so a hit takes damage x 100 / 120).
+    public class SkillTests
+    {
+        private const string Start = "menu\nselect Goku\n";
+
+        private static float Number(string text, string pattern)
+        {
+            Match match = Regex.Match(text, pattern);
+            Assert.True(match.Success, pattern + " not in:\n" + text);
+            return float.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture);
+        }
+
+        private static float Golem(string output, int n) => Number(GameHost.After(output, "enemies", n), @"GolemBody\(Clone\): health ([\d.]+) /");
+
+        private static float Ki(string output, int n) => Number(GameHost.After(output, "screen", n), @"\] ([\d.]+) / \d+\n");
+
+        [Fact]
+        public void TripleKick_EachKickTakes300PercentAndGives5PercentKi()
+        {
+            // Level 5: damage 21.6, Ki 101 / 200 (the max grew, the Ki stayed).
+            string output = GameHost.Play(Start + "ready\nlevel 5\nspawn GolemBody 0 0 3\naim 0 1 3\nwait 0.5\nscreen\n" +
+                "press skill1\nwait 0.3\nenemies\nscreen\nhold skill1 1.5\nenemies\n");
+            Assert.InRange(Golem(output, 0), 480f - 54f, 480f - 53f);
+            Assert.InRange(Ki(output, 1) - Ki(output, 0), 10f, 12f);
+            Assert.InRange(Golem(output, 1), 480f - 3 * 54f, 480f - 3 * 54f + 3f);
+        }
+
+        [Fact]
+        public void DoubleKiBlast_PaysFiveKiAndEachOfTwoBlastsTakes188Percent()
+        {
+            string output = GameHost.Play(Start + "ready\nspawn GolemBody 0 0 10\naim 0 1 10\nwait 1\n" +
+                "press skill2\nwait 0.1\nscreen\nwait 0.9\nenemies\nwait 2\nenemies\n");
+            Assert.Contains("] 95 / 100\n", GameHost.After(output, "screen"));
+            Assert.InRange(Golem(output, 0), 480f - 18.8f, 480f - 17.8f);
+            Assert.InRange(Golem(output, 1), 480f - 2 * 18.8f, 480f - 2 * 18.8f + 3f);
+        }
+
+        [Fact]
+        public void MeteorCrash_FliesAtTheAimWithArmorHitsEvery022sDrainsKiAndEndsOnRelease()
+        {
+            string output = GameHost.Play(Start + "loadout secondary Meteor Crash\nready\nspawn GolemBody 0 0 6\naim 0 1 6\nwait 1\n" +
+                "hold skill2 0.5\nstatus\nhold skill2 1.5\nenemies\nscreen\nwait 1.5\nstatus\n");
+            string flying = GameHost.After(output, "status", 0);
+            Assert.Contains("armor 60,", flying);
+            Assert.Contains("Body NS_Goku.MeteorCrashSkill", flying);
+            Assert.Contains("airborne", flying);
+            // 400% of 12 is 40 a hit: about 2 s of hits every 0.22 s once Goku reached the golem.
+            Assert.InRange(480f - Golem(output, 0), 6 * 40f - 3f, 8 * 40f);
+            Assert.InRange(Ki(output, 0), 70f, 78f);
+            string after = GameHost.After(output, "status", 1);
+            Assert.Contains("armor 20,", after);
+            Assert.Contains("Body NS_Goku.CharacterMainState", after);
+        }
+
+        [Fact]
+        public void InstantTransmission_Pays25KiHidesGokuAndMovesHimToTheAimedPointOr50Along()
+        {
+            string output = GameHost.Play(Start + "ready\naim 0 0 18\nwait 1\npress skill3\nwait 0.35\nstatus\nwait 0.3\nstatus\nscreen\n" +
+                "press jump\nwait 0.3\naim 10 0 20\npress skill3\nwait 0.8\nstatus\n");
+            // On the ground the aim meets no world surface: 50 units along it.
+            Assert.Contains("Position (0, 0, 50)", GameHost.After(output, "status", 0));
+            Assert.DoesNotContain("Model: Skin_0", GameHost.After(output, "status", 0));
+            Assert.Contains("Model: Skin_0", GameHost.After(output, "status", 1));
+            Assert.Contains("] 75 / 100\n", GameHost.After(output, "screen"));
+            // From the air the aim meets the ground at the aimed point.
+            string landed = GameHost.After(output, "status", 2);
+            Assert.InRange(Number(landed, @"Position \(([-\d.]+),"), 9.5f, 10.5f);
+            Assert.InRange(Number(landed, @"Position \([-\d.]+, [-\d.]+, ([-\d.]+)\)"), 19f, 21f);
+        }
+
+        [Fact]
+        public void KiCharge_WhileHeldRaisesKi16PercentASecondLowersStrainAndAddsArmor()
+        {
+            // Level 10: Ki 102 / 325; Kaioken builds strain, shown as the Ki bar's red tint.
+            string output = GameHost.Play(Start + "loadout utility Ki Charge\nready\nlevel 10\nwait 0.5\nhold F 3\nwait 3\nscreen\n" +
+                "hold skill3 1\nstatus\nscreen\nwait 0.5\nstatus\n");
+            Assert.Contains("KiBar tint 1,0.", GameHost.After(output, "screen", 0));
+            Assert.Contains("armor 120,", GameHost.After(output, "status", 0));
+            // 16% of 325 a second, plus the regen of level 10 (5.5 a second).
+            Assert.InRange(Ki(output, 1) - Ki(output, 0), 52f + 4f, 52f + 7f);
+            Assert.DoesNotContain("tint", GameHost.After(output, "screen", 1));
+            Assert.Contains("armor 20,", GameHost.After(output, "status", 1));
+        }
+    }
+}
