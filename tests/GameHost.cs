@@ -11,6 +11,7 @@ namespace PlayableGoku.Tests
     {
         public static string Play(string script, string workDir = null)
         {
+            bool ownDir = workDir == null;
             workDir ??= Directory.CreateTempSubdirectory("goku").FullName;
             var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll"))
             {
@@ -26,6 +27,10 @@ namespace PlayableGoku.Tests
             string output = process.StandardOutput.ReadToEnd();
             Assert.True(process.WaitForExit(120000), "the game did not finish");
             Assert.True(process.ExitCode == 0, output + error.Result);
+            if (ownDir)
+            {
+                Directory.Delete(workDir, true);
+            }
             return output;
         }
 
