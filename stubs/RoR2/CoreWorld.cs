@@ -65,11 +65,6 @@ namespace RoR2
             return exp >= ulong.MaxValue ? ulong.MaxValue : (ulong)Math.Max(exp, 0.0);
         }
 
-        private static uint LevelForExperience(ulong experience)
-        {
-            return (uint)Math.Floor(1.0 + Math.Log(1.0 + experience * (GrowthRate - 1.0) / FirstLevelUp, GrowthRate) + 1e-9);
-        }
-
         public uint GetTeamLevel(TeamIndex teamIndex)
         {
             return teamIndex >= 0 && teamIndex < TeamIndex.Count ? m_level[(int)teamIndex] : 1u;
@@ -78,16 +73,6 @@ namespace RoR2
         public ulong GetTeamExperience(TeamIndex teamIndex)
         {
             return teamIndex >= 0 && teamIndex < TeamIndex.Count ? m_experience[(int)teamIndex] : 0ul;
-        }
-
-        public void GiveTeamExperience(TeamIndex teamIndex, ulong experience)
-        {
-            if (teamIndex >= 0 && teamIndex < TeamIndex.Count)
-            {
-                ulong total = m_experience[(int)teamIndex] + experience;
-                m_experience[(int)teamIndex] = total < experience ? ulong.MaxValue : total;
-                m_level[(int)teamIndex] = LevelForExperience(m_experience[(int)teamIndex]);
-            }
         }
 
         public void SetTeamLevel(TeamIndex teamIndex, uint newLevel)

@@ -95,7 +95,6 @@ namespace RoR2
         private static SkillDef[] s_skillDefs = new SkillDef[0];
         private static SkillFamily[] s_skillFamilies = new SkillFamily[0];
 
-        public static IEnumerable<SkillDef> allSkillDefs => s_skillDefs;
         public static IEnumerable<SkillFamily> allSkillFamilies => s_skillFamilies;
 
         public static event System.Action<List<SkillDef>> getAdditionalSkillDefs;

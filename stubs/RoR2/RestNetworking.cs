@@ -24,8 +24,6 @@ namespace RoR2
         }
     }
 
-    public class UserProfile { }
-
     public class Xoroshiro128Plus
     {
         private readonly ulong m_seed;

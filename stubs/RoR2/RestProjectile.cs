@@ -314,7 +314,6 @@ namespace RoR2.Projectile
         public float attackRange = 20f;
         public float procCoefficient = 0.1f;
         public float damageCoefficient = 1f;
-        public int bounces;
         public LightningOrb.LightningType lightningType = LightningOrb.LightningType.BFG;
         private float m_attackTimer;
         private float m_listClearTimer;

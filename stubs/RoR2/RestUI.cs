@@ -156,7 +156,6 @@ namespace RoR2.UI
     {
         public struct DisplayData
         {
-            public UserProfile userProfile;
             public BodyIndex bodyIndex;
         }
 

@@ -34,7 +34,6 @@ namespace UnityEngine
         public static void Destroy(Object obj) => Engine.ScheduleDestroy(obj, 0f);
         public static void Destroy(Object obj, float t) => Engine.ScheduleDestroy(obj, t);
         public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
-        public static void DontDestroyOnLoad(Object target) { }
 
         public static T[] FindObjectsOfType<T>() where T : Object
         {
@@ -83,7 +82,6 @@ namespace UnityEngine
         }
 
         public Transform transform => (Transform)m_components[0];
-        public bool activeSelf => m_activeSelf;
         public bool activeInHierarchy => !m_destroyed && !m_isPrefab && m_activeSelf && (transform.m_parent == null || transform.m_parent.gameObject.activeInHierarchy);
 
         // Stand-in flag: a prefab is not in the scene and gets no messages (set by the asset and prefab stand-ins).
