@@ -83,8 +83,8 @@ namespace PlayableGoku.Tests
                 + "release jump\nwait 0.1\nstatus\nmove 0 0\nhold jump\nwait 32\nstatus\nscreen\nrelease jump\nhold jump 1\nstatus\nwait 4\nhold jump 1\nstatus\n");
             string flying = GameHost.After(output, "status", 0);
             Assert.Equal("NS_Goku.FlightState", State(flying));
-            Assert.Contains(", velocity (0, -0.01, 10.5), airborne", flying);
-            Assert.Contains(", velocity (0, -0.01, 21), airborne", GameHost.After(output, "status", 1));
+            Assert.Contains(", velocity (0, -0.02, 10.5), airborne", flying);
+            Assert.Contains(", velocity (0, -0.02, 21), airborne", GameHost.After(output, "status", 1));
             int flown = Ki(GameHost.After(output, "screen", 0)).current, boosted = Ki(GameHost.After(output, "screen", 1)).current;
             Assert.InRange(flown, 96, 99);        // 4% a second, less 1 regen
             Assert.InRange(flown - boosted, 8, 10); // 10% a second boosting

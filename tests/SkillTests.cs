@@ -63,16 +63,14 @@ namespace PlayableGoku.Tests
         public void InstantTransmission_Pays25KiHidesGokuAndMovesHimToTheAimedPointOr50Along()
         {
             string output = GameHost.Play(Start + "ready\naim 0 0 18\nwait 1\npress skill3\nwait 0.35\nstatus\nwait 0.3\nstatus\nscreen\n" +
-                "press jump\nwait 0.3\naim 10 0 20\npress skill3\nwait 0.8\nstatus\n");
-            // On the ground the aim meets no world surface: 50 units along it.
-            Assert.Contains("Position (0, 0, 50)", GameHost.After(output, "status", 0));
+                "aim 0 1.5 100\npress skill3\nwait 0.8\nstatus\n");
+            // The aim meets the ground at the aimed point.
+            Assert.Contains("Position (0, 0, 18)", GameHost.After(output, "status", 0));
             Assert.DoesNotContain("Model: Skin_0", GameHost.After(output, "status", 0));
             Assert.Contains("Model: Skin_0", GameHost.After(output, "status", 1));
             Assert.Contains("] 75 / 100\n", GameHost.After(output, "screen"));
-            // From the air the aim meets the ground at the aimed point.
-            string landed = GameHost.After(output, "status", 2);
-            Assert.InRange(Number(landed, @"Position \(([-\d.]+),"), 9.5f, 10.5f);
-            Assert.InRange(Number(landed, @"Position \([-\d.]+, [-\d.]+, ([-\d.]+)\)"), 19f, 21f);
+            // Aimed level, it meets no world surface: 50 units along it.
+            Assert.Contains("Position (0, 0, 68)", GameHost.After(output, "status", 2));
         }
 
         [Fact]

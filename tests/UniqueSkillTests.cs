@@ -14,7 +14,7 @@ namespace PlayableGoku.Tests
         // the run at that level, time for the Ki to grow towards the new max, golems, the aim and the first transformation.
         private static string Start(string clicks, int level, int wait, string golems = "spawn GolemBody 0 0 10\n") =>
             "menu\nselect Goku\ntab Transformations\n" + clicks + "ready\nlevel " + level + "\nwait " + wait + "\n" + golems +
-            "aim 0 1 10\npress F\nwait 3\nscreen\n";
+            "aim 0 1.5 10\npress F\nwait 3\nscreen\n";
 
         private static string Remove(int times) => string.Concat(Enumerable.Repeat("click REMOVE\n", times));
 
@@ -79,7 +79,7 @@ namespace PlayableGoku.Tests
             Assert.InRange(Ki(output, 0) - Ki(output, 1), 225f, 228f);
             string charging = GameHost.After(output, "status");
             Assert.Contains("armor 104,", charging);
-            Assert.Contains("velocity (0, 3.98, 39.8), airborne", charging);
+            Assert.Contains("velocity (0, 0, 40), airborne", charging);
             AllDead(output, 0);
             Played(output, Sounds.dragonfist);
         }

@@ -118,9 +118,9 @@ namespace Host
                 {
                     InputBankTest input = body.inputBank;
                     input.moveVector = m_move;
-                    if (m_aimPoint.HasValue && m_aimPoint.Value != body.transform.position)
+                    if (m_aimPoint.HasValue && m_aimPoint.Value != input.aimOrigin)
                     {
-                        input.aimDirection = m_aimPoint.Value - body.transform.position;
+                        input.aimDirection = m_aimPoint.Value - input.aimOrigin;
                     }
                     input.skill1.PushState(m_held.Contains("skill1"));
                     input.skill2.PushState(m_held.Contains("skill2"));

@@ -70,6 +70,7 @@ namespace RoR2
             else
             {
                 isGrounded = false;
+                position.y = Mathf.Max(position.y, 0f);
             }
             transform.position = position;
         }
@@ -132,9 +133,12 @@ namespace RoR2
             set { m_aimDirection = value.normalized; }
         }
 
+        // The body aims from its chest, above its feet.
+        public Vector3 aimOrigin => transform.position + new Vector3(0f, 1.5f, 0f);
+
         public Ray GetAimRay()
         {
-            return new Ray(transform.position, aimDirection);
+            return new Ray(aimOrigin, aimDirection);
         }
     }
 
