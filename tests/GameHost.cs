@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace PlayableGoku.Tests
@@ -47,5 +49,18 @@ namespace PlayableGoku.Tests
             int end = output.IndexOf("\n> ", start, StringComparison.Ordinal);
             return end < 0 ? output.Substring(start) : output.Substring(start, end - start + 1);
         }
+
+        // A number that a pattern's first group finds in printed text.
+        public static float Number(string text, string pattern)
+        {
+            Match match = Regex.Match(text, pattern);
+            Assert.True(match.Success, pattern + " not in:\n" + text);
+            return float.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture);
+        }
+
+        // The first GolemBody's health in the n-th `enemies`, and the Ki bar's current Ki in the n-th `screen`.
+        public static float Golem(string output, int n) => Number(After(output, "enemies", n), @"GolemBody\(Clone\): health ([\d.]+) /");
+
+        public static float Ki(string output, int n) => Number(After(output, "screen", n), @"\] ([\d.]+) / \d+\n");
     }
 }

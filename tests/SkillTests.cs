@@ -1,6 +1,5 @@
-using System.Globalization;
-using System.Text.RegularExpressions;
 using Xunit;
+using static PlayableGoku.Tests.GameHost;
 
 namespace PlayableGoku.Tests
 {
@@ -9,17 +8,6 @@ namespace PlayableGoku.Tests
     public class SkillTests
     {
         private const string Start = "menu\nselect Goku\n";
-
-        private static float Number(string text, string pattern)
-        {
-            Match match = Regex.Match(text, pattern);
-            Assert.True(match.Success, pattern + " not in:\n" + text);
-            return float.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture);
-        }
-
-        private static float Golem(string output, int n) => Number(GameHost.After(output, "enemies", n), @"GolemBody\(Clone\): health ([\d.]+) /");
-
-        private static float Ki(string output, int n) => Number(GameHost.After(output, "screen", n), @"\] ([\d.]+) / \d+\n");
 
         [Fact]
         public void TripleKick_EachKickTakes300PercentAndGives5PercentKi()

@@ -1,7 +1,6 @@
-using System.Globalization;
-using System.Text.RegularExpressions;
 using NS_Goku;
 using Xunit;
+using static PlayableGoku.Tests.GameHost;
 
 namespace PlayableGoku.Tests
 {
@@ -9,17 +8,6 @@ namespace PlayableGoku.Tests
     public class SpecialSkillTests
     {
         private const string SpiritBombRun = "menu\nselect Goku\nloadout special Spirit Bomb\nready\n";
-
-        private static float Number(string text, string pattern)
-        {
-            Match match = Regex.Match(text, pattern);
-            Assert.True(match.Success, pattern + " not in:\n" + text);
-            return float.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture);
-        }
-
-        private static float Golem(string output, int occurrence) => Number(GameHost.After(output, "enemies", occurrence), @"GolemBody\(Clone\): health ([\d.]+) /");
-
-        private static float Ki(string output, int occurrence) => Number(GameHost.After(output, "screen", occurrence), @"Box \[[^\]]*\] ([\d.]+) / \d+");
 
         [Fact]
         public void Kamehameha_ChargedTwoSeconds_BeamDealsTwelvePlusTenPerChargeTimesDamage()

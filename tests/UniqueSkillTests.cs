@@ -1,8 +1,8 @@
-using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using NS_Goku;
 using Xunit;
+using static PlayableGoku.Tests.GameHost;
 
 namespace PlayableGoku.Tests
 {
@@ -17,17 +17,6 @@ namespace PlayableGoku.Tests
             "aim 0 1.5 10\npress F\nwait 3\nscreen\n";
 
         private static string Remove(int times) => string.Concat(Enumerable.Repeat("click REMOVE\n", times));
-
-        private static float Number(string text, string pattern)
-        {
-            Match match = Regex.Match(text, pattern);
-            Assert.True(match.Success, pattern + " not in:\n" + text);
-            return float.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture);
-        }
-
-        private static float Ki(string output, int n) => Number(GameHost.After(output, "screen", n), @"\] (\d+) / \d+\n");
-
-        private static float Golem(string output, int n) => Number(GameHost.After(output, "enemies", n), @"GolemBody\(Clone\): health ([\d.]+) /");
 
         private static void AllDead(string output, int n)
         {
