@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -26,14 +27,24 @@ namespace PlayableGoku.Tests
             process.StandardInput.Write(script);
             process.StandardInput.Close();
             var error = process.StandardError.ReadToEndAsync();
-            string output = process.StandardOutput.ReadToEnd();
-            Assert.True(process.WaitForExit(120000), "the game did not finish");
-            Assert.True(process.ExitCode == 0, output + error.Result);
+            var output = process.StandardOutput.ReadToEndAsync();
+            if (!process.WaitForExit(120000))
+            {
+                process.Kill(true);
+                Assert.Fail("the game did not finish");
+            }
+            Assert.True(process.ExitCode == 0, output.Result + error.Result);
+            // What the mod throws inside the game's messages is caught and printed as Unity does; only the character
+            // select display model's NetworkUser lookup (no NetworkIdentity on a display) is expected to throw.
+            foreach (string exception in Regex.Split(error.Result, "^Exception: ", RegexOptions.Multiline).Skip(1))
+            {
+                Assert.Contains("CharacterModComponent.<Inititialise>", exception);
+            }
             if (ownDir)
             {
                 Directory.Delete(workDir, true);
             }
-            return output;
+            return output.Result;
         }
 
         // The lines printed for the n-th occurrence (from 0) of a command, up to the next command.
@@ -61,6 +72,14 @@ namespace PlayableGoku.Tests
         // The first GolemBody's health in the n-th `enemies`, and the Ki bar's current Ki in the n-th `screen`.
         public static float Golem(string output, int n) => Number(After(output, "enemies", n), @"GolemBody\(Clone\): health ([\d.]+) /");
 
-        public static float Ki(string output, int n) => Number(After(output, "screen", n), @"\] ([\d.]+) / \d+\n");
+        public static float Ki(string output, int n) => KiBar(After(output, "screen", n)).current;
+
+        // The Ki bar's "current / max" on a printed screen.
+        public static (int current, int max) KiBar(string screen)
+        {
+            Match match = Regex.Match(screen, @"\] (\d+) / (\d+)\n");
+            Assert.True(match.Success, screen);
+            return (int.Parse(match.Groups[1].Value), int.Parse(match.Groups[2].Value));
+        }
     }
 }

@@ -1,6 +1,7 @@
 using System.Text.RegularExpressions;
 using NS_Goku;
 using Xunit;
+using static PlayableGoku.Tests.GameHost;
 
 namespace PlayableGoku.Tests
 {
@@ -8,14 +9,6 @@ namespace PlayableGoku.Tests
     public class RunTests
     {
         private const string Start = "menu\nselect Goku\nready\n";
-
-        // The Ki bar's "current / max" on a printed screen.
-        private static (int current, int max) Ki(string screen)
-        {
-            Match match = Regex.Match(screen, @"\] (\d+) / (\d+)\n");
-            Assert.True(match.Success, screen);
-            return (int.Parse(match.Groups[1].Value), int.Parse(match.Groups[2].Value));
-        }
 
         private static string State(string status)
         {
@@ -36,13 +29,13 @@ namespace PlayableGoku.Tests
         {
             string output = GameHost.Play(Start + "screen\npress skill3\nwait 0.5\nscreen\nwait 2\nscreen\n"
                 + "press skill3\nwait 0.5\npress skill3\nwait 0.5\npress skill3\nwait 0.5\nscreen\npress skill3\nstatus\nlevel 5\nscreen\n");
-            Assert.Equal((100, 100), Ki(GameHost.After(output, "screen", 0)));
-            Assert.Equal((75, 100), Ki(GameHost.After(output, "screen", 1)));
-            Assert.Equal((77, 100), Ki(GameHost.After(output, "screen", 2)));
+            Assert.Equal((100, 100), KiBar(GameHost.After(output, "screen", 0)));
+            Assert.Equal((75, 100), KiBar(GameHost.After(output, "screen", 1)));
+            Assert.Equal((77, 100), KiBar(GameHost.After(output, "screen", 2)));
             // three more Instant Transmissions (25 each) leave less than the fourth costs: it does not start
-            Assert.InRange(Ki(GameHost.After(output, "screen", 3)).current, 1, 24);
+            Assert.InRange(KiBar(GameHost.After(output, "screen", 3)).current, 1, 24);
             Assert.Equal("NS_Goku.CharacterMainState", State(GameHost.After(output, "status")));
-            Assert.Equal(200, Ki(GameHost.After(output, "screen", 4)).max);
+            Assert.Equal(200, KiBar(GameHost.After(output, "screen", 4)).max);
         }
 
         [Fact]
@@ -85,12 +78,12 @@ namespace PlayableGoku.Tests
             Assert.Equal("NS_Goku.FlightState", State(flying));
             Assert.Contains(", velocity (0, -0.02, 10.5), airborne", flying);
             Assert.Contains(", velocity (0, -0.02, 21), airborne", GameHost.After(output, "status", 1));
-            int flown = Ki(GameHost.After(output, "screen", 0)).current, boosted = Ki(GameHost.After(output, "screen", 1)).current;
+            int flown = KiBar(GameHost.After(output, "screen", 0)).current, boosted = KiBar(GameHost.After(output, "screen", 1)).current;
             Assert.InRange(flown, 96, 99);        // 4% a second, less 1 regen
             Assert.InRange(flown - boosted, 8, 10); // 10% a second boosting
             Assert.Equal("NS_Goku.CharacterMainState", State(GameHost.After(output, "status", 2)));
             Assert.Equal("NS_Goku.CharacterMainState", State(GameHost.After(output, "status", 3)));
-            Assert.InRange(Ki(GameHost.After(output, "screen", 2)).current, 0, 3); // ran out, regenerating since
+            Assert.InRange(KiBar(GameHost.After(output, "screen", 2)).current, 0, 3); // ran out, regenerating since
             Assert.Equal("NS_Goku.CharacterMainState", State(GameHost.After(output, "status", 4)));
             Assert.Equal("NS_Goku.FlightState", State(GameHost.After(output, "status", 5)));
         }

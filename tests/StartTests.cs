@@ -43,6 +43,7 @@ namespace PlayableGoku.Tests
             Assert.DoesNotContain("sound " + Sounds.goku_select + " ", GameHost.After(second, "sounds"));
             Assert.Contains("Base Form - Power Level", GameHost.After(second, "screen", 1));
             Assert.Contains("Super Saiyan - Power Level", GameHost.After(second, "screen", 2));
+            Directory.Delete(dir, true);
         }
     }
 }

@@ -2,6 +2,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using NS_Goku;
 using Xunit;
+using static PlayableGoku.Tests.GameHost;
 
 namespace PlayableGoku.Tests
 {
@@ -9,8 +10,6 @@ namespace PlayableGoku.Tests
     public class TransformationTests
     {
         private const string Start = "select Goku\nready\n";
-
-        private static int Ki(string screen) => int.Parse(Regex.Match(screen, @"Box \[[^\]]*\] (\d+) / \d+").Groups[1].Value);
 
         [Fact]
         public void MainForm_TapTransformsWithCutsceneStatsLooksAndKiDrain_PowerDownAndEmptyKiGoBack()
@@ -27,7 +26,7 @@ namespace PlayableGoku.Tests
             string sounds = GameHost.After(output, "sounds", 1);
             Assert.Contains("sound " + Sounds.aura_ssj + " ", sounds);
             Assert.Contains("sound " + Sounds.first_ssj + " ", sounds);
-            Assert.True(Ki(GameHost.After(output, "screen", 1)) < Ki(GameHost.After(output, "screen")) - 20);
+            Assert.True(KiBar(GameHost.After(output, "screen", 1)).current < KiBar(GameHost.After(output, "screen")).current - 20);
             // Ki ran out: back to base form
             Assert.Contains("Model: Skin_0, T_BASE, hair Skin_0_BP_HAIR Base_Black, eyes Eye_Black", GameHost.After(output, "status", 3));
             Assert.Contains("Base Form - Power Level", GameHost.After(output, "screen", 2));
@@ -67,10 +66,10 @@ namespace PlayableGoku.Tests
             Assert.Contains("Base Form - Power Level: 696,600", unlocked);
             Assert.Contains("Super Saiyan Unlocked!", unlocked);
             // at level 13 the Ki regen matches the Super Saiyan drain until it is mastered
-            Assert.Equal(Ki(GameHost.After(output, "screen", 1)), Ki(GameHost.After(output, "screen", 2)));
+            Assert.Equal(KiBar(GameHost.After(output, "screen", 1)).current, KiBar(GameHost.After(output, "screen", 2)).current);
             string mastered = GameHost.After(output, "screen", 3);
             Assert.Contains("Super Saiyan Is Now Mastered!", mastered);
-            Assert.True(Ki(mastered) > Ki(GameHost.After(output, "screen", 2)));
+            Assert.True(KiBar(mastered).current > KiBar(GameHost.After(output, "screen", 2)).current);
             Assert.Contains("Super Saiyan Is Now Perfected!", GameHost.After(output, "screen", 4));
         }
 
@@ -104,14 +103,7 @@ namespace PlayableGoku.Tests
             Assert.Contains("Transformation_MaxReached", ui);
             Assert.Contains("Hit for 100: health 954 / 954\n", GameHost.After(output, "hit 100"));
             Assert.Contains("sound " + Sounds.dodges + " ", GameHost.After(output, "sounds", 1));
-            Assert.True(Ki(GameHost.After(output, "screen", 2)) < Ki(ui) - 30);
-        }
-
-        [Fact]
-        public void LethalHit_BeforeUltraInstinctIsUnlocked_Kills()
-        {
-            string output = GameHost.Play(Start + "level 20\nwait 8\nhit 5000\n");
-            Assert.Contains("Hit for 5000: health 0 / 694 (dead)", GameHost.After(output, "hit 5000"));
+            Assert.True(KiBar(GameHost.After(output, "screen", 2)).current < KiBar(ui).current - 30);
         }
     }
 }

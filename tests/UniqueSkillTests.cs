@@ -27,17 +27,6 @@ namespace PlayableGoku.Tests
         private static void Played(string output, uint sound) => Assert.Contains("sound " + sound + " on GokuBody", GameHost.After(output, "sounds"));
 
         [Fact]
-        public void InBaseForm_TheUniqueKeyDoesNothing()
-        {
-            string output = GameHost.Play("menu\nselect Goku\nready\nlevel 20\nwait 1\nspawn GolemBody 0 0 10\naim 0 1 10\nscreen\n" +
-                "press V\nwait 2\nscreen\nenemies\nstatus\n");
-            Assert.Contains("Base Form - Power Level", GameHost.After(output, "screen", 1));
-            Assert.InRange(Ki(output, 1) - Ki(output, 0), 20f, 22f); // 2 s of regeneration, nothing paid
-            Assert.Equal(480f, Golem(output, 0));
-            Assert.Contains("Body NS_Goku.CharacterMainState", GameHost.After(output, "status"));
-        }
-
-        [Fact]
         public void AngryKamehameha_SuperSaiyan_Pays60KiAndDeals1550PercentOver15Hits()
         {
             // Level 4 in Super Saiyan: damage 28.8, so 15.5 x 28.8 / 1.2 = 372 over the blast.

@@ -76,8 +76,8 @@ namespace Host
                 case "menu": Menu(); break;
                 case "select": Select(rest); break;
                 case "tab": Tab(rest); break;
-                case "click": GUI.Click(rest); Tick(2); break;
-                case "loadout": Loadout(words[1], line.Substring(line.IndexOf(words[1], words[0].Length) + words[1].Length).Trim()); break;
+                case "click": Click(rest); break;
+                case "loadout": Loadout(words[1], string.Join(" ", words.Skip(2))); break;
                 case "ready": Ready(); break;
                 case "respawn": Respawn(); break;
                 case "spawn": Spawn(words[1], Vector(words, 2)); break;
@@ -131,6 +131,17 @@ namespace Host
                 }
                 Engine.Tick();
             }
+        }
+
+        private void Click(string text)
+        {
+            GUI.Click(text);
+            Tick(1);
+            if (!GUI.Recorded.Any(line => line.StartsWith("Button [") && line.EndsWith("] " + text)))
+            {
+                throw new GameException("no button " + text + " on screen");
+            }
+            Tick(1);
         }
 
         private void RequireRun()
@@ -202,10 +213,26 @@ namespace Host
             Tick(2);
         }
 
-        private GenericSkill[] LoadoutSlots()
+        // The loadout's skill slots of a body, in the order of SlotNames.
+        private static GenericSkill[] Slots(GameObject body)
         {
-            SkillLocator locator = m_survivor.bodyPrefab.GetComponent<SkillLocator>();
+            SkillLocator locator = body.GetComponent<SkillLocator>();
             return new[] { locator.primary, locator.secondary, locator.utility, locator.special };
+        }
+
+        private static string Health(HealthComponent health)
+        {
+            return "health " + Format(health.health) + " / " + Format(health.fullHealth) + (health.alive ? "" : " (dead)");
+        }
+
+        private static CharacterMaster NewMaster(string name, GameObject bodyPrefab, TeamIndex team)
+        {
+            GameObject masterObject = new GameObject(name);
+            masterObject.AddComponent<Inventory>();
+            CharacterMaster master = masterObject.AddComponent<CharacterMaster>();
+            master.bodyPrefab = bodyPrefab;
+            master.teamIndex = team;
+            return master;
         }
 
         private void Loadout(string slot, string skillName)
@@ -219,7 +246,7 @@ namespace Host
             {
                 throw new GameException("no skill slot " + slot);
             }
-            SkillFamily.Variant[] variants = LoadoutSlots()[index].skillFamily.variants;
+            SkillFamily.Variant[] variants = Slots(m_survivor.bodyPrefab)[index].skillFamily.variants;
             SkillDef skillDef = variants.Select(v => v.skillDef).FirstOrDefault(s => s != null && (s.skillNameToken == skillName || s.skillName == skillName));
             if (skillDef == null)
             {
@@ -281,11 +308,7 @@ namespace Host
 
         private void AddPlayer(NetworkUser user)
         {
-            GameObject masterObject = new GameObject("PlayerMaster");
-            masterObject.AddComponent<Inventory>();
-            CharacterMaster master = masterObject.AddComponent<CharacterMaster>();
-            master.bodyPrefab = m_survivor.bodyPrefab;
-            master.teamIndex = TeamIndex.Player;
+            CharacterMaster master = NewMaster("PlayerMaster", m_survivor.bodyPrefab, TeamIndex.Player);
             m_players.Add(master);
             SpawnPlayerBody(master, user.isLocalPlayer, new Vector3(3f * (m_players.Count - 1), 0f, 0f));
         }
@@ -296,7 +319,7 @@ namespace Host
             body.GetComponent<NetworkIdentity>().hasAuthority = local;
             if (local)
             {
-                GenericSkill[] slots = { body.GetComponent<SkillLocator>().primary, body.GetComponent<SkillLocator>().secondary, body.GetComponent<SkillLocator>().utility, body.GetComponent<SkillLocator>().special };
+                GenericSkill[] slots = Slots(body.gameObject);
                 foreach (KeyValuePair<int, SkillDef> pick in m_loadout)
                 {
                     slots[pick.Key].SetBaseSkill(pick.Value);
@@ -332,11 +355,7 @@ namespace Host
             {
                 throw new GameException("no body " + bodyName);
             }
-            GameObject masterObject = new GameObject("MonsterMaster");
-            masterObject.AddComponent<Inventory>();
-            CharacterMaster master = masterObject.AddComponent<CharacterMaster>();
-            master.bodyPrefab = prefab;
-            master.teamIndex = TeamIndex.Monster;
+            CharacterMaster master = NewMaster("MonsterMaster", prefab, TeamIndex.Monster);
             m_monsters.Add(master);
             master.SpawnBody(position, Quaternion.identity);
             Tick(1);
@@ -354,7 +373,7 @@ namespace Host
             CharacterBody attacker = m_monsters.Select(m => m.GetBody()).FirstOrDefault(b => b != null);
             body.healthComponent.TakeDamage(new DamageInfo { damage = damage, attacker = attacker != null ? attacker.gameObject : null, position = body.transform.position, procCoefficient = 1f });
             Tick(1);
-            System.Console.WriteLine("Hit for " + Format(damage) + ": health " + Format(body.healthComponent.health) + " / " + Format(body.healthComponent.fullHealth) + (body.healthComponent.alive ? "" : " (dead)"));
+            System.Console.WriteLine("Hit for " + Format(damage) + ": " + Health(body.healthComponent));
         }
 
         private void Hold(string button, float seconds)
@@ -429,17 +448,14 @@ namespace Host
             {
                 throw new GameException("no player body");
             }
-            HealthComponent health = body.healthComponent;
-            System.Console.WriteLine("Body " + body.name + " (" + body.baseNameToken + "): health " + Format(health.health) + " / " + Format(health.fullHealth) + (health.alive ? "" : " (dead)") + ", level " + Format(body.level));
+            System.Console.WriteLine("Body " + body.name + " (" + body.baseNameToken + "): " + Health(body.healthComponent) + ", level " + Format(body.level));
             System.Console.WriteLine("Stats: damage " + Format(body.damage) + ", armor " + Format(body.armor) + ", attack speed " + Format(body.attackSpeed) + ", move speed " + Format(body.moveSpeed) + ", regen " + Format(body.regen) + ", jumps " + body.maxJumpCount + ", crit " + Format(body.crit));
-            System.Console.WriteLine("Buffs: " + string.Join(", ", Enumerable.Range(0, 1100).Where(i => body.HasBuff((BuffIndex)i)).Select(i => ((BuffIndex)i).ToString() + " x" + body.GetBuffCount((BuffIndex)i))));
+            System.Console.WriteLine("Buffs: " + string.Join(", ", body.activeBuffsList.Select(b => b + " x" + body.GetBuffCount(b))));
             System.Console.WriteLine("States: " + string.Join(", ", body.GetComponents<EntityStateMachine>().Select(m => m.customName + " " + (m.state != null ? m.state.GetType().FullName : "none"))));
             System.Console.WriteLine("Position " + Format(body.transform.position) + ", velocity " + Format(body.characterMotor.velocity) + (body.characterMotor.isGrounded ? ", grounded" : ", airborne"));
             System.Console.WriteLine("Model: " + Looks(body.gameObject));
             System.Console.WriteLine("Skills: " + string.Join(", ", body.GetComponents<GenericSkill>().Select(s => (s.skillFamily != null ? s.skillFamily.name : s.skillName) + " = " + (s.skillDef != null ? s.skillDef.skillNameToken : "none"))));
-            SkillLocator locator = body.GetComponent<SkillLocator>();
-            GenericSkill[] slots = { locator.primary, locator.secondary, locator.utility, locator.special };
-            System.Console.WriteLine("Skill slots: " + string.Join(", ", slots.Select((s, i) => SlotNames[i] + " = " + (s != null && s.skillDef != null ? s.skillDef.skillNameToken : "none"))));
+            System.Console.WriteLine("Skill slots: " + string.Join(", ", Slots(body.gameObject).Select((s, i) => SlotNames[i] + " = " + (s != null && s.skillDef != null ? s.skillDef.skillNameToken : "none"))));
         }
 
         // What the player sees of a model: its shown skin and transformation parts, hair and eye materials, and the aura
@@ -468,7 +484,7 @@ namespace Host
                 CharacterBody body = master.GetBody();
                 if (body != null)
                 {
-                    System.Console.WriteLine(body.name + ": health " + Format(body.healthComponent.health) + " / " + Format(body.healthComponent.fullHealth) + (body.healthComponent.alive ? "" : " (dead)") + " at " + Format(body.transform.position) + ", state " + string.Join(", ", body.GetComponents<EntityStateMachine>().Where(m => m.state != null).Select(m => m.state.GetType().Name)));
+                    System.Console.WriteLine(body.name + ": " + Health(body.healthComponent) + " at " + Format(body.transform.position) + ", state " + string.Join(", ", body.GetComponents<EntityStateMachine>().Where(m => m.state != null).Select(m => m.state.GetType().Name)));
                 }
             }
         }

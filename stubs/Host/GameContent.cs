@@ -2,7 +2,10 @@
 // display, a monster body to fight, the Mage's lightning bomb, the main menu and the character select screen.
 using System.Collections.Generic;
 using EntityStates;
+using R2API.Utils;
 using RoR2;
+using RoR2.Orbs;
+using RoR2.Projectile;
 using RoR2.Skills;
 using RoR2.UI;
 using RoR2.UI.MainMenu;
@@ -44,7 +47,7 @@ namespace Host
                 skillDef.skillName = skillDef.skillNameToken = commandoSkills[i];
                 skillDef.activationState = new SerializableEntityStateType(typeof(BaseSkillState));
                 family.variants = new[] { new SkillFamily.Variant { skillDef = skillDef } };
-                typeof(GenericSkill).GetField("_skillFamily", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(slots[i], family);
+                Reflection.SetFieldValue(slots[i], "_skillFamily", family);
                 SkillDefs.Add(skillDef);
                 SkillFamilies.Add(family);
             }
@@ -68,7 +71,39 @@ namespace Host
 
             Resources.Register("prefabs/crosshair/simpledotcrosshair", Prefab("SimpleDotCrosshair"));
             Resources.Register("SpawnCards/HelperPrefab", Prefab("HelperPrefab"));
-            Projectiles.Add(RestContent.CreateMageLightningBombProjectile());
+            Projectiles.Add(CreateMageLightningBombProjectile());
+        }
+
+        // The Mage's lightning bomb, which the plug-in clones for its own projectiles.
+        private static GameObject CreateMageLightningBombProjectile()
+        {
+            GameObject ghost = Prefab("MageLightningBombGhost");
+            ghost.AddComponent<ProjectileGhostController>();
+
+            GameObject projectile = Prefab("MageLightningBombProjectile");
+            projectile.AddComponent<NetworkIdentity>();
+            projectile.AddComponent<ProjectileController>().ghostPrefab = ghost;
+            projectile.AddComponent<ProjectileDamage>();
+            ProjectileSimple simple = projectile.AddComponent<ProjectileSimple>();
+            simple.velocity = 40f;
+            simple.lifetime = 5f;
+            ProjectileImpactExplosion explosion = projectile.AddComponent<ProjectileImpactExplosion>();
+            explosion.blastRadius = 5f;
+            explosion.blastDamageCoefficient = 1f;
+            explosion.destroyOnEnemy = true;
+            explosion.destroyOnWorld = true;
+            explosion.lifetime = 3f;
+            ProjectileProximityBeamController beam = projectile.AddComponent<ProjectileProximityBeamController>();
+            beam.attackInterval = 0.15f;
+            beam.attackRange = 10f;
+            beam.damageCoefficient = 0.3f;
+            beam.listClearInterval = 1f;
+            beam.lightningType = LightningOrb.LightningType.MageLightning;
+            projectile.AddComponent<SphereCollider>().radius = 0.5f;
+            projectile.AddComponent<Rigidbody>();
+            projectile.AddComponent<AkEvent>();
+            Resources.Register("prefabs/projectiles/MageLightningBombProjectile", projectile);
+            return projectile;
         }
 
         private static GameObject Prefab(string name)

@@ -17,16 +17,12 @@ namespace MiniRpcLib
     {
         public static MiniRpcInstance CreateInstance(string guid)
         {
-            return new MiniRpcInstance(guid);
+            return new MiniRpcInstance();
         }
     }
 
     public class MiniRpcInstance
     {
-        private readonly string m_guid;
-
-        internal MiniRpcInstance(string guid) { m_guid = guid; }
-
         public IRpcAction<TRequest> RegisterAction<TRequest>(Target target, Action<NetworkUser, TRequest> action)
         {
             return new RpcAction<TRequest>(target, action);

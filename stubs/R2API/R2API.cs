@@ -45,7 +45,6 @@ namespace R2API
     {
         private static readonly List<SkillDef> s_skillDefs = new List<SkillDef>();
         private static readonly List<SkillFamily> s_skillFamilies = new List<SkillFamily>();
-        private static readonly List<Type> s_entityStates = new List<Type>();
 
         static LoadoutAPI()
         {
@@ -53,13 +52,9 @@ namespace R2API
             SkillCatalog.getAdditionalSkillFamilies += list => list.AddRange(s_skillFamilies);
         }
 
+        // The game finds entity states by type here, so there is nothing to register.
         public static bool AddSkill(Type t)
         {
-            if (s_entityStates.Contains(t))
-            {
-                return false;
-            }
-            s_entityStates.Add(t);
             return true;
         }
 
@@ -95,8 +90,6 @@ namespace R2API.AssetPlus
     public static class SoundBanks
     {
         private static readonly List<byte[]> s_banks = new List<byte[]>();
-
-        public static IReadOnlyList<byte[]> loadedBanks => s_banks;
 
         public static uint Add(byte[] bank)
         {

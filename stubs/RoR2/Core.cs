@@ -1,5 +1,6 @@
 // Stand-in for Risk of Rain 2's game code (RoR2 assembly): bodies, stats, buffs, masters, inventories, health and damage.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 namespace RoR2
 {
@@ -121,6 +122,8 @@ namespace RoR2
             m_timedBuffs.Add(new KeyValuePair<BuffIndex, float>(buffType, duration));
         }
 
+        public IEnumerable<BuffIndex> activeBuffsList => m_buffs.Where(b => b.Value > 0).Select(b => b.Key);
+
         public int GetBuffCount(BuffIndex buffType)
         {
             m_buffs.TryGetValue(buffType, out int count);
@@ -222,7 +225,6 @@ namespace RoR2
     public class DamageInfo
     {
         public GameObject attacker;
-        public GameObject inflictor;
         public float damage;
         public bool crit;
         public Vector3 position;
@@ -235,7 +237,6 @@ namespace RoR2
     public class HealthComponent : MonoBehaviour
     {
         public float health;
-        public bool godMode;
         public CharacterBody body => GetComponent<CharacterBody>();
         public float fullHealth => body ? body.maxHealth : 0f;
         public float combinedHealth => health;
@@ -256,7 +257,7 @@ namespace RoR2
 
         private void TakeDamageBody(DamageInfo damageInfo)
         {
-            if (!alive || godMode)
+            if (!alive)
             {
                 return;
             }
@@ -340,11 +341,10 @@ namespace RoR2
     public class SetStateOnHurt : MonoBehaviour
     {
         public EntityStateMachine targetStateMachine;
-        public bool canBeStunned = true;
 
         public void SetStun(float duration)
         {
-            if (canBeStunned && targetStateMachine)
+            if (targetStateMachine)
             {
                 targetStateMachine.SetInterruptState(new EntityStates.StunState { stunDuration = duration }, EntityStates.InterruptPriority.Pain);
             }

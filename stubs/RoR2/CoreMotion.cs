@@ -11,18 +11,14 @@ namespace RoR2
         public bool useGravity = true;
         public int jumpCount;
         public float airControl = 0.25f;
-        public float mass = 100f;
+        private const float Mass = 100f;
         public bool disableAirControlUntilCollision;
         public bool isGrounded { get; private set; }
         public KinematicCharacterController.KinematicCharacterMotor Motor => GetComponent<KinematicCharacterController.KinematicCharacterMotor>();
 
         public void ApplyForce(Vector3 force, bool alwaysApply = false, bool disableAirControlUntilCollision = false)
         {
-            if (mass <= 0f)
-            {
-                return;
-            }
-            Vector3 change = force * (1f / mass);
+            Vector3 change = force * (1f / Mass);
             if (isGrounded && !alwaysApply && change.y < 0f)
             {
                 change.y = 0f;

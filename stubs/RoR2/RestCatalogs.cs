@@ -152,8 +152,6 @@ namespace RoR2
     public class EffectComponent : MonoBehaviour
     {
         public EffectIndex effectIndex = EffectIndex.Invalid;
-        public EffectData effectData;
-        public bool applyScale;
     }
 
     public class VFXAttributes : MonoBehaviour { }
@@ -162,7 +160,6 @@ namespace RoR2
     {
         public Vector3 origin;
         public Quaternion rotation = Quaternion.identity;
-        public float scale = 1f;
     }
 
     public static class EffectCatalog
@@ -207,15 +204,6 @@ namespace RoR2
                 return;
             }
             GameObject effect = Object.Instantiate(effectDef.prefab, effectData.origin, effectData.rotation);
-            EffectComponent effectComponent = effect.GetComponent<EffectComponent>();
-            if (effectComponent != null)
-            {
-                effectComponent.effectData = effectData;
-                if (effectComponent.applyScale)
-                {
-                    effect.transform.localScale = new Vector3(effectData.scale, effectData.scale, effectData.scale);
-                }
-            }
             if (!string.IsNullOrEmpty(effectDef.spawnSoundEventName))
             {
                 Util.PlaySound(effectDef.spawnSoundEventName, effect);

@@ -26,9 +26,7 @@ namespace RoR2
 
     public class Xoroshiro128Plus
     {
-        private readonly ulong m_seed;
-
-        public Xoroshiro128Plus(ulong seed) { m_seed = seed; }
+        public Xoroshiro128Plus(ulong seed) { }
     }
 
     public static class RoR2Application

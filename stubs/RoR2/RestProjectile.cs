@@ -59,7 +59,6 @@ namespace RoR2.Projectile
             victim.TakeDamage(new DamageInfo
             {
                 attacker = controller.owner,
-                inflictor = projectile,
                 damage = damage,
                 crit = projectileDamage.crit,
                 force = force,
@@ -293,7 +292,7 @@ namespace RoR2.Projectile
             Vector3 position = transform.position;
             if (impactEffect != null)
             {
-                EffectManager.SpawnEffect(impactEffect, new EffectData { origin = position, scale = blastRadius }, true);
+                EffectManager.SpawnEffect(impactEffect, new EffectData { origin = position }, true);
             }
             ProjectileDamage projectileDamage = GetComponent<ProjectileDamage>();
             GameObject owner = GetComponent<ProjectileController>().owner;

@@ -39,6 +39,7 @@ namespace UnityEngine
             Pass("LateUpdate", false);
             GUI.BeginFrame();
             Pass("OnGUI", false);
+            GUI.EndFrame();
             for (int i = 0; i < s_destroys.Count; i++)
             {
                 if (s_time >= s_destroys[i].Value - Eps)

@@ -54,11 +54,6 @@ namespace UnityEngine
             }
             return result.ToArray();
         }
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            T[] all = FindObjectsOfType<T>();
-            return all.Length > 0 ? all[0] : null;
-        }
     }
 
     public class ScriptableObject : Object

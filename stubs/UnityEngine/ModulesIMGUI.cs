@@ -107,9 +107,15 @@ namespace UnityEngine
             s_layoutY = 0f;
         }
 
+        // Host-facing: the player clicks the button with that text in the next frame (a click on nothing is lost).
         public static void Click(string text)
         {
             s_click = text;
+        }
+
+        internal static void EndFrame()
+        {
+            s_click = null;
         }
 
         internal static string Plain(string text)
