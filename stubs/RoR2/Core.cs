@@ -196,7 +196,6 @@ namespace RoR2
             {
                 team.teamIndex = teamIndex;
             }
-            bodyObject.SetActive(true);
             return m_body;
         }
     }

@@ -278,10 +278,6 @@ namespace UnityEngine
                 }
             }
             root.name = src.name + "(Clone)";
-            if (src.m_isPrefab)
-            {
-                root.m_activeSelf = true;
-            }
             Transform t = root.transform;
             if (parent != null)
             {

@@ -1,6 +1,8 @@
 // Stand-in for Unity's physics module (UnityEngine.PhysicsModule): colliders, rigidbodies and queries computed
 // against the enabled colliders of the live scene plus a ground plane at y = 0 on the "World" layer.
+using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -267,46 +269,34 @@ namespace UnityEngine
             return result;
         }
 
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = -1)
+        private static Collider[] Overlap(int layerMask, Func<Collider, bool> touches)
         {
-            var result = new List<Collider>();
-            foreach (Collider c in Live(layerMask))
-            {
-                if ((c.ClosestPoint(position) - position).magnitude <= radius)
-                {
-                    result.Add(c);
-                }
-            }
-            return result.ToArray();
+            return Live(layerMask).Where(touches).ToArray();
         }
 
+        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = -1)
+        {
+            return Overlap(layerMask, c => (c.ClosestPoint(position) - position).magnitude <= radius);
+        }
+
+        // The segment's point nearest the collider: from its centre, then once more from the collider's nearest point.
         public static Collider[] OverlapCapsule(Vector3 point0, Vector3 point1, float radius, int layerMask)
         {
-            var result = new List<Collider>();
-            foreach (Collider c in Live(layerMask))
+            return Overlap(layerMask, c =>
             {
-                Vector3 s = Collider.ClosestOnSegment(point0, point1, c.WorldCenter());
-                if ((c.ClosestPoint(s) - s).magnitude <= radius)
-                {
-                    result.Add(c);
-                }
-            }
-            return result.ToArray();
+                Vector3 s = Collider.ClosestOnSegment(point0, point1, c.ClosestPoint(Collider.ClosestOnSegment(point0, point1, c.WorldCenter())));
+                return (c.ClosestPoint(s) - s).magnitude <= radius;
+            });
         }
 
         public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask)
         {
-            var result = new List<Collider>();
             Quaternion inverse = Quaternion.Inverse(orientation);
-            foreach (Collider c in Live(layerMask))
+            return Overlap(layerMask, c =>
             {
                 Vector3 local = inverse * (c.ClosestPoint(center) - center);
-                if (Mathf.Abs(local.x) <= halfExtents.x && Mathf.Abs(local.y) <= halfExtents.y && Mathf.Abs(local.z) <= halfExtents.z)
-                {
-                    result.Add(c);
-                }
-            }
-            return result.ToArray();
+                return Mathf.Abs(local.x) <= halfExtents.x && Mathf.Abs(local.y) <= halfExtents.y && Mathf.Abs(local.z) <= halfExtents.z;
+            });
         }
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
