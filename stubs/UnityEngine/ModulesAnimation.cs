@@ -55,10 +55,10 @@ namespace UnityEngine
 
         // The placeholder model's `clip <Name> <seconds>` lines.
         public AnimationClip[] clips = new AnimationClip[0];
-        public Dictionary<string, object> parameters;
-        public List<LayerState> layers;
-        public float speed = 1f;
+        public Dictionary<string, object> parameters = new Dictionary<string, object>();
+        public List<LayerState> layers = new List<LayerState>();
 
+        // A copy starts with its own state.
         private void Awake()
         {
             parameters = new Dictionary<string, object>();
@@ -67,22 +67,14 @@ namespace UnityEngine
 
         private void Update()
         {
-            if (layers == null)
-            {
-                return;
-            }
             foreach (LayerState layer in layers)
             {
-                layer.time += Time.deltaTime * speed;
+                layer.time += Time.deltaTime;
             }
         }
 
         private LayerState Layer(int layer)
         {
-            if (layers == null)
-            {
-                Awake();
-            }
             if (layer < 0)
             {
                 layer = 0;
@@ -134,19 +126,16 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value)
         {
-            Layer(0);
             parameters[name] = value;
         }
 
         public void SetFloat(string name, float value)
         {
-            Layer(0);
             parameters[name] = value;
         }
 
         public void SetTrigger(string name)
         {
-            Layer(0);
             parameters[name] = true;
         }
 
