@@ -334,6 +334,11 @@ namespace RoR2
             {
                 motor.moveDirection = Vector3.zero;
             }
+            // A dead body's hurt boxes take no more hits.
+            foreach (HurtBox hurtBox in GetComponentsInChildren<HurtBox>())
+            {
+                hurtBox.collider.enabled = false;
+            }
         }
     }
 
