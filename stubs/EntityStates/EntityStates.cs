@@ -4,7 +4,7 @@ using RoR2;
 using UnityEngine;
 namespace EntityStates
 {
-    public enum InterruptPriority { Any, Skill, PrioritySkill, Pain, Stun, Frozen, Vehicle, Death }
+    public enum InterruptPriority { Any, Skill, Pain, Frozen, Vehicle }
 
     public struct SerializableEntityStateType
     {

@@ -5,10 +5,10 @@ using UnityEngine;
 namespace RoR2
 {
     public enum TeamIndex : sbyte { None = -1, Neutral, Player, Monster, Count }
-    public enum ItemIndex { None = -1, JumpBoost = 76 }
-    public enum BuffIndex { None = -1, DeathMark = 40 }
-    public enum DamageColorIndex : byte { Default, Bleed, Heal, Item }
-    [System.Flags] public enum DamageType : uint { Generic = 0, NonLethal = 1, BypassArmor = 2, Stun1s = 32 }
+    public enum ItemIndex { None = -1, JumpBoost }
+    public enum BuffIndex { None = -1, DeathMark }
+    public enum DamageColorIndex : byte { Default }
+    [System.Flags] public enum DamageType : uint { Generic = 0, NonLethal = 1, BypassArmor = 2, Stun1s = 4 }
 
     public class CharacterBody : MonoBehaviour
     {

@@ -145,7 +145,7 @@ namespace RoR2
 
     public class CameraTargetParams : MonoBehaviour
     {
-        public enum AimType { Standard, FirstPerson, Aura, Sprinting, OverTheShoulder }
+        public enum AimType { Standard, Sprinting }
 
         public AimType aimMode;
         public CharacterCameraParams cameraParams;

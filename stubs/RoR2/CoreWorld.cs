@@ -147,7 +147,7 @@ namespace RoR2
         }
     }
 
-    public enum HullClassification { Human, Golem, BeetleQueen }
+    public enum HullClassification { Human }
 
     public class SpawnCard : ScriptableObject
     {
@@ -158,7 +158,7 @@ namespace RoR2
 
     public class DirectorPlacementRule
     {
-        public enum PlacementMode { Direct, Approximate, NearestNode, Random }
+        public enum PlacementMode { Direct, NearestNode }
 
         public PlacementMode placementMode;
         public Vector3 position;

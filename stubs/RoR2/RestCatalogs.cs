@@ -8,7 +8,7 @@ namespace RoR2
 {
     public enum BodyIndex { None = -1 }
     public enum EffectIndex { Invalid = -1 }
-    public enum SurvivorIndex { Commando, Huntress, Engi, Toolbot, Mage, Merc, Treebot, Loader, Croco, Captain, Count, None = -1 }
+    public enum SurvivorIndex { None = -1, Count }
 
     public static class BodyCatalog
     {

@@ -9,7 +9,7 @@ namespace RoR2.Orbs
 {
     public class LightningOrb
     {
-        public enum LightningType { Ukulele, Tesla, BFG, TreePoisonDart, HuntressGlaive, Loader, RazorWire, CrocoDisease, MageLightning }
+        public enum LightningType { Tesla, BFG, MageLightning }
     }
 }
 

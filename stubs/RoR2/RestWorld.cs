@@ -56,6 +56,6 @@ namespace RoR2.Navigation
 {
     public class MapNodeGroup : MonoBehaviour
     {
-        public enum GraphType { Ground, Air, Rail }
+        public enum GraphType { Ground }
     }
 }

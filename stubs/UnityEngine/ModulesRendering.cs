@@ -74,7 +74,6 @@ namespace UnityEngine
 
     public enum ParticleSystemStopBehavior
     {
-        StopEmittingAndClear,
         StopEmitting
     }
 
