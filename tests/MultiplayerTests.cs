@@ -33,6 +33,10 @@ namespace PlayableGoku.Tests
 
             AssertDelivered(GameHost.After(output, "log", 2), "BodyChangeKaiokenContainer", "the client of player 2");
             AssertDelivered(GameHost.After(output, "log", 3), "SpiritBombDataContainer", "the client of player 2");
+
+            // Ultra Instinct taken alone, mastered after a second player joined: the relayed hair is the mastered one.
+            string mastered = GameHost.Play("select Goku\nready\nlevel 30\nwait 12\nhit 5000\nwait 6\njoin\nwait 425\nstatus\n");
+            Assert.Contains("hair UltraInstinctHair UI_White", GameHost.After(mastered, "status"));
         }
     }
 }

@@ -626,7 +626,7 @@ namespace NS_Goku
                     }
 
                     GetCharacterModelSwap().ChangeBodyMain(casted.GetHairIndex(), casted.GetEyeMaterial(), hairMaterialToUse, tState.GetAbbreviation());
-                    NetworkTransformationVisuals_Main(casted);
+                    NetworkTransformationVisuals_Main(casted, hairMaterialToUse);
                 }
             }
             else if (tState.GetTransformationType() == ETransformationType.KAIOKEN)
@@ -1013,17 +1013,17 @@ namespace NS_Goku
             }
         }
 
-        public void NetworkTransformationVisuals_Main(MainTransformationState mTState)
+        public void NetworkTransformationVisuals_Main(MainTransformationState mTState, Material hairMaterial)
         {
             CharacterMainPlugin.BodyChangeMainContainer bodyInfo = new CharacterMainPlugin.BodyChangeMainContainer();
             bodyInfo.GOCharacterModelSwap = gameObject;
             bodyInfo.hairIndex = (int)mTState.GetHairIndex();
             bodyInfo.transformationABBR = mTState.GetAbbreviation();
 
-            if (mTState.GetEyeMaterial() != null && mTState.GetSSJHairMaterialOverride() != null)
+            if (mTState.GetEyeMaterial() != null && hairMaterial != null)
             {
                 bodyInfo.eyeMaterialAssetName = mTState.GetEyeMaterial().name;
-                bodyInfo.ssjHairMaterialAssetName = mTState.GetSSJHairMaterialOverride().name;
+                bodyInfo.ssjHairMaterialAssetName = hairMaterial.name;
             }
             else
             {

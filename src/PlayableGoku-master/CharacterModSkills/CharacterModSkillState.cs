@@ -211,6 +211,7 @@ namespace NS_Goku
             base.characterDirection.modelAnimator.SetFloat("speedScale", speed);
 
             netFloatContainer = new CharacterMainPlugin.ClientAnimatorFloatContainer();
+            netFloatContainer.characterDirection = base.characterDirection.gameObject;
             netFloatContainer.animFloat = speed;
             netFloatContainer.animName = "speedScale";
 
