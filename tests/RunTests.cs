@@ -51,7 +51,7 @@ namespace PlayableGoku.Tests
         [Fact]
         public void Death_PlaysTheDeathAnimationResetsTheFormAndPostsTheDeathVoice()
         {
-            string output = GameHost.Play(Start + "level 20\nwait 1\npress F\nwait 3\nscreen\nsounds\nhit 10000\nanim\nsounds\nscreen\n");
+            string output = GameHost.Play(Start + "level 20\nwait 1\npress F\nwait 5\nscreen\nsounds\nhit 10000\nanim\nsounds\nscreen\n");
             Assert.Contains("Super Saiyan - Power Level", GameHost.After(output, "screen", 0));
             Assert.Contains("(dead)", GameHost.After(output, "hit 10000"));
             Assert.Contains("seph_obj(Clone): layer 0 Death ", GameHost.After(output, "anim"));
@@ -73,7 +73,8 @@ namespace PlayableGoku.Tests
         public void Flight_HoldingJumpFliesAlongMoveAndAimSprintBoostsKiDrainsAndRunningOutLocksItFiveSeconds()
         {
             string output = GameHost.Play(Start + "move 0 1\naim 0 0 10000\nhold jump\nwait 1\nstatus\nscreen\npress sprint\nwait 1\nstatus\nscreen\n"
-                + "release jump\nwait 0.1\nstatus\nmove 0 0\nhold jump\nwait 32\nstatus\nscreen\nrelease jump\nhold jump 1\nstatus\nwait 4\nhold jump 1\nstatus\n");
+                + "release jump\nwait 0.1\nstatus\nmove 0 0\nhold jump\nwait 32\nstatus\nscreen\nrelease jump\nhold jump 1\nstatus\nwait 4\nhold jump 1\nstatus\n"
+                + "wait 60\npress jump\nwait 0.3\nhold skill4\nhold jump\nwait 1.5\nstatus\n");
             string flying = GameHost.After(output, "status", 0);
             Assert.Equal("NS_Goku.FlightState", State(flying));
             Assert.Contains(", velocity (0, -0.02, 10.5), airborne", flying);
@@ -86,6 +87,10 @@ namespace PlayableGoku.Tests
             Assert.InRange(KiBar(GameHost.After(output, "screen", 2)).current, 0, 3); // ran out, regenerating since
             Assert.Equal("NS_Goku.CharacterMainState", State(GameHost.After(output, "status", 4)));
             Assert.Equal("NS_Goku.FlightState", State(GameHost.After(output, "status", 5)));
+            // jump held inside a skill that allows it hovers: past the jump's top and still in the air
+            string hovering = GameHost.After(output, "status", 6);
+            Assert.Equal("NS_Goku.KamehamehaSkill", State(hovering));
+            Assert.Contains(", velocity (0, 0, 0), airborne", hovering);
         }
 
         [Fact]

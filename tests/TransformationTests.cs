@@ -91,11 +91,13 @@ namespace PlayableGoku.Tests
         [Fact]
         public void UltraInstinct_LethalHitStartsCutsceneIntoUltraInstinct_ThenHitsAreDodgedForKi()
         {
-            string output = GameHost.Play(Start + "level 30\nwait 12\nscreen\nhit 5000\nstatus\nanim\nwait 6\nstatus\nscreen\nsounds\nhit 100\nhit 100\nscreen\nsounds\n");
+            string output = GameHost.Play(Start + "level 30\nwait 12\nscreen\nhit 5000\nstatus\nanim\nhit 300\nwait 6\nstatus\nscreen\nsounds\nhit 100\nhit 100\nscreen\nsounds\n");
             Assert.Contains("Base Form - Power Level: 1,203,055,360", GameHost.After(output, "screen"));
             Assert.Contains("Hit for 5000: health 954 / 954\n", GameHost.After(output, "hit 5000"));
             Assert.Contains("Body NS_Goku.TransformationCutsceneState", GameHost.After(output, "status"));
             Assert.Contains("layer 0 Death", GameHost.After(output, "anim"));
+            // invincible during the cutscene
+            Assert.Contains("Hit for 300: health 954 / 954\n", GameHost.After(output, "hit 300"));
             Assert.Contains("Model: Skin_0, T_UI, eyes Eye_Silver, hair UltraInstinctHair UI_Silver, aura Aura_UI_FX(Clone)", GameHost.After(output, "status", 1));
             // the fake death counts for Zenkai: power level +10%
             string ui = GameHost.After(output, "screen", 1);

@@ -6,7 +6,7 @@ namespace RoR2
 {
     public enum TeamIndex : sbyte { None = -1, Neutral, Player, Monster, Count }
     public enum ItemIndex { None = -1, JumpBoost }
-    public enum BuffIndex { None = -1, DeathMark }
+    public enum BuffIndex { None = -1, DeathMark, HiddenInvincibility = 23 }
     public enum DamageColorIndex : byte { Default }
     [System.Flags] public enum DamageType : uint { Generic = 0, NonLethal = 1, BypassArmor = 2, Stun1s = 4 }
 
@@ -256,7 +256,7 @@ namespace RoR2
 
         private void TakeDamageBody(DamageInfo damageInfo)
         {
-            if (!alive)
+            if (!alive || (body && body.HasBuff(BuffIndex.HiddenInvincibility)))
             {
                 return;
             }

@@ -20,12 +20,6 @@ namespace UnityEngine
             return transform.position;
         }
 
-        internal virtual bool RayHit(Ray ray, float maxDistance, out float distance)
-        {
-            distance = 0f;
-            return false;
-        }
-
         internal static float MaxScale(Transform t)
         {
             Vector3 s = t.lossyScale;
@@ -41,26 +35,6 @@ namespace UnityEngine
                 return a;
             }
             return a + ab * Mathf.Clamp01(Vector3.Dot(p - a, ab) / len2);
-        }
-
-        internal static bool RaySphere(Ray ray, Vector3 c, float r, float maxDistance, out float distance)
-        {
-            Vector3 d = ray.direction.normalized;
-            Vector3 m = ray.origin - c;
-            float b = Vector3.Dot(m, d);
-            float cc = Vector3.Dot(m, m) - r * r;
-            distance = 0f;
-            if (cc > 0f && b > 0f)
-            {
-                return false;
-            }
-            float disc = b * b - cc;
-            if (disc < 0f)
-            {
-                return false;
-            }
-            distance = Mathf.Max(0f, -b - Mathf.Sqrt(disc));
-            return distance <= maxDistance;
         }
     }
 
@@ -80,11 +54,6 @@ namespace UnityEngine
             float r = radius * MaxScale(transform);
             Vector3 d = position - c;
             return d.magnitude <= r ? position : c + d.normalized * r;
-        }
-
-        internal override bool RayHit(Ray ray, float maxDistance, out float distance)
-        {
-            return RaySphere(ray, WorldCenter(), radius * MaxScale(transform), maxDistance, out distance);
         }
     }
 
@@ -118,80 +87,6 @@ namespace UnityEngine
             Vector3 s = ClosestOnSegment(a, b, position);
             Vector3 d = position - s;
             return d.magnitude <= r ? position : s + d.normalized * r;
-        }
-
-        internal override bool RayHit(Ray ray, float maxDistance, out float distance)
-        {
-            // Marches the ray against the capsule's distance to its axis.
-            Segment(out Vector3 a, out Vector3 b, out float r);
-            Vector3 d = ray.direction.normalized;
-            float t = 0f;
-            distance = 0f;
-            for (int i = 0; i < 128 && t <= maxDistance; i++)
-            {
-                Vector3 p = ray.origin + d * t;
-                float gap = (p - ClosestOnSegment(a, b, p)).magnitude - r;
-                if (gap <= 0.001f)
-                {
-                    distance = t;
-                    return true;
-                }
-                t += gap;
-            }
-            return false;
-        }
-    }
-
-    public class BoxCollider : Collider
-    {
-        public Vector3 size = Vector3.one;
-        public Vector3 center;
-
-        internal override Vector3 WorldCenter()
-        {
-            return transform.TransformPoint(center);
-        }
-
-        public override Vector3 ClosestPoint(Vector3 position)
-        {
-            Vector3 local = transform.InverseTransformPoint(position) - center;
-            Vector3 h = size * 0.5f;
-            local = new Vector3(Mathf.Clamp(local.x, -h.x, h.x), Mathf.Clamp(local.y, -h.y, h.y), Mathf.Clamp(local.z, -h.z, h.z));
-            return transform.TransformPoint(local + center);
-        }
-
-        internal override bool RayHit(Ray ray, float maxDistance, out float distance)
-        {
-            // Slab test in the box's local space.
-            Vector3 o = transform.InverseTransformPoint(ray.origin) - center;
-            Vector3 e = transform.InverseTransformPoint(ray.origin + ray.direction.normalized) - center - o;
-            float[] os = { o.x, o.y, o.z };
-            float[] es = { e.x, e.y, e.z };
-            float[] hs = { size.x * 0.5f, size.y * 0.5f, size.z * 0.5f };
-            float tMin = 0f;
-            float tMax = float.MaxValue;
-            distance = 0f;
-            for (int i = 0; i < 3; i++)
-            {
-                if (Mathf.Abs(es[i]) < 1e-6f)
-                {
-                    if (os[i] < -hs[i] || os[i] > hs[i])
-                    {
-                        return false;
-                    }
-                    continue;
-                }
-                float t1 = (-hs[i] - os[i]) / es[i];
-                float t2 = (hs[i] - os[i]) / es[i];
-                tMin = Mathf.Max(tMin, Mathf.Min(t1, t2));
-                tMax = Mathf.Min(tMax, Mathf.Max(t1, t2));
-                if (tMin > tMax)
-                {
-                    return false;
-                }
-            }
-            distance = tMin;
-            return distance <= maxDistance;
         }
     }
 
@@ -313,16 +208,6 @@ namespace UnityEngine
                     best = t;
                     hit = true;
                     hitInfo = new RaycastHit { point = ray.origin + ray.direction * t, normal = Vector3.up, distance = t };
-                }
-            }
-            foreach (Collider c in Live(layerMask))
-            {
-                if (c.RayHit(ray, best, out float t))
-                {
-                    best = t;
-                    hit = true;
-                    Vector3 point = ray.origin + ray.direction * t;
-                    hitInfo = new RaycastHit { point = point, normal = (point - c.WorldCenter()).normalized, distance = t, collider = c };
                 }
             }
             return hit;
