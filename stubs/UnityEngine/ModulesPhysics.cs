@@ -1,5 +1,5 @@
-// Stand-in for Unity's physics module (UnityEngine.PhysicsModule): colliders, rigidbodies and queries computed
-// against the enabled colliders of the live scene plus a ground plane at y = 0 on the "World" layer.
+// Stand-in for Unity's physics module (UnityEngine.PhysicsModule): colliders, rigidbodies, overlap queries computed
+// against the enabled colliders of the live scene, and rays against a ground plane at y = 0 on the "World" layer.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -117,7 +117,6 @@ namespace UnityEngine
         public Vector3 point;
         public Vector3 normal;
         public float distance;
-        public Collider collider;
     }
 
     public struct LayerMask
@@ -198,19 +197,17 @@ namespace UnityEngine
         {
             var ray = new Ray(origin, direction);
             hitInfo = default(RaycastHit);
-            bool hit = false;
-            float best = maxDistance;
-            if ((layerMask & (1 << LayerMask.NameToLayer("World"))) != 0 && ray.direction.y < 0f && origin.y >= 0f)
+            if ((layerMask & (1 << LayerMask.NameToLayer("World"))) == 0 || ray.direction.y >= 0f || origin.y < 0f)
             {
-                float t = origin.y / -ray.direction.y;
-                if (t <= best)
-                {
-                    best = t;
-                    hit = true;
-                    hitInfo = new RaycastHit { point = ray.origin + ray.direction * t, normal = Vector3.up, distance = t };
-                }
+                return false;
             }
-            return hit;
+            float t = origin.y / -ray.direction.y;
+            if (t > maxDistance)
+            {
+                return false;
+            }
+            hitInfo = new RaycastHit { point = ray.origin + ray.direction * t, normal = Vector3.up, distance = t };
+            return true;
         }
     }
 }
