@@ -125,6 +125,15 @@ namespace NS_Goku
             {
                 return;
             }
+            if (m_currentPopUpTextLifetime > 0)
+            {
+                m_currentPopUpTextLifetime -= Time.deltaTime;
+                m_currentPopUpTextLifetime = Mathf.Clamp(m_currentPopUpTextLifetime, 0, m_PopUpTextMaxLifetime);
+                if (m_currentPopUpTextLifetime == 0)
+                {
+                    m_currentPopUpText.TextToDisplay = "";
+                }
+            }
         }
 
         public void OnGUI()
@@ -138,15 +147,6 @@ namespace NS_Goku
                 Vector3 popUpTextUIPosition = CharacterMainPlugin.GetScreenSizeScaled(new Vector2(.5f, .85f));
                 float aValue = m_currentPopUpTextLifetime < 2f ? m_currentPopUpTextLifetime / 2f : 1f;
                 GUI.Box(new Rect(x: popUpTextUIPosition.x, y: popUpTextUIPosition.y, width: 1f, height: 1f), m_currentPopUpText.TextToDisplay, CreatePopUpTextGUIStyle(aValue));
-                if (m_currentPopUpTextLifetime > 0)
-                {
-                    m_currentPopUpTextLifetime -= Time.deltaTime;
-                    m_currentPopUpTextLifetime = Mathf.Clamp(m_currentPopUpTextLifetime, 0, m_PopUpTextMaxLifetime);
-                    if (m_currentPopUpTextLifetime == 0)
-                    {
-                        m_currentPopUpText.TextToDisplay = "";
-                    }
-                }
             }
         }
 

@@ -39,9 +39,10 @@ namespace NS_Goku
 
         private void InitInput()
         {
-            Input_TransformKey = (KeyCode)Enum.Parse(typeof(KeyCode), CharacterMainPlugin.Config_TransformKey.Value);
-            Input_PowerDownKey = (KeyCode)Enum.Parse(typeof(KeyCode), CharacterMainPlugin.Config_PowerDownKey.Value);
-            Input_UniqueDownKey = (KeyCode)Enum.Parse(typeof(KeyCode), CharacterMainPlugin.Config_UniqueSkillKey.Value);
+            //A key name that is not a KeyCode keeps the default key
+            if (Enum.TryParse(CharacterMainPlugin.Config_TransformKey.Value, out KeyCode transformKey)) Input_TransformKey = transformKey;
+            if (Enum.TryParse(CharacterMainPlugin.Config_PowerDownKey.Value, out KeyCode powerDownKey)) Input_PowerDownKey = powerDownKey;
+            if (Enum.TryParse(CharacterMainPlugin.Config_UniqueSkillKey.Value, out KeyCode uniqueSkillKey)) Input_UniqueDownKey = uniqueSkillKey;
         }
         //A helper method for debugging. It is highly recommended to merge all of your debug logs into a single method like this for a more organized file and easier debug toggling.
         public static void DebugLog(string msg)
@@ -399,7 +400,7 @@ namespace NS_Goku
                 }
 
 
-                PlayVoiceSoundEvent(gameObject, Sounds.death_voices, 100);
+                PlayVoiceSoundEvent(self.gameObject, Sounds.death_voices, 100);
             }
         }
 
@@ -441,7 +442,7 @@ namespace NS_Goku
                 if (self.body != null && !self.body.HasBuff((BuffIndex)CustomBuffs.PoweringUp_BuffIndex) && !self.body.HasBuff((BuffIndex)BuffIndex.DeathMark))
                 {
                     //Bypass dodge if damage hits a special damage type, used for KiDash
-                    if (damageInfo.damageType.HasFlag((DamageType)DamageTypes.NoDodge))
+                    if (damageInfo != null && damageInfo.damageType.HasFlag((DamageType)DamageTypes.NoDodge))
                     {
                         return false;
                     }

@@ -34,7 +34,7 @@ namespace NS_Goku
 
         public string GetStatDisplay()
         {
-            return BONUS_STAT_NAMES.ConvertStatNameToDisplayName(StatName) + ": " + CharacterMainPlugin.ColorText((Value >= 0 ? "+" : "-") + (IsPercent ? KingUtil.MultToPercent(Value).ToString() + "%" : Value.ToString()), "#E5C962");
+            return BONUS_STAT_NAMES.ConvertStatNameToDisplayName(StatName) + ": " + CharacterMainPlugin.ColorText((Value >= 0 ? "+" : "") + (IsPercent ? KingUtil.MultToPercent(Value).ToString() + "%" : Value.ToString()), "#E5C962");
         }
     }
 

@@ -156,7 +156,7 @@ namespace NS_Goku
                 {
                     TeamManager.instance.SetTeamLevel(TeamIndex.Player, TeamManager.instance.GetTeamLevel(TeamIndex.Player) + 99);
                 }
-                if (Input.GetKeyDown(KeyCode.L))
+                else if (Input.GetKeyDown(KeyCode.L))
                 {
                     TeamManager.instance.SetTeamLevel(TeamIndex.Player, TeamManager.instance.GetTeamLevel(TeamIndex.Player) + 1);
                 }

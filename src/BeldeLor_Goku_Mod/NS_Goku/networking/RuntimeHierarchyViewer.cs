@@ -48,6 +48,7 @@ namespace NS_Goku {
                     if (GUILayout.Button("< Up")) {
                         if (HierachyTracker.transform.parent.root == HierachyTracker.transform.parent) {
                             HierachyTracker.transform.SetParent(null);
+                            return;
                         }
                         else {
                             HierachyTracker.transform.SetParent(HierachyTracker.transform.parent.parent);

@@ -535,7 +535,7 @@ namespace NS_Goku
                         continue;
                     }
 
-                    if (smr.name.Contains("SKIN_") && smr.name.Contains("BP_FACE"))
+                    if (smr.name.Contains("Skin_") && smr.name.Contains("BP_FACE"))
                     {
                         smr.materials[0].color = newColor;
                     }

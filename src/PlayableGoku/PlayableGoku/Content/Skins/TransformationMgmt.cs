@@ -366,8 +366,11 @@ namespace NS_Goku
 
         public static void RemoveRuntimeTransformation(int idx)
         {
-            CharacterMainPlugin.DebugLog("RemoveRuntimeTransformation(); removing runtime transformation: " + m_runtimeTransformations[idx].GetName() + ", idx: " + idx);
-            m_runtimeTransformations.RemoveAt(idx);
+            if (idx >= 0 && idx < m_runtimeTransformations.Count)
+            {
+                CharacterMainPlugin.DebugLog("RemoveRuntimeTransformation(); removing runtime transformation: " + m_runtimeTransformations[idx].GetName() + ", idx: " + idx);
+                m_runtimeTransformations.RemoveAt(idx);
+            }
         }
 
         public static TransformationState GetRuntimeTransformationState(int transformationIdx)
