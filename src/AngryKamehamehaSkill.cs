@@ -58,6 +58,7 @@ namespace NS_Goku
         private GameObject currentChargeFX;
 
         private bool m_hasKamehamehaFired = false;
+        private Coroutine m_mainCoroutine;
 
         private bool m_hasKamehamehaFinished = false;
 
@@ -97,7 +98,7 @@ namespace NS_Goku
             m_handLeftBone = this.characterDirection.modelAnimator.GetBoneTransform(HumanBodyBones.LeftHand);
             if (isAuthority)
             {
-                m_characterModelSwap.StartCoroutine(MainCoroutine());
+                m_mainCoroutine = m_characterModelSwap.StartCoroutine(MainCoroutine());
                 m_allowHover = true;
             }
             currentChargeFX = CharacterMainPlugin.SpawnFX(Assets.KamehamehaChargeFX, Vector3.zero, Quaternion.identity, -1f);
@@ -190,13 +191,13 @@ namespace NS_Goku
                     if (beamParticleSystem.name == "Line")
                     {
                         main.startSpeed = main.startSpeed.constant * scaleVal;
-                        return;
+                        continue;
                     }
                     else if (beamParticleSystem.name == "Head")
                     {
                         // Split range up over first 2 charges
                         shape.position += new Vector3(0, 0, main.startSpeed.constant * ((scaleVal - 1) * 2));
-                        return;
+                        continue;
                     }
                 }
             }
@@ -327,6 +328,7 @@ namespace NS_Goku
             m_hasKamehamehaFinished = false;
             if (isAuthority)
             {
+                m_characterModelSwap.StopCoroutine(m_mainCoroutine);
                 characterMotor.useGravity = true;
                 ResetMainStateMovement();
                 m_characterModelSwap.SetChestTargetLookAt(Vector3.zero);

@@ -86,6 +86,7 @@ namespace NS_Goku
         private GameObject currentChargeFX;
 
         private bool m_hasKamehamehaFired = false;
+        private Coroutine m_mainCoroutine;
 
         private bool m_hasKamehamehaFinished = false;
 
@@ -129,7 +130,7 @@ namespace NS_Goku
             if (isAuthority)
             {
                 PlayAnimationNetworked(ChargeAnimationStateName, 0f, 1);
-                m_characterModelSwap.StartCoroutine(MainCoroutine());
+                m_mainCoroutine = m_characterModelSwap.StartCoroutine(MainCoroutine());
                 m_kamehamehaChargeSoundEventID = CharacterMainPlugin.PlaySoundEvent(characterBody.gameObject, Sounds.kamehamehax10_charge, 100);
                 m_kamehamehaChargeVoiceSoundEventID = CharacterMainPlugin.PlayVoiceSoundEvent(characterBody.gameObject, Sounds.kamehameha_charge_voice, 100);
 
@@ -260,13 +261,13 @@ namespace NS_Goku
                     if (beamParticleSystem.name.Contains("Line"))
                     {
                         main.startSpeed = main.startSpeed.constant * scaleVal;
-                        return;
+                        continue;
                     }
                     else if (beamParticleSystem.name.Contains("Head"))
                     {
                         // Split range up over first 2 charges
                         shape.position += new Vector3(0, 0, main.startSpeed.constant * ((scaleVal - 1) * 2));
-                        return;
+                        continue;
                     }
                 }
             }
@@ -396,6 +397,7 @@ namespace NS_Goku
             m_hasKamehamehaFinished = false;
             if (isAuthority)
             {
+                m_characterModelSwap.StopCoroutine(m_mainCoroutine);
                 characterMotor.useGravity = true;
                 GetBonusStatHandler().RemoveBonusStatBundle(m_bsbName);
 

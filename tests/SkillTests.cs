@@ -14,20 +14,26 @@ namespace PlayableGoku.Tests
         {
             // Level 5: damage 21.6, Ki 101 / 200 (the max grew, the Ki stayed).
             string output = GameHost.Play(Start + "ready\nlevel 5\nspawn GolemBody 0 0 3\naim 0 1 3\nwait 0.5\nscreen\n" +
-                "press skill1\nwait 0.3\nenemies\nscreen\nhold skill1 1.5\nenemies\n");
+                "press skill1\nwait 0.3\nenemies\nscreen\nhold skill1 1.5\nenemies\n" +
+                "hold skill1\nmove 0 1\nhold sprint\nwait 0.1\nstatus\nrelease sprint\nmove 0 0\nwait 0.1\nmove 0 1\nwait 0.1\nstatus\n");
             Assert.InRange(Golem(output, 0), 480f - 54f, 480f - 53f);
             Assert.InRange(Ki(output, 1) - Ki(output, 0), 10f, 12f);
             Assert.InRange(Golem(output, 1), 480f - 3 * 54f, 480f - 3 * 54f + 3f);
+            // Sprint held while kicking and moving sprints; once released, moving again after a stop does not.
+            Assert.Contains("move speed 10.15,", GameHost.After(output, "status", 0));
+            Assert.Contains("move speed 7,", GameHost.After(output, "status", 1));
         }
 
         [Fact]
         public void DoubleKiBlast_PaysFiveKiAndEachOfTwoBlastsTakes188Percent()
         {
             string output = GameHost.Play(Start + "ready\nspawn GolemBody 0 0 10\naim 0 1 10\nwait 1\n" +
-                "press skill2\nwait 0.1\nscreen\nwait 0.9\nenemies\nwait 2\nenemies\n");
+                "press skill2\nwait 0.1\nscreen\nwait 0.9\nenemies\nwait 2\nenemies\npress skill2\nwait 0.05\nhit 10000\nwait 2\nenemies\n");
             Assert.Contains("] 95 / 100\n", GameHost.After(output, "screen"));
             Assert.InRange(Golem(output, 0), 480f - 18.8f, 480f - 17.8f);
             Assert.InRange(Golem(output, 1), 480f - 2 * 18.8f, 480f - 2 * 18.8f + 3f);
+            // Killed before the first blast: the skill ends and fires none.
+            Assert.True(Golem(output, 2) >= Golem(output, 1));
         }
 
         [Fact]

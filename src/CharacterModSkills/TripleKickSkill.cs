@@ -132,7 +132,7 @@ namespace NS_Goku
                     }
                     else
                     {
-                        if (!this.m_nextAttackAvailable && this.m_attackTimer > currentAnimDuration * (this.m_meleeAttacks[this.m_attackIndex].AnimTimeUntilHit + this.currentAnimDuration * 0.25f))
+                        if (!this.m_nextAttackAvailable && this.m_attackTimer > currentAnimDuration * (this.m_meleeAttacks[this.m_attackIndex].AnimTimeUntilHit + 0.25f))
                         {
                             this.m_nextAttackAvailable = true;
                             this.m_attackIndex += 1;

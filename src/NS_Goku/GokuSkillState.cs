@@ -245,7 +245,7 @@ namespace NS_Goku
                 aimDirection = inputBank.aimDirection;
 
                 jumpInputReceived = inputBank.jump.justPressed;
-                sprintInputReceived = (sprintInputReceived || inputBank.sprint.down);
+                sprintInputReceived = inputBank.sprint.down;
             }
         }
 

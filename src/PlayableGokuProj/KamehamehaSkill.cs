@@ -44,6 +44,7 @@ namespace NS_Goku
         protected Vector3 currentBeamDirection = Vector3.zero;
         
         private bool m_hasKamehamehaFired;
+        private Coroutine m_mainCoroutine;
         private bool m_hasKamehamehaFinished;
 
         private uint m_kamehamehaChargeSoundEventID;
@@ -59,13 +60,13 @@ namespace NS_Goku
 
         public static string GetDisplayBaseDamage()
         {
-            return (kamehamehaNumHits * (kamehamehaBaseDamageMult * baseDamageMult)).ToString();
+            return (kamehamehaBaseDamageMult * baseDamageMult).ToString();
         }
 
         public static string GetDisplayMaxDamage()
         {
-            return (kamehamehaNumHits * (kamehamehaBaseDamageMult * baseDamageMult) +
-                (kamehamehaDamageChargeAddMult * baseDamageMult) * kamehamehaNumHits * (kamehamehaMaxChargeTime - 1)).ToString();
+            return (kamehamehaBaseDamageMult * baseDamageMult +
+                (kamehamehaDamageChargeAddMult * baseDamageMult) * (kamehamehaMaxChargeTime - 1)).ToString();
         }
 
         private float GetTotalKamehamehaDamageMult()
@@ -76,7 +77,7 @@ namespace NS_Goku
 
         public static string GetDisplayDamagePerCharge()
         {
-            return ((kamehamehaDamageChargeAddMult * baseDamageMult) * kamehamehaNumHits).ToString();
+            return (kamehamehaDamageChargeAddMult * baseDamageMult).ToString();
         }
 
         private bool HasValidHandBones()
@@ -125,7 +126,7 @@ namespace NS_Goku
             if (this.isAuthority)
             {
                 PlayAnimationNetworked(ChargeAnimationStateName, 0f, 1);
-                m_characterModelSwap.StartCoroutine(MainCoroutine());
+                m_mainCoroutine = m_characterModelSwap.StartCoroutine(MainCoroutine());
 
                 m_kamehamehaChargeSoundEventID = CharacterMainPlugin.PlaySoundEvent(this.characterBody.gameObject, Sounds.kamehameha_charge, 100);
                 m_kamehamehaChargeVoiceSoundEventID = CharacterMainPlugin.PlayVoiceSoundEvent(this.characterBody.gameObject, Sounds.kamehameha_charge_voice, 100);
@@ -223,7 +224,7 @@ namespace NS_Goku
 
             float totalKamehamehaDamageMult = GetTotalKamehamehaDamageMult();
 
-            float finalPerHitDamageMult = totalKamehamehaDamageMult / baseKiDrainPerSecond;
+            float finalPerHitDamageMult = totalKamehamehaDamageMult / kamehamehaNumHits;
             Vector3 finalStartPosition = GetCentreHandsPosition();
             Vector3 finalEndPosition = (GetCentreHandsPosition()) + (GetAimRayDirection() * kamehamehaBaseRange) +
                 GetAimRayDirection() * (kamehamehaRangePerCharge * (GetChargeMult() - 1));
@@ -235,7 +236,7 @@ namespace NS_Goku
                 Collider[] kamehamehaCollisions = CollectEnemies(GetKamehamehaRadiusForCollision(), finalStartPosition, finalEndPosition);
 
                 ColliderDamage(kamehamehaCollisions, finalPerHitDamageMult, kamehamehaCoeff);
-                yield return new WaitForSeconds(kamehamehaDuration / baseKiDrainPerSecond);
+                yield return new WaitForSeconds(kamehamehaDuration / kamehamehaNumHits);
             }
             
             //cleanup local kamehameha fx 
@@ -264,12 +265,12 @@ namespace NS_Goku
                     if (particleSystem.name == "Line")
                     {
                         main.startSpeed = (main.startSpeed.constant * scaleVal);
-                        return;
+                        continue;
                     }
                     else if (particleSystem.name == "Head")
                     {
                         shape.position += new Vector3(0, 0, main.startSpeed.constant * ((scaleVal - 1) * 2));
-                        return;
+                        continue;
                     }
                 }
             }
@@ -402,6 +403,7 @@ namespace NS_Goku
 
             if (this.isAuthority)
             {
+                m_characterModelSwap.StopCoroutine(m_mainCoroutine);
                 base.characterMotor.useGravity = true;
                 GetBonusStatHandler().RemoveBonusStatBundle(m_bsbName);
                 ResetMainStateMovement();

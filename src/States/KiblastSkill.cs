@@ -28,6 +28,7 @@ namespace NS_Goku
 
         private ClientAnimatorTriggerContainer netTriggerContainer;
         private CharacterModelSwap thisCharacter;
+        private Coroutine m_mainCoroutine;
 
         public const string KiblastProjectileName = "KiBlastProjectile";
 
@@ -71,7 +72,7 @@ namespace NS_Goku
             m_handRightBone = base.characterDirection.modelAnimator.GetBoneTransform(HumanBodyBones.RightHand);
             m_handLeftBone = base.characterDirection.modelAnimator.GetBoneTransform(HumanBodyBones.LeftHand);
             thisCharacter = gameObject.GetComponentInChildren<CharacterModelSwap>();
-            thisCharacter.StartCoroutine(MainCoroutine());
+            m_mainCoroutine = thisCharacter.StartCoroutine(MainCoroutine());
             m_allowHover = true;
         }
 
@@ -135,6 +136,7 @@ namespace NS_Goku
         {
             if (base.isAuthority)
             {
+                thisCharacter.StopCoroutine(m_mainCoroutine);
                 ResetMainStateMovement();
                 PlayAnimationNetworked(IdleUpperAnimationStateName, 0f, 1);
                 m_characterModelSwap.SetChestTargetLookAt(Vector3.zero);

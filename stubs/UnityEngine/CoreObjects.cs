@@ -202,6 +202,7 @@ namespace UnityEngine
         public void CancelInvoke(string methodName) => Engine.s_invokes.RemoveAll(i => ReferenceEquals(i.owner, this) && i.method == methodName);
         public bool IsInvoking(string methodName) => Engine.s_invokes.Exists(i => ReferenceEquals(i.owner, this) && i.method == methodName);
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
+        public void StopCoroutine(Coroutine routine) => routine.m_done = true;
     }
 
     public class Transform : Component

@@ -40,11 +40,6 @@ namespace UnityEngine
         }
     }
 
-    public struct AnimatorTransitionInfo
-    {
-        public bool anyState;
-    }
-
     public class Animator : Behaviour
     {
         public class LayerState
@@ -146,9 +141,10 @@ namespace UnityEngine
             return new AnimatorStateInfo { m_name = s.state, length = length, normalizedTime = s.time / length };
         }
 
-        public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex)
+        // A state change takes effect at once: no layer is ever in a transition.
+        public bool IsInTransition(int layerIndex)
         {
-            return new AnimatorTransitionInfo();
+            return false;
         }
 
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)

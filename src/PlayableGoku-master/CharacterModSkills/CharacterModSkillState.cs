@@ -111,8 +111,7 @@ namespace NS_Goku
 
         protected bool IsCurrentlyTransitioningState(int layerIdx)
         {
-            AnimatorTransitionInfo currentAnimatorTransitionInfo = base.characterDirection.modelAnimator.GetAnimatorTransitionInfo(layerIdx);
-            return currentAnimatorTransitionInfo.anyState;
+            return base.characterDirection.modelAnimator.IsInTransition(layerIdx);
         }
 
         protected Vector3 GetAimRayDirectionXZ()
@@ -241,7 +240,7 @@ namespace NS_Goku
                 this.moveVector = inputBank.moveVector;
                 this.aimDirection = inputBank.aimDirection;
                 this.jumpInputReceived = inputBank.jump.justPressed;
-                sprintInputReceived |= inputBank.sprint.down;
+                sprintInputReceived = inputBank.sprint.down;
             }
         }
 

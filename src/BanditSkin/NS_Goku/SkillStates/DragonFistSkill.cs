@@ -55,7 +55,7 @@ namespace NS_Goku
 
                 m_startingDirection = GetAimRayDirection();
                 m_calculatedVelocity = (m_startingDirection * Mathf.Max(MovementMult, base.characterBody.moveSpeed));
-                base.characterDirection.forward = base.characterMotor.velocity.normalized;
+                base.characterDirection.forward = m_calculatedVelocity.normalized;
 
                 Vector3 normalized = Vector3.Cross(Vector3.up, m_startingDirection);
                 Vector3 axis = normalized.normalized;

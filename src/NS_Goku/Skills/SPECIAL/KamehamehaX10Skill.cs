@@ -69,6 +69,7 @@ namespace NS_Goku
         private GameObject currentBeamFX;
         private GameObject currentChargeFX;
         private bool m_hasKamehamehaFired;
+        private Coroutine m_mainCoroutine;
         private bool m_hasKamehamehaFinished;
 
         private float kamehamehaDuration = 1.5f;
@@ -130,7 +131,7 @@ namespace NS_Goku
             {
                 PlayAnimationNetworked(ChargeAnimationStateName, 0f, 1);
 
-                m_characterModelSwap.StartCoroutine(MainCoroutine()); 
+                m_mainCoroutine = m_characterModelSwap.StartCoroutine(MainCoroutine()); 
 
                 m_kamehamehaChargeSoundEventID = CharacterMainPlugin.PlaySoundEvent(characterBody.gameObject, Sounds.kamehamehax10_charge);
                 m_kamehamehaChargeVoiceSoundEventID = CharacterMainPlugin.PlayVoiceSoundEvent(characterBody.gameObject, Sounds.kamehameha_charge_voice);
@@ -279,12 +280,12 @@ namespace NS_Goku
                     if (particleSystem.name == "Line")
                     {
                         main.startSpeed = (main.startSpeed.constant * scaleVal);
-                        break;
+                        continue;
                     }
                     else if (particleSystem.name == "Head")
                     {
                         shape.position = shape.position + new Vector3(0, 0, main.startSpeed.constant * ((scaleVal - 1f) * 2));
-                        break;
+                        continue;
                     }
                 }
             }
@@ -419,6 +420,7 @@ namespace NS_Goku
 
             if (isAuthority)
             {
+                m_characterModelSwap.StopCoroutine(m_mainCoroutine);
                 characterMotor.useGravity = true; 
                 GetBonusStatHandler().RemoveBonusStatBundle(m_bsbName);
 

@@ -59,7 +59,7 @@ namespace NS_Goku
             base.OnExecute(skillSlot);
 
             float stockKiCost = GetCalculatedKiCostToExecute(BaseKiCostToExecute, skillSlot.cooldownScale);
-            float stockPercentKiCost = GetCalculatedKiCostToExecute(PercentKiCostToExecute, skillSlot.cooldownScale);
+            float stockPercentKiCost = PercentKiCostToExecute * skillSlot.cooldownScale;
 
             if (stockKiCost != 0 && GetKiHandler() != null)
             {
@@ -87,7 +87,7 @@ namespace NS_Goku
 
         private bool CanAffordPercentCost([NotNull] GenericSkill skillSlot)
         {
-            float stockPercentKiCost = GetCalculatedKiCostToExecute(PercentKiCostToExecute, skillSlot.cooldownScale);
+            float stockPercentKiCost = PercentKiCostToExecute * skillSlot.cooldownScale;
             return GetKiHandler().GetCurrentKi() >= (GetKiHandler().GetMaxKi() * stockPercentKiCost);
         }
 

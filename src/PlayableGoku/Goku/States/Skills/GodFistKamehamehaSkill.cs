@@ -44,6 +44,7 @@ namespace NS_Goku
         private GameObject currentChargeFX;
 
         private bool m_hasKamehamehaFired = false;
+        private Coroutine m_mainCoroutine;
 
         private uint m_kamehamehaChargeSoundEventID = 0;
         private uint m_kamehamehaChargeVoiceSoundEventID = 0;
@@ -131,7 +132,7 @@ namespace NS_Goku
                 frequency = 50f,
                 cycleOffset = 0f
             };
-            ShakeEmitter.CreateSimpleShakeEmitter(this.transform.position, wave, -(TotalSkillDuration - 0.8f - m_startingGodFistTime), 100f, true);
+            ShakeEmitter.CreateSimpleShakeEmitter(this.transform.position, wave, TotalSkillDuration - 0.8f - m_startingGodFistTime, 100f, true);
 
             // Spawn GodFist Particles
             if (m_godFistFX == null)
@@ -142,7 +143,7 @@ namespace NS_Goku
             PlayVoiceSoundEvent(this.characterBody.gameObject, Sounds.godfistkamehameha_yell_voice, 100);
         }
 
-        const float TotalSkillDuration = 10.2f;
+        const float TotalSkillDuration = 10.4f;
 
         public override void OnEnter()
         {
@@ -154,7 +155,7 @@ namespace NS_Goku
             {
                 PlayAnimationNetworked(ChargeAnimationStateName, 0f, 1);
 
-                base.m_characterModelSwap.StartCoroutine(this.MainCoroutine());
+                m_mainCoroutine = base.m_characterModelSwap.StartCoroutine(this.MainCoroutine());
 
                 m_kamehamehaChargeSoundEventID = PlaySoundEvent(this.characterBody.gameObject, Sounds.kamehameha_charge, 100);
                 m_kamehamehaChargeVoiceSoundEventID = PlayVoiceSoundEvent(this.characterBody.gameObject, Sounds.godfistkamehameha_charge_voice, 100);
@@ -482,6 +483,7 @@ namespace NS_Goku
 
             if (isAuthority)
             {
+                base.m_characterModelSwap.StopCoroutine(m_mainCoroutine);
                 characterMotor.useGravity = true;
 
                 GetBonusStatHandler().RemoveBonusStatBundle(m_bsbName);

@@ -171,7 +171,7 @@ namespace NS_Goku {
                 string bsbName = m_bsbName;
                 GetBonusStatHandler().RemoveBonusStatBundle(in bsbName);
 
-                Destroy(m_shakeEmitter);
+                Destroy(m_shakeEmitter.gameObject);
             }
         }
         public override InterruptPriority GetMinimumInterruptPriority() {
