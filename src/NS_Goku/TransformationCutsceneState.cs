@@ -31,20 +31,20 @@ namespace NS_Goku
                 spawnCard.hullSize = characterBody.hullClassification;
                 spawnCard.nodeGraphType = RoR2.Navigation.MapNodeGroup.GraphType.Ground;
                 spawnCard.prefab = Resources.Load<GameObject>("SpawnCards/HelperPrefab");
-                GameObject gameObject = DirectorCore.instance.TrySpawnObject(new DirectorSpawnRequest(spawnCard, new DirectorPlacementRule
+                GameObject helperObject = DirectorCore.instance.TrySpawnObject(new DirectorSpawnRequest(spawnCard, new DirectorPlacementRule
                 {
                     placementMode = DirectorPlacementRule.PlacementMode.NearestNode,
                     position = characterBody.transform.position
                 }, RoR2Application.rng));
-                if ((bool)gameObject)
+                if ((bool)helperObject)
                 {
-                    TeleportHelper.TeleportBody(characterBody, gameObject.transform.position);
+                    TeleportHelper.TeleportBody(characterBody, helperObject.transform.position);
                     GameObject teleportEffectPrefab = Run.instance.GetTeleportEffectPrefab(characterBody.gameObject);
                     if ((bool)teleportEffectPrefab)
                     {
-                        EffectManager.SimpleEffect(teleportEffectPrefab, gameObject.transform.position, Quaternion.identity, true);
+                        EffectManager.SimpleEffect(teleportEffectPrefab, helperObject.transform.position, Quaternion.identity, true);
                     }
-                    Destroy(gameObject);
+                    Destroy(helperObject);
                 }
                 Destroy(spawnCard);
             }

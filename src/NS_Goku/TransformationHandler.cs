@@ -217,15 +217,15 @@ namespace NS_Goku
             return m_currentStrain / m_maxStrain;
         }
 
-        public void SetCurrentStrain(float val)
+        public void SetCurrentStrain(float newStrain)
         {
-            m_currentStrain = val;
+            m_currentStrain = newStrain;
             m_currentStrain = Mathf.Clamp(m_currentStrain, 0.0f, m_maxStrain);
         }
 
-        public void AddCurrentStrain(float val)
+        public void AddCurrentStrain(float strainToAdd)
         {
-            SetCurrentStrain(m_currentStrain + val);
+            SetCurrentStrain(m_currentStrain + strainToAdd);
         }
 
         public float GetStrainPerSecondBasedOnCurrentTransformations()
@@ -844,11 +844,11 @@ namespace NS_Goku
         public void DoCutsceneUltraInstinctTransformation_FakeDeath()
         {
             // trigger state
-            TransformationCutsceneState ret = EntityState.Instantiate( new SerializableEntityStateType(typeof(TransformationCutsceneState)) ) as TransformationCutsceneState;
-            ret.cutsceneTime = 5.0f;
-            ret.forceToGround = true;
-            ret.lerpingZoomCam = true;
-            GetEntityStateMachine().SetState(ret);
+            TransformationCutsceneState cutsceneState = EntityState.Instantiate( new SerializableEntityStateType(typeof(TransformationCutsceneState)) ) as TransformationCutsceneState;
+            cutsceneState.cutsceneTime = 5.0f;
+            cutsceneState.forceToGround = true;
+            cutsceneState.lerpingZoomCam = true;
+            GetEntityStateMachine().SetState(cutsceneState);
 
             // play player death animation, hacky
             DoCutsceneUltraInstinctTransformation_PlayDeathAnim();
@@ -929,11 +929,11 @@ namespace NS_Goku
                     m_delayedTransformationStateIdx = tStateIdx;
 
                     // trigger state
-                    TransformationCutsceneState ret = EntityState.Instantiate(new SerializableEntityStateType(typeof(TransformationCutsceneState))) as TransformationCutsceneState;
-                    ret.cutsceneTime = 1.75f;
-                    ret.forceToGround = false;
-                    ret.instantZoomCam = true;
-                    GetEntityStateMachine().SetState(ret);
+                    TransformationCutsceneState cutsceneState = EntityState.Instantiate(new SerializableEntityStateType(typeof(TransformationCutsceneState))) as TransformationCutsceneState;
+                    cutsceneState.cutsceneTime = 1.75f;
+                    cutsceneState.forceToGround = false;
+                    cutsceneState.instantZoomCam = true;
+                    GetEntityStateMachine().SetState(cutsceneState);
 
                     if (casted.GetCutsceneStartAura() != null)
                     {

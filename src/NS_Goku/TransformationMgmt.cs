@@ -251,17 +251,17 @@ namespace NS_Goku
 
         public static TransformationState FindLoadedTransformation(string transformationName)
         {
-            TransformationState foundSR = null;
+            TransformationState foundTransformation = null;
             for (int i = 0; i < AllLoadedTransformations.Length; i++)
             {
                 if (AllLoadedTransformations[i].GetName() == transformationName)
                 {
-                    foundSR = (AllLoadedTransformations[i]);
+                    foundTransformation = AllLoadedTransformations[i];
                     break;
                 }
             }
 
-            return foundSR;
+            return foundTransformation;
         }
 
         public static int FindLoadedTransformationIndex(string transformationName)
@@ -330,7 +330,7 @@ namespace NS_Goku
             }
         }
 
-        public static void OnRunStartGlobal_Event(Run obj)
+        public static void OnRunStartGlobal_Event(Run run)
         {
             SetupRuntimeTransformations();
             CharacterMainPlugin.ResetStaticCharacterValues();
