@@ -36,11 +36,11 @@ namespace NS_Goku
                     placementMode = DirectorPlacementRule.PlacementMode.NearestNode,
                     position = characterBody.transform.position
                 }, RoR2Application.rng));
-                if ((bool)helperObject)
+                if (helperObject)
                 {
                     TeleportHelper.TeleportBody(characterBody, helperObject.transform.position);
                     GameObject teleportEffectPrefab = Run.instance.GetTeleportEffectPrefab(characterBody.gameObject);
-                    if ((bool)teleportEffectPrefab)
+                    if (teleportEffectPrefab)
                     {
                         EffectManager.SimpleEffect(teleportEffectPrefab, helperObject.transform.position, Quaternion.identity, true);
                     }
