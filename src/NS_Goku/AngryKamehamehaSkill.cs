@@ -38,12 +38,12 @@ namespace NS_Goku
 
         public static string GetDisplayBaseDamage()
         {
-            return (AngryKamehamehaSkill.kamehamehaBaseDamageMult * 100f).ToString();
+            return (AngryKamehamehaSkill.kamehamehaBaseDamageMult * baseDamageMult).ToString();
         }
 
         public static string GetDisplayMaxDamage()
         {
-            return (AngryKamehamehaSkill.kamehamehaBaseDamageMult * 100f).ToString();
+            return (AngryKamehamehaSkill.kamehamehaBaseDamageMult * baseDamageMult).ToString();
         }
 
         private float GetTotalKamehamehaDamageMult()

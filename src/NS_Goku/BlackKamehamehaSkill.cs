@@ -60,13 +60,13 @@ namespace NS_Goku
 
         public static string GetDisplayBaseDamage()
         {
-            return (BlackKamehamehaSkill.kamehamehaBaseDamageMult * 100f).ToString();
+            return (BlackKamehamehaSkill.kamehamehaBaseDamageMult * baseDamageMult).ToString();
         }
 
         public static string GetDisplayMaxDamage()
         {
-            return (BlackKamehamehaSkill.kamehamehaBaseDamageMult * 100f
-                + BlackKamehamehaSkill.kamehamehaDamageChargeAddMult * 100f * (kamehamehaMaxChargeTime - 1f)).ToString();
+            return (BlackKamehamehaSkill.kamehamehaBaseDamageMult * baseDamageMult
+                + BlackKamehamehaSkill.kamehamehaDamageChargeAddMult * baseDamageMult * (kamehamehaMaxChargeTime - 1f)).ToString();
         }
 
         private float GetTotalKamehamehaDamageMult()
@@ -76,7 +76,7 @@ namespace NS_Goku
 
         public static string GetDisplayDamagePerCharge()
         {
-            return (BlackKamehamehaSkill.kamehamehaDamageChargeAddMult * 100f).ToString();
+            return (BlackKamehamehaSkill.kamehamehaDamageChargeAddMult * baseDamageMult).ToString();
         }
 
         private Transform m_handRightBone;

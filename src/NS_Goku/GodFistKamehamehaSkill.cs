@@ -59,11 +59,11 @@ namespace NS_Goku
 
         public static string GetDisplayKamehamehaBaseDamage()
         {
-            return (kamehamehaBaseDamageMult * 100).ToString();
+            return (kamehamehaBaseDamageMult * baseDamageMult).ToString();
         }
         public static string GetDisplayGodFistBaseDamage()
         {
-            return (godFistBaseDamageMult * 100).ToString();
+            return (godFistBaseDamageMult * baseDamageMult).ToString();
         }
 
         private bool HasValidHandBones()

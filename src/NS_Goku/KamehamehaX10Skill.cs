@@ -42,13 +42,13 @@ namespace NS_Goku
 
         public static string GetDisplayBaseDamage()
         {
-            return (kamehamehaBaseDamageMult * 100f).ToString();
+            return (kamehamehaBaseDamageMult * baseDamageMult).ToString();
         }
 
         public static string GetDisplayMaxDamage()
         {
             float value = kamehamehaBaseDamageMult + (kamehamehaDamageChargeAddMult * (kamehamehaMaxChargeTime - 1f)); 
-            return (value * 100f).ToString();
+            return (value * baseDamageMult).ToString();
         }
 
         float GetTotalKamehamehaDamageMult()
@@ -58,7 +58,7 @@ namespace NS_Goku
 
         public static string GetDisplayDamagePerCharge()
         {
-            return (kamehamehaDamageChargeAddMult * 100f).ToString();
+            return (kamehamehaDamageChargeAddMult * baseDamageMult).ToString();
         }
 
         private string ChargeAnimationStateName = "Kamehameha_Skill_0";
