@@ -325,9 +325,9 @@ namespace NS_Goku
             return Physics.OverlapCapsule(positionStart, positionEnd, radius, LayerIndex.entityPrecise.mask);
         }
 
-        private bool ColliderDamage(Collider[] array, float damageMulti, float coeff)
+        private bool ColliderDamage(Collider[] colliders, float damageMulti, float coeff)
         {
-            var collidersWithHurtBox = array.Where(x => x.GetComponent<HurtBox>() != null);
+            var collidersWithHurtBox = colliders.Where(x => x.GetComponent<HurtBox>() != null);
             List<HurtBoxGroup> damagedHurtBoxGroups = new List<HurtBoxGroup>();
             foreach (Collider collider in collidersWithHurtBox)
             {

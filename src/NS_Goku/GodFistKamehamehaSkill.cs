@@ -115,10 +115,10 @@ namespace NS_Goku
 
             // Probably a better way to do this
             Vector3 cross = Vector3.Cross(Vector3.up, this.m_startingDirection);
-            Vector3 normalized = cross.normalized;
-            Vector3 vector = Quaternion.AngleAxis(90f, normalized) * this.m_startingDirection;
+            Vector3 rotationAxis = cross.normalized;
+            Vector3 hipRotationVector = Quaternion.AngleAxis(90f, rotationAxis) * this.m_startingDirection;
 
-            this.m_characterModelSwap.SetHipRotationVector(vector, this.m_startingDirection.y < 0f);
+            this.m_characterModelSwap.SetHipRotationVector(hipRotationVector, this.m_startingDirection.y < 0f);
             this.m_characterModelSwap.SetChestTargetLookAt(Vector3.zero);
 
             this.characterMotor.Motor.ForceUnground();
@@ -252,8 +252,8 @@ namespace NS_Goku
 
                         if (!this.m_endingSkill)
                         {
-                            Collider[] array = this.GodFistCollectEnemies(GetKamehamehaRadiusForCollision(), base.transform.position);
-                            if (this.GodFistColliderDamage(array, godFistBaseDamageMult, 1f))
+                            Collider[] enemies = this.GodFistCollectEnemies(GetKamehamehaRadiusForCollision(), base.transform.position);
+                            if (this.GodFistColliderDamage(enemies, godFistBaseDamageMult, 1f))
                             {
                                 Wave wave = new Wave
                                 {
@@ -373,11 +373,11 @@ namespace NS_Goku
             return array;
         }
 
-        private bool KamehamehaColliderDamage(Collider[] array, float damageMulti, float coeff)
+        private bool KamehamehaColliderDamage(Collider[] colliders, float damageMulti, float coeff)
         {
-            IEnumerable<Collider> enumerable = array.Where((Collider x) => x.GetComponent<HurtBox>() != null);
+            IEnumerable<Collider> collidersWithHurtBox = colliders.Where((Collider x) => x.GetComponent<HurtBox>() != null);
             List<HurtBoxGroup> alreadyDamaged = new List<HurtBoxGroup>();
-            foreach (Collider collider in enumerable)
+            foreach (Collider collider in collidersWithHurtBox)
             {
                 HurtBox hurtBox = collider.GetComponentInChildren<HurtBox>();
                 if (hurtBox != null && !(hurtBox.healthComponent == this.healthComponent) && alreadyDamaged.Where(x => x == hurtBox.hurtBoxGroup).Count() <= 0 && hurtBox.teamIndex != this.teamComponent.teamIndex)
@@ -393,8 +393,8 @@ namespace NS_Goku
                         damageType = DamageType.Stun1s
                     };
 
-                    float num2 = 500f;
-                    di.force = currentBeamDirection * num2;
+                    float force = 500f;
+                    di.force = currentBeamDirection * force;
 
                     ServerDamageContainer serverDamageContainer = new ServerDamageContainer(di, hurtBox.healthComponent.gameObject);
                     NetRequestDoDamage.Invoke(serverDamageContainer);
@@ -431,11 +431,11 @@ namespace NS_Goku
             Collider[] array = Physics.OverlapSphere(position, radius, LayerIndex.entityPrecise.mask);
             return array;
         }
-        private bool GodFistColliderDamage(Collider[] array, float damageMulti, float coeff)
+        private bool GodFistColliderDamage(Collider[] colliders, float damageMulti, float coeff)
         {
-            IEnumerable<Collider> enumerable = array.Where((Collider x) => x.GetComponent<HurtBox>() != null);
+            IEnumerable<Collider> collidersWithHurtBox = colliders.Where((Collider x) => x.GetComponent<HurtBox>() != null);
             bool result = false;
-            foreach (Collider collider in enumerable)
+            foreach (Collider collider in collidersWithHurtBox)
             {
                 HurtBox hurtBox = collider.GetComponentInChildren<HurtBox>();
                 if (hurtBox == null || hurtBox.healthComponent == this.healthComponent || this.m_alreadyDamaged.Where(x => x == hurtBox.hurtBoxGroup).Count() > 0)

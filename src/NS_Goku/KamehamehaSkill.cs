@@ -242,8 +242,8 @@ namespace NS_Goku
             //cleanup local kamehameha fx 
             if (currentBeamFX)
             {
-                ParticleSystem[] bsbComponents = currentBeamFX.GetComponentsInChildren<ParticleSystem>();
-                foreach (ParticleSystem ps in bsbComponents)
+                ParticleSystem[] particleSystems = currentBeamFX.GetComponentsInChildren<ParticleSystem>();
+                foreach (ParticleSystem ps in particleSystems)
                 {
                     ps.Stop(true, ParticleSystemStopBehavior.StopEmitting);
                 }
@@ -287,8 +287,8 @@ namespace NS_Goku
             currentBeamFX = CharacterMainPlugin.SpawnFX(Assets.KamehamehaFX, fxPos, fxRot, kamehamehaDuration);
             if (currentBeamFX)
             {
-                ParticleSystem[] bsbComponents = currentBeamFX.GetComponentsInChildren<ParticleSystem>();
-                foreach (ParticleSystem ps in bsbComponents)
+                ParticleSystem[] particleSystems = currentBeamFX.GetComponentsInChildren<ParticleSystem>();
+                foreach (ParticleSystem ps in particleSystems)
                 {
                     var main = ps.main;
                     main.startSize = (main.startSize.constant * scaleVal);
@@ -328,26 +328,26 @@ namespace NS_Goku
             return Physics.OverlapCapsule(positionStart, positionEnd, radius, LayerIndex.entityPrecise.mask);
         }
 
-        private bool ColliderDamage(Collider[] array, float damageMulti, float coeff)
+        private bool ColliderDamage(Collider[] colliders, float damageMulti, float coeff)
         {
-            IEnumerable<Collider> validTargets = from x in array
+            IEnumerable<Collider> validTargets = from x in colliders
                                                  where x.GetComponent<HurtBox>()
                                                  select x;
-            List<HurtBoxGroup> hitHealthComponents = new List<HurtBoxGroup>();
+            List<HurtBoxGroup> hitGroups = new List<HurtBoxGroup>();
 
-            foreach (Collider gameobject in validTargets)
+            foreach (Collider collider in validTargets)
             {
-                HurtBox component = gameobject.GetComponentInChildren<HurtBox>();
-                if (!(!(component != null) || component.healthComponent == healthComponent || hitHealthComponents.Where((HurtBoxGroup x) => x == component.hurtBoxGroup).Count() > 0 || component.teamIndex == teamComponent.teamIndex))
+                HurtBox hurtBox = collider.GetComponentInChildren<HurtBox>();
+                if (!(!(hurtBox != null) || hurtBox.healthComponent == healthComponent || hitGroups.Where((HurtBoxGroup x) => x == hurtBox.hurtBoxGroup).Count() > 0 || hurtBox.teamIndex == teamComponent.teamIndex))
                 {
-                    HealthComponent healthComponent = component.healthComponent;
-                    hitHealthComponents.Add(component.hurtBoxGroup);
+                    HealthComponent healthComponent = hurtBox.healthComponent;
+                    hitGroups.Add(hurtBox.hurtBoxGroup);
                     DamageInfo damageInfo = new DamageInfo
                     {
                         damage = (damageStat * damageMulti),
                         attacker = gameObject,
                         procCoefficient = coeff,
-                        position = component.transform.position,
+                        position = hurtBox.transform.position,
                         crit = RollCrit(),
                         damageType = DamageType.Stun1s
                     };
@@ -357,16 +357,16 @@ namespace NS_Goku
                     CharacterMainPlugin.NetRequestDoDamage.Invoke(serverDamageContainer);
 
                     //spawn fxs
-                    Vector3 vector = component.collider.ClosestPoint(transform.position);
-                    CharacterMainPlugin.SpawnFX(Assets.HitFX, vector, Quaternion.identity);
+                    Vector3 closestPoint = hurtBox.collider.ClosestPoint(transform.position);
+                    CharacterMainPlugin.SpawnFX(Assets.HitFX, closestPoint, Quaternion.identity);
                 }
             }
 
-            if (hitHealthComponents == null)
+            if (hitGroups == null)
             {
                 return false;
             }
-            return hitHealthComponents.Count() > 0;
+            return hitGroups.Count() > 0;
         }
 
         private void DestroyCurrentChargeFX()

@@ -349,21 +349,21 @@ namespace NS_Goku
             return collection; 
         }
         
-        bool ColliderDamage(Collider[] array, float damageMulti, float coeff)
+        bool ColliderDamage(Collider[] colliders, float damageMulti, float coeff)
         {
-            var Collector = from x in array where x.GetComponent<HurtBox>() select x;
-            List<HurtBoxGroup> result2 = new List<HurtBoxGroup>();
-            foreach (Collider i in Collector)
+            var collidersWithHurtBox = from x in colliders where x.GetComponent<HurtBox>() select x;
+            List<HurtBoxGroup> hitGroups = new List<HurtBoxGroup>();
+            foreach (Collider collider in collidersWithHurtBox)
             {
-                var hurtBox = i.GetComponentInChildren<HurtBox>();
+                var hurtBox = collider.GetComponentInChildren<HurtBox>();
                 if (hurtBox == null || hurtBox.healthComponent == healthComponent)
                 {
                     continue;
                 }
-                var collection = from x in result2 where x == hurtBox.hurtBoxGroup select x;
-                if (collection.Count() <= 0 && hurtBox.teamIndex != teamComponent.teamIndex)
+                var sameGroupHits = from x in hitGroups where x == hurtBox.hurtBoxGroup select x;
+                if (sameGroupHits.Count() <= 0 && hurtBox.teamIndex != teamComponent.teamIndex)
                 {
-                    result2.Add(hurtBox.hurtBoxGroup);
+                    hitGroups.Add(hurtBox.hurtBoxGroup);
                     DamageInfo damageInfo = new DamageInfo();
                     damageInfo.damage = damageStat * damageMulti;
                     damageInfo.attacker = gameObject;
@@ -382,11 +382,11 @@ namespace NS_Goku
                 }
             }
 
-            if (result2 == null)
+            if (hitGroups == null)
             {
                 return false;
             }
-            return result2.Count() > 0;
+            return hitGroups.Count() > 0;
         }
 
         void DestroyCurrentChargeFX()
