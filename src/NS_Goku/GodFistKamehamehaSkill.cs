@@ -54,7 +54,7 @@ namespace NS_Goku
             string returnStr = CreateKiCostDescription(BaseKiCost.ToString("n0")) + "\n" +
                 $"Charge and Unleash a God Kamehameha, Dealing {CreateDamageDescription(GetDisplayKamehamehaBaseDamage())} over the course of the blast! \n" +
                 $"Then continuing with a God Fist, Dealing {CreateDamageDescription(GetDisplayGodFistBaseDamage())} to each enemy hit!";
-            return string.Format(returnStr);
+            return returnStr;
         }
 
         public static string GetDisplayKamehamehaBaseDamage()
@@ -114,8 +114,7 @@ namespace NS_Goku
             this.m_startedGodFist = true;
 
             // Probably a better way to do this
-            Vector3 cross = Vector3.Cross(Vector3.up, this.m_startingDirection);
-            Vector3 rotationAxis = cross.normalized;
+            Vector3 rotationAxis = Vector3.Cross(Vector3.up, this.m_startingDirection).normalized;
             Vector3 hipRotationVector = Quaternion.AngleAxis(90f, rotationAxis) * this.m_startingDirection;
 
             this.m_characterModelSwap.SetHipRotationVector(hipRotationVector, this.m_startingDirection.y < 0f);
@@ -299,8 +298,7 @@ namespace NS_Goku
 
             SpawnKamehamehaFX();
 
-            float finalBaseDamageMultiplier = kamehamehaBaseDamageMult;
-            float finalPerHitDamageMult = finalBaseDamageMultiplier / kamehamehaNumHits;
+            float finalPerHitDamageMult = kamehamehaBaseDamageMult / kamehamehaNumHits;
 
             Vector3 finalStartPosition = GetCentreHandsPosition();
             Vector3 finalEndPosition = GetCentreHandsPosition() + (GetAimRayDirection() * kamehamehaBaseRange);
@@ -369,8 +367,7 @@ namespace NS_Goku
 
         private Collider[] KamehamehaCollectEnemies(float radius, Vector3 positionStart, Vector3 positionEnd)
         {
-            Collider[] array = Physics.OverlapCapsule(positionStart, positionEnd, radius, LayerIndex.entityPrecise.mask);
-            return array;
+            return Physics.OverlapCapsule(positionStart, positionEnd, radius, LayerIndex.entityPrecise.mask);
         }
 
         private bool KamehamehaColliderDamage(Collider[] colliders, float damageMulti, float coeff)
@@ -428,8 +425,7 @@ namespace NS_Goku
 
         private Collider[] GodFistCollectEnemies(float radius, Vector3 position)
         {
-            Collider[] array = Physics.OverlapSphere(position, radius, LayerIndex.entityPrecise.mask);
-            return array;
+            return Physics.OverlapSphere(position, radius, LayerIndex.entityPrecise.mask);
         }
         private bool GodFistColliderDamage(Collider[] colliders, float damageMulti, float coeff)
         {

@@ -52,10 +52,10 @@ namespace NS_Goku
 
         public static string GetSkillDescription()
         {
-            return string.Format(CharacterMainPlugin.CreateKiCostDescription(BaseKiCost.ToString("n0"))
+            return CharacterMainPlugin.CreateKiCostDescription(BaseKiCost.ToString("n0"))
                                  + "\nCharge and unleash a Kamehameha, Dealing " + CharacterMainPlugin.CreateDamageDescription(GetDisplayBaseDamage()) + " over the course of the blast! " +
                                  "\nConsume additional Ki and increase damage by " + CharacterMainPlugin.CreateDamageDescription(GetDisplayDamagePerCharge()) + " per second of charging!" +
-                                 "\n" + CharacterMainPlugin.ColorText("Ki consumption gradually increases the longer you charge!", "#03f4fc"));
+                                 "\n" + CharacterMainPlugin.ColorText("Ki consumption gradually increases the longer you charge!", "#03f4fc");
         }
 
         public static string GetDisplayBaseDamage()
@@ -108,8 +108,7 @@ namespace NS_Goku
         private float GetKamehamehaRadius()
         {
             float chargeMult = GetChargeMult();
-            float kamehaRadius = kamehamehaBaseRadius + kamehamehaRadiusChargeAdd * (chargeMult - 1f);
-            return kamehaRadius;
+            return kamehamehaBaseRadius + kamehamehaRadiusChargeAdd * (chargeMult - 1f);
         }
 
         private float GetKamehamehaRadiusForCollision()
@@ -338,7 +337,7 @@ namespace NS_Goku
             foreach (Collider collider in validTargets)
             {
                 HurtBox hurtBox = collider.GetComponentInChildren<HurtBox>();
-                if (!(!(hurtBox != null) || hurtBox.healthComponent == healthComponent || hitGroups.Where((HurtBoxGroup x) => x == hurtBox.hurtBoxGroup).Count() > 0 || hurtBox.teamIndex == teamComponent.teamIndex))
+                if (!(hurtBox == null || hurtBox.healthComponent == healthComponent || hitGroups.Where((HurtBoxGroup x) => x == hurtBox.hurtBoxGroup).Count() > 0 || hurtBox.teamIndex == teamComponent.teamIndex))
                 {
                     HealthComponent healthComponent = hurtBox.healthComponent;
                     hitGroups.Add(hurtBox.hurtBoxGroup);

@@ -34,10 +34,10 @@ namespace NS_Goku
 
         public static string GetSkillDescription()
         {
-            return string.Format(CharacterMainPlugin.CreateKiCostDescription(BaseKiCost.ToString("n0")) + "\n"
+            return CharacterMainPlugin.CreateKiCostDescription(BaseKiCost.ToString("n0")) + "\n"
                + "Charge and unleash a powerful Kamehameha x10, Dealing " + CharacterMainPlugin.CreateDamageDescription(GetDisplayBaseDamage()) 
-               + $" over the course of the blast! \nConsume additional Ki and increase damage by " + CharacterMainPlugin.CreateDamageDescription(GetDisplayDamagePerCharge()) + " per second of charging!\n" 
-               + CharacterMainPlugin.ColorText("Ki consumption gradually increases the longer you charge!", "#03f4fc"));
+               + " over the course of the blast! \nConsume additional Ki and increase damage by " + CharacterMainPlugin.CreateDamageDescription(GetDisplayDamagePerCharge()) + " per second of charging!\n" 
+               + CharacterMainPlugin.ColorText("Ki consumption gradually increases the longer you charge!", "#03f4fc");
         }
 
         public static string GetDisplayBaseDamage()
@@ -238,7 +238,7 @@ namespace NS_Goku
             // + deal damage evenly over time, with initial delay before doing damage 
 
             float totalDamageMult = GetTotalKamehamehaDamageMult(); 
-            float finalPerHitDamageMult = totalDamageMult / ((float)kamehamehaNumHits);
+            float finalPerHitDamageMult = totalDamageMult / kamehamehaNumHits;
 
             Vector3 finalStartPosition = GetCentreHandsPosition();
             Vector3 finalEndPosition = GetCentreHandsPosition() + GetAimRayDirection() * kamehamehaBaseRange + GetAimRayDirection() * (kamehamehaRangePerCharge * (GetChargeMult() - 1f));
@@ -250,7 +250,7 @@ namespace NS_Goku
 
                 ColliderDamage(enemiesHit, finalPerHitDamageMult, kamehamehaCoeff); 
                 
-                yield return new WaitForSeconds(kamehamehaDuration / ((float)kamehamehaNumHits)); 
+                yield return new WaitForSeconds(kamehamehaDuration / kamehamehaNumHits); 
             }
 
             if (currentBeamFX)
@@ -344,9 +344,7 @@ namespace NS_Goku
 
         Collider[] CollectEnemies(float radius, Vector3 positionStart, Vector3 positionEnd)
         {
-            var collection = Physics.OverlapCapsule(positionStart, positionEnd, radius, LayerIndex.entityPrecise.mask);
-
-            return collection; 
+            return Physics.OverlapCapsule(positionStart, positionEnd, radius, LayerIndex.entityPrecise.mask);
         }
         
         bool ColliderDamage(Collider[] colliders, float damageMulti, float coeff)
@@ -367,7 +365,7 @@ namespace NS_Goku
                     DamageInfo damageInfo = new DamageInfo();
                     damageInfo.damage = damageStat * damageMulti;
                     damageInfo.attacker = gameObject;
-                    damageInfo.procCoefficient = 1f * coeff;
+                    damageInfo.procCoefficient = coeff;
                     damageInfo.position = hurtBox.transform.position;
                     damageInfo.crit = RollCrit();
                     damageInfo.damageType = DamageType.Stun1s;
