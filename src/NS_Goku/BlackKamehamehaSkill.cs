@@ -302,7 +302,7 @@ namespace NS_Goku
         {
             m_hasKamehamehaFired = true;
             PlayAnimationNetworked(IdleAnimationStateName, 0f, 0);
-            m_characterModelSwap.SetChestTargetLookAt(transform.position + GetAimRayDirection() * kamehamehaDamageChargeAddMult);
+            m_characterModelSwap.SetChestTargetLookAt(transform.position + GetAimRayDirection() * 10f);
             DestroyCurrentChargeFX();
             PlayAnimationNetworked(FireAnimationStateName, 0f, 1);
             // Stop Charge Sound

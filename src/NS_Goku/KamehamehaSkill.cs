@@ -172,7 +172,7 @@ namespace NS_Goku
                         ResetMainStateMovement();
                         FireKamehameha();
                     }
-                    else if (m_canInstantTransmission > 0 && inputBank.skill3.justPressed && GetKiHandler().GetCurrentKi() >= m_baseArmorAdd)
+                    else if (m_canInstantTransmission > 0 && inputBank.skill3.justPressed && GetKiHandler().GetCurrentKi() >= 25f)
                     {
                         Ray realAimRay = GetAimRay();
                         Vector3 teleportPos = Vector3.zero;
@@ -303,7 +303,7 @@ namespace NS_Goku
 
             PlayAnimationNetworked(IdleAnimationStateName, 0f, 0);
 
-            m_characterModelSwap.SetChestTargetLookAt(transform.position + GetAimRayDirection() * kamehamehaDamageChargeAddMult);
+            m_characterModelSwap.SetChestTargetLookAt(transform.position + GetAimRayDirection() * 10f);
 
             DestroyCurrentChargeFX();
             PlayAnimationNetworked(FireAnimationStateName, 0f, 1);
