@@ -19,9 +19,9 @@ namespace NS_Goku
         }
         private Vector3 m_chestTargetLookAt = Vector3.zero;
 
-        public void SetHipRotationVector(Vector3 val, bool flipped = false)
+        public void SetHipRotationVector(Vector3 hipRotationVector, bool flipped = false)
         {
-            m_hipRotationVector = val;
+            m_hipRotationVector = hipRotationVector;
             m_hipRotationFlipped = flipped;
         }
         private Vector3 m_hipRotationVector = Vector3.zero;
@@ -608,31 +608,31 @@ namespace NS_Goku
             characterModel = Instantiate(Assets.MainAssetBundle.LoadAsset<GameObject>("seph_obj"));
 
             direction = transform.root.GetComponentInChildren<CharacterDirection>();
-            Animator orAddComponent = transform.root.GetComponentInChildren<Animator>();
+            Animator bodyAnimator = transform.root.GetComponentInChildren<Animator>();
             self = transform.root.GetComponentInChildren<CharacterBody>();
 
-            if (orAddComponent != null)
+            if (bodyAnimator != null)
             {
                 //Disable All Model Skins/Head/Etc
-                SkinnedMeshRenderer[] componentsInChildren = orAddComponent.GetComponentsInChildren<SkinnedMeshRenderer>();
-                for (int i = 0; i < componentsInChildren.Length; i++)
+                SkinnedMeshRenderer[] skinnedMeshRenderers = bodyAnimator.GetComponentsInChildren<SkinnedMeshRenderer>();
+                for (int i = 0; i < skinnedMeshRenderers.Length; i++)
                 {
-                    componentsInChildren[i].gameObject.SetActive(false);
+                    skinnedMeshRenderers[i].gameObject.SetActive(false);
                 }
 
                 //Disable All Hair Skins/Head/Etc
-                MeshRenderer[] componentsInChildrenML = orAddComponent.GetComponentsInChildren<MeshRenderer>();
-                for (int i = 0; i < componentsInChildrenML.Length; i++)
+                MeshRenderer[] meshRenderers = bodyAnimator.GetComponentsInChildren<MeshRenderer>();
+                for (int i = 0; i < meshRenderers.Length; i++)
                 {
-                    componentsInChildrenML[i].gameObject.SetActive(false);
+                    meshRenderers[i].gameObject.SetActive(false);
                 }
 
                 self.crosshairPrefab = Resources.Load<GameObject>("prefabs/crosshair/simpledotcrosshair");
 
 
-                characterModel.transform.position = orAddComponent.transform.position;
-                characterModel.transform.rotation = orAddComponent.transform.rotation;
-                characterModel.transform.SetParent(orAddComponent.transform);
+                characterModel.transform.position = bodyAnimator.transform.position;
+                characterModel.transform.rotation = bodyAnimator.transform.rotation;
+                characterModel.transform.SetParent(bodyAnimator.transform);
 
             }
             else
@@ -656,11 +656,11 @@ namespace NS_Goku
             }
 
 
-            CharacterModel component = self.GetComponentInChildren<CharacterModel>();
-            if (component != null)
+            CharacterModel bodyModel = self.GetComponentInChildren<CharacterModel>();
+            if (bodyModel != null)
             {
                 //removes all item displays
-                component.itemDisplayRuleSet = null;
+                bodyModel.itemDisplayRuleSet = null;
             }
 
             InitBodyParts();

@@ -68,7 +68,7 @@ namespace NS_Goku {
                 return;
             }
 
-            bool check = true;
+            bool allInitialised = true;
             CharacterModComponent[] components = transform.GetComponents<CharacterModComponent>();
 
             for (int i = 0; i < components.Length; i++) {
@@ -78,12 +78,12 @@ namespace NS_Goku {
                     component.Init();
 
                     if (!component.IsInit()) {
-                        check = false;
+                        allInitialised = false;
                     }
                 }
             }
 
-            if (check) {
+            if (allInitialised) {
                 CancelInvoke("InitialiseAllGokuComponents");
             }
         }

@@ -214,18 +214,18 @@ namespace NS_Goku
         {
             if (scaleXffectComponent)
             {
-                Xft.XffectComponent component = spiritBombFX.GetComponent<Xft.XffectComponent>();
-                if (component != null)
+                Xft.XffectComponent xffectComponent = spiritBombFX.GetComponent<Xft.XffectComponent>();
+                if (xffectComponent != null)
                 {
-                    component.Scale = scaleValue;
+                    xffectComponent.Scale = scaleValue;
                 }
             }
             else
             {
-                Xft.EffectLayer[] componentsInChildren = spiritBombFX.GetComponentsInChildren<Xft.EffectLayer>();
-                foreach (Xft.EffectLayer obj in componentsInChildren)
+                Xft.EffectLayer[] effectLayers = spiritBombFX.GetComponentsInChildren<Xft.EffectLayer>();
+                foreach (Xft.EffectLayer effectLayer in effectLayers)
                 {
-                    obj.MaxScaleCalue = scaleValue ;
+                    effectLayer.MaxScaleCalue = scaleValue ;
                 }
             }
         }
@@ -326,7 +326,7 @@ namespace NS_Goku
                 NetServerSpiritBombData.Invoke(spiritBombData, m_thisUser);
             }
 
-            Quaternion aimRay = Util.QuaternionSafeLookRotation(GetAimRayDirection());
+            Quaternion aimRotation = Util.QuaternionSafeLookRotation(GetAimRayDirection());
 
             GameObject spiritbomb = ProjectileCatalog.GetProjectilePrefab(ProjectileCatalog.FindProjectileIndex(SpiritbombProjectileName));
 
@@ -334,7 +334,7 @@ namespace NS_Goku
             {
                 ProjectileManager.instance.FireProjectile(spiritbomb,
                     m_currentSpiritBombHoldPosition,
-                    aimRay, gameObject,
+                    aimRotation, gameObject,
                     damageStat * GetTotalSpiritbombDamageMult(),
                     1f, Util.CheckRoll(critStat, characterBody.master),
                     DamageColorIndex.Default,
