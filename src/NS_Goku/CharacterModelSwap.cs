@@ -722,8 +722,7 @@ namespace NS_Goku
         //Fetches Transform Reference Point for body transform holder
         Transform GetBodyModelTransform()
         {
-            Transform result = characterModel.transform.GetChild(0);
-            return result;
+            return characterModel.transform.GetChild(0);
         }
 
         string GetSkinTransformName()

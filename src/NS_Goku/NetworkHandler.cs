@@ -44,7 +44,7 @@ namespace NS_Goku {
             }
 
             if (!IsSetup()) {
-                CharacterMainPlugin.DebugLog($"NetworkHandler::Init(); Failed; !IsSetup()");
+                CharacterMainPlugin.DebugLog("NetworkHandler::Init(); Failed; !IsSetup()");
             }
 
             InitialiseAllGokuComponents();
@@ -120,7 +120,7 @@ namespace NS_Goku {
 
 
             thisInstance = GetComponent<NetworkIdentity>();
-            thisUser = NetworkUser.readOnlyInstancesList.Where(x => ((NetworkBehaviour)x).netId == thisInstance.netId).FirstOrDefault();
+            thisUser = NetworkUser.readOnlyInstancesList.Where(x => x.netId == thisInstance.netId).FirstOrDefault();
         }
         private void UpdateNetMsgTimer() {
             if (Time.time > netMsgTimer) {

@@ -99,7 +99,7 @@ namespace NS_Goku
 
         public static string GetSkillDescription()
         {
-            return string.Format(CreateKiCostDescription(BaseKiCost.ToString("n0")) +
+            return CreateKiCostDescription(BaseKiCost.ToString("n0")) +
                 "\nCharge and unleash a Spirit Bomb," +
                 " Dealing " +
                 CreateDamageDescription(GetDisplayProximityDamage()) + " per " +
@@ -114,7 +114,7 @@ namespace NS_Goku
                 ColorText("Once unleashed, For an additional ", "#03f4fc") +
                 ColorText(BaseKiCost.ToString() + " Ki", "#03bcff") +
                 ColorText(", You can explode the Spirit Bomb, Dealing ", "#03f4fc") +
-                CreateDamageDescription(GetDisplayBaseDamage()));
+                CreateDamageDescription(GetDisplayBaseDamage());
         }
 
         public static string GetDisplayBaseDamage()

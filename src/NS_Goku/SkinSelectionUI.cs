@@ -56,7 +56,7 @@ namespace NS_Goku {
             m_skinElementScaledSize = CharacterMainPlugin.GetScreenSizeScaled(new Vector2(0.028f, 0f));
             m_skinElementScaledSize.y = m_skinElementScaledSize.x;
 
-            GUI.Box(new Rect(m_skinSelectorScaledPosition, m_skinSelectorScaledSize), $"Skins", CreateSkinRowTitleGUIStyle());
+            GUI.Box(new Rect(m_skinSelectorScaledPosition, m_skinSelectorScaledSize), "Skins", CreateSkinRowTitleGUIStyle());
 
             for (int i = 0; i < 2; i++) {
                 if (GUI.Button(new Rect(m_skinSelectorScaledPosition.x + m_skinSelectorScaledSize.x + (m_skinElementScaledSize.x * i), m_skinSelectorScaledPosition.y, m_skinElementScaledSize.x, m_skinElementScaledSize.y), i.ToString(), CreateSkinRowElementGUIStyle(CharacterModelSwap.GetStaticCurrentSkinID() == i))) {
