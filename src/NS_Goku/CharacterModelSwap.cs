@@ -169,7 +169,7 @@ namespace NS_Goku
         }
 
         //used for aura fx
-        private GameObject[] m_currentLoopingAurasFX = new GameObject[2];
+        private GameObject[] m_currentLoopingAurasFX = new GameObject[(int)ETransformationType.MAX_COUNT];
 
         public void ChangeLoopingAura(GameObject newAura, ETransformationType tType, Vector3 offsetPos)
         {

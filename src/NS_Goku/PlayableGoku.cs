@@ -387,7 +387,7 @@ namespace NS_Goku
     {
         private GameObject m_currentOwnerGO;
 
-        private float m_lifetime = 25f;
+        private float m_lifetime = SpiritbombSkill.spiritbombLifetime;
 
         private SpiritbombHandler m_spiritBombHandler;
 

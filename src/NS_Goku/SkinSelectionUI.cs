@@ -58,7 +58,7 @@ namespace NS_Goku {
 
             GUI.Box(new Rect(m_skinSelectorScaledPosition, m_skinSelectorScaledSize), "Skins", CreateSkinRowTitleGUIStyle());
 
-            for (int i = 0; i < 2; i++) {
+            for (int i = 0; i < CharacterModelSwap.NUM_SKINS; i++) {
                 if (GUI.Button(new Rect(m_skinSelectorScaledPosition.x + m_skinSelectorScaledSize.x + (m_skinElementScaledSize.x * i), m_skinSelectorScaledPosition.y, m_skinElementScaledSize.x, m_skinElementScaledSize.y), i.ToString(), CreateSkinRowElementGUIStyle(CharacterModelSwap.GetStaticCurrentSkinID() == i))) {
                     CharacterModelSwap.SetCurrentSkinID(i);
                 }

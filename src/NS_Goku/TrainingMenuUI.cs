@@ -82,7 +82,7 @@ namespace NS_Goku {
 
             Vector2 menuPos = CharacterMainPlugin.GetScreenSizeScaled(new Vector2(.4f, m_transformationAddMoreMenu_PosPercentY));   //position we display this menu
             float buttonSize = CharacterMainPlugin.GetScreenSizeScaled(new Vector2(m_mainTransformationButtonPercentSize, 0)).x;            //button we click to choose more transformations to add
-            Vector2 realMenuSize = CharacterMainPlugin.GetScreenSizeScaled(new Vector2(.35f, .5f));                //scrollable fake size of the real max
+            Vector2 realMenuSize = CharacterMainPlugin.GetScreenSizeScaled(new Vector2(m_transformationAddMoreMenu_SizePercentX, .5f));                //scrollable fake size of the real max
             Vector2 fakeMenuSize = CharacterMainPlugin.GetScreenSizeScaled(new Vector2(.335f, .485f));  //actual fake size to generate inside 
 
             List<int> leftoverMainTransformationIndexes = TransformationBank.GetLeftoverMainTransformationIndexes();  //all the transformation indexes we have not added yet, by getting this we know which buttons to generate 
