@@ -20,9 +20,9 @@ namespace NS_Goku
             CharacterModDataManager.AddCharacterNameData(CharacterName, CharacterAssetPrefabName, CharacterPrefabName);
             m_cachedCharacterName = CharacterName;
 
-            var obj = GokuAssets.LocalAssetBundle.LoadAsset<GameObject>(CharacterAssetPrefabName);
+            var characterAssetPrefab = GokuAssets.LocalAssetBundle.LoadAsset<GameObject>(CharacterAssetPrefabName);
 
-            RegisterCharacter(CharacterName, typeof(GokuCharacterModelSwap), GokuAssets.GokuIcon.texture, obj, 2, 2, 2, 2, 8);
+            RegisterCharacter(CharacterName, typeof(GokuCharacterModelSwap), GokuAssets.GokuIcon.texture, characterAssetPrefab, 2, 2, 2, 2, 8);
 
             SetupProjectiles();
 

@@ -33,20 +33,20 @@ namespace NS_Goku
 
         protected override uint GetSwingVoiceSoundID(int voiceIdx)
         {
-            uint s = 0;
+            uint voiceSoundID = 0;
             switch (voiceIdx)
             {
                 case 0:
-                    s = GokuSounds.primary_swing_voice_0;
+                    voiceSoundID = GokuSounds.primary_swing_voice_0;
                     break;
                 case 1:
-                    s = GokuSounds.primary_swing_voice_1;
+                    voiceSoundID = GokuSounds.primary_swing_voice_1;
                     break;
                 case 2:
-                    s = GokuSounds.primary_swing_voice_2;
+                    voiceSoundID = GokuSounds.primary_swing_voice_2;
                     break;
             }
-            return s;
+            return voiceSoundID;
         }
 
         protected override void InitMeleeAttackData()

@@ -74,10 +74,10 @@ namespace NS_Goku
 
         protected override bool InitUI()
         {
-            var u = UIManager.Get().FindUIElement("UI_Kaioken") as UI_Kaioken;
-            if (u != null)
+            var kaiokenUI = UIManager.Get().FindUIElement("UI_Kaioken") as UI_Kaioken;
+            if (kaiokenUI != null)
             {
-                if (u.Init(this))
+                if (kaiokenUI.Init(this))
                     return true;
             }
 
