@@ -9,8 +9,8 @@ namespace NS_Goku
     {                       
         public static string GetSkillDescription()
         {
-            return $"{GetBaseSkillDescription()}\n" + string.Format($"{MainPlugin.ColorText("Teleports instead if ", "#03f4fc")}" + 
-                $"{MainPlugin.ColorText("Kaioken", "#FF5400")}{MainPlugin.ColorText(" is active!", "#03f4fc")}");
+            return $"{GetBaseSkillDescription()}\n" + $"{MainPlugin.ColorText("Teleports instead if ", "#03f4fc")}" + 
+                $"{MainPlugin.ColorText("Kaioken", "#FF5400")}{MainPlugin.ColorText(" is active!", "#03f4fc")}";
         }
 
         #region State
