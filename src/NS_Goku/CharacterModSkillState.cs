@@ -256,14 +256,14 @@ namespace NS_Goku
                 {
                     MainStateProcessJump();
                 }
-                bool flag = sprintInputReceived;
+                bool sprinting = sprintInputReceived;
                 if (moveVector.magnitude <= 0.5f)
                 {
-                    flag = false;
+                    sprinting = false;
                 }
                 if (cameraTargetParams != null)
                 {
-                    if (flag)
+                    if (sprinting)
                     {
                         if (cameraTargetParams.aimMode == CameraTargetParams.AimType.Standard)
                         {
@@ -275,7 +275,7 @@ namespace NS_Goku
                         cameraTargetParams.aimMode = CameraTargetParams.AimType.Standard;
                     }
                 }
-                characterBody.isSprinting = flag;
+                characterBody.isSprinting = sprinting;
             }
         }
 
@@ -293,9 +293,9 @@ namespace NS_Goku
                 }
                 else if (itemCount > 0f && characterBody.isSprinting)
                 {
-                    float num = Mathf.Sqrt(10f * (float)itemCount / (characterBody.acceleration * characterMotor.airControl));
-                    float num2 = characterBody.moveSpeed / (characterBody.acceleration * characterMotor.airControl);
-                    horizontalBonus = (num + num2) / num2;
+                    float jumpBoostTime = Mathf.Sqrt(10f * (float)itemCount / (characterBody.acceleration * characterMotor.airControl));
+                    float moveSpeedTime = characterBody.moveSpeed / (characterBody.acceleration * characterMotor.airControl);
+                    horizontalBonus = (jumpBoostTime + moveSpeedTime) / moveSpeedTime;
                 }
                 MainStateApplyJumpVelocity(characterMotor, characterBody, horizontalBonus, verticalBonus);
                 characterMotor.jumpCount++;
@@ -304,16 +304,16 @@ namespace NS_Goku
 
         private void MainStateApplyJumpVelocity(CharacterMotor characterMotor, CharacterBody characterBody, float horizontalBonus, float verticalBonus, bool vault = false)
         {
-            Vector3 vector = characterMotor.moveDirection;
+            Vector3 newVel = characterMotor.moveDirection;
             if (vault)
             {
-                characterMotor.velocity = vector;
+                characterMotor.velocity = newVel;
             }
             else
             {
-                vector.y = 0f;
-                vector.Normalize();
-                characterMotor.velocity = vector * characterBody.moveSpeed * horizontalBonus;
+                newVel.y = 0f;
+                newVel.Normalize();
+                characterMotor.velocity = newVel * characterBody.moveSpeed * horizontalBonus;
                 characterMotor.velocity.y = characterBody.jumpPower * verticalBonus;
             }
 
@@ -345,9 +345,9 @@ namespace NS_Goku
         protected bool HasSkill(string skillNameToFind)
         {
             GenericSkill[] genericSkillComps = activatorSkillSlot.GetComponents<GenericSkill>();
-            foreach (var x in genericSkillComps)
+            foreach (var genericSkill in genericSkillComps)
             {
-                if(x.skillDef.skillName == skillNameToFind)
+                if(genericSkill.skillDef.skillName == skillNameToFind)
                 {
                     return true;
                 }

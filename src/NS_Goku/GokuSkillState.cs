@@ -285,21 +285,21 @@ namespace NS_Goku
             if (characterMotor != null && jumpInputReceived && characterBody && characterMotor.jumpCount < characterBody.maxJumpCount)
             {
                 int itemCount = characterBody.inventory.GetItemCount((ItemIndex)76);
-                float jumpBonusForce = 1f;
-                float vaultBonusForce = 1f;
+                float horizontalBonus = 1f;
+                float verticalBonus = 1f;
                 if (characterMotor.jumpCount >= characterBody.baseJumpCount)
                 {
-                    jumpBonusForce = 1.5f;
-                    vaultBonusForce = 1.5f;
+                    horizontalBonus = 1.5f;
+                    verticalBonus = 1.5f;
                 }
                 else if (itemCount > 0.0f && characterBody.isSprinting)
                 {
-                    float num3 = Mathf.Sqrt(10f * (float)itemCount / (characterBody.acceleration * characterMotor.airControl));
-                    float num4 = characterBody.moveSpeed / (characterBody.acceleration * characterMotor.airControl);
-                    jumpBonusForce = (num3 + num4) / num4;
+                    float jumpBoostTime = Mathf.Sqrt(10f * (float)itemCount / (characterBody.acceleration * characterMotor.airControl));
+                    float moveSpeedTime = characterBody.moveSpeed / (characterBody.acceleration * characterMotor.airControl);
+                    horizontalBonus = (jumpBoostTime + moveSpeedTime) / moveSpeedTime;
                 }
 
-                MainStateApplyJumpVelocity(characterMotor, characterBody, jumpBonusForce, vaultBonusForce, false);
+                MainStateApplyJumpVelocity(characterMotor, characterBody, horizontalBonus, verticalBonus, false);
                 characterMotor.jumpCount++;
             }
         }
