@@ -51,15 +51,15 @@ namespace NS_Goku
         public override void OnExecute([NotNull] GenericSkill skillSlot)
         {
             base.OnExecute(skillSlot);
-            float num = GetCalculatedKiCostToExecute(BaseKiCostToExecute, skillSlot);
-            float num2 = PercentKiCostToExecute * skillSlot.cooldownScale;
-            if (num != 0f && GetKiHandler() != null)
+            float stockKiCost = GetCalculatedKiCostToExecute(BaseKiCostToExecute, skillSlot);
+            float stockPercentKiCost = PercentKiCostToExecute * skillSlot.cooldownScale;
+            if (stockKiCost != 0f && GetKiHandler() != null)
             {
-                GetKiHandler().AddCurrentKi(-num);
+                GetKiHandler().AddCurrentKi(-stockKiCost);
             }
-            if (num2 > 0f && GetKiHandler() != null)
+            if (stockPercentKiCost > 0f && GetKiHandler() != null)
             {
-                GetKiHandler().AddCurrentKi(-(num2 * GetKiHandler().GetMaxKi()));
+                GetKiHandler().AddCurrentKi(-(stockPercentKiCost * GetKiHandler().GetMaxKi()));
             }
         }
 
@@ -70,14 +70,14 @@ namespace NS_Goku
 
         private bool CanAffordBaseCost([NotNull] GenericSkill skillSlot)
         {
-            float num = GetCalculatedKiCostToExecute(BaseKiCostToExecute, skillSlot);
-            return GetKiHandler().GetCurrentKi() >= num;
+            float stockKiCost = GetCalculatedKiCostToExecute(BaseKiCostToExecute, skillSlot);
+            return GetKiHandler().GetCurrentKi() >= stockKiCost;
         }
 
         private bool CanAffordPercentCost([NotNull] GenericSkill skillSlot)
         {
-            float num = PercentKiCostToExecute * skillSlot.cooldownScale;
-            return GetKiHandler().GetCurrentKi() >= GetKiHandler().GetMaxKi() * num;
+            float stockPercentKiCost = PercentKiCostToExecute * skillSlot.cooldownScale;
+            return GetKiHandler().GetCurrentKi() >= GetKiHandler().GetMaxKi() * stockPercentKiCost;
         }
 
         private bool CanUseSkill([NotNull] GenericSkill skillSlot)
