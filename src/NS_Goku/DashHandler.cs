@@ -146,7 +146,7 @@ namespace NS_Goku
             m_currentAimOrigin = newAimOrg;
         }
 
-        private bool Comparefunc(Collider col)
+        private bool IsNewEnemyInView(Collider col)
         {
             bool canBeIncluded = false;
             Transform rootTransform = col.transform.root;
@@ -178,7 +178,7 @@ namespace NS_Goku
             cols = Physics.OverlapSphere(currPosition, finalDashRange, LayerIndex.entityPrecise.mask);
 
             // Filter them to the ones that are relevant to us
-            cols = cols.Where(Comparefunc).ToArray();
+            cols = cols.Where(IsNewEnemyInView).ToArray();
 
             // Sort via Distance
             cols = cols.OrderBy(col => Vector3.Distance(transform.position, col.transform.position)).ToArray();

@@ -134,12 +134,12 @@ namespace NS_Goku
                     if (m_kiHandler != null)
                     {
                         
-                        float kiCostPerFrame = m_kiHandler.GetMaxKi() * FlightState.m_flightKiDrainRatePercent;
+                        float hoverKiDrainRate = m_kiHandler.GetMaxKi() * FlightState.m_flightKiDrainRatePercent;
                         if (m_kiHandler.GetCurrentKi() > 0)
                         {
                             if (!GetCharacterMotor().isGrounded &&  GetCharacterMotor().velocity.y < 0)
                             {
-                                m_kiHandler.AddCurrentKi(-kiCostPerFrame * Time.deltaTime);
+                                m_kiHandler.AddCurrentKi(-hoverKiDrainRate * Time.deltaTime);
 
                                 if (m_kiHandler.GetCurrentKi() > 0)
                                 {

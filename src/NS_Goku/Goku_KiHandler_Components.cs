@@ -53,13 +53,13 @@ namespace NS_Goku
 
             RecalculateSize();
             RecalculatePosition();
-            string text = ((int)m_parent.GetCurrentKi()).ToString() + " / " + ((int)m_parent.GetMaxKi()).ToString();
+            string kiText = ((int)m_parent.GetCurrentKi()).ToString() + " / " + ((int)m_parent.GetMaxKi()).ToString();
             string bonus = "";
             if (m_parent.GetCachedBonusKi() > 0)
             {
                 bonus += "+" + m_parent.GetCachedBonusKi().ToString("n0");
             }
-            GUIContent gUIContent = new GUIContent(text);
+            GUIContent kiTextContent = new GUIContent(kiText);
             GUI.DrawTexture(new Rect(m_uiPosition.x - 5f, (m_uiPosition.y - m_backgroundBarY) + 2.5f, m_uiSize.x + 10f, m_uiSize.y + m_backgroundBarY), Assets.KiBar_background.texture);
             float strainColorValue = 1 -  m_parent.GetComponent<TransformationHandler>().GetStrainRatio();
             Color newKiColor = new Color(1, strainColorValue, strainColorValue);
@@ -70,7 +70,7 @@ namespace NS_Goku
                 GUI.DrawTexture(new Rect(m_uiPosition.x - 5f, (m_uiPosition.y - m_backgroundBarY) + 2.5f, m_uiSize.x + 10f, m_uiSize.y + m_backgroundBarY), Assets.KiBar_MaxStrain.texture);     
             }
         
-            GUI.Box(new Rect(m_uiPosition.x, m_uiPosition.y, m_uiSize.x, m_uiSize.y), gUIContent, CreateKiTextStyle());
+            GUI.Box(new Rect(m_uiPosition.x, m_uiPosition.y, m_uiSize.x, m_uiSize.y), kiTextContent, CreateKiTextStyle());
             GUI.Box(new Rect(m_uiPosition.x - 5f, m_uiPosition.y, m_uiSize.x, m_uiSize.y), bonus, CreateKiBonusTextStyle());
         }
 

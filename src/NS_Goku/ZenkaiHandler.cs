@@ -47,12 +47,12 @@ namespace NS_Goku
                 {
                     BonusStatBundle statBundle = new BonusStatBundle(m_bsbName);
 
-                    float val = KingUtil.PercentToMult(10) * m_zenkaiBoostCounter;
-                    statBundle.AddBonusStat("damage", true, val);
-                    statBundle.AddBonusStat("armor", true, val);
-                    statBundle.AddBonusStat("attackSpeed", true, val);
-                    statBundle.AddBonusStat("moveSpeed", true, val);
-                    statBundle.AddBonusStat("regen", true, val);
+                    float statBonus = KingUtil.PercentToMult(10) * m_zenkaiBoostCounter;
+                    statBundle.AddBonusStat("damage", true, statBonus);
+                    statBundle.AddBonusStat("armor", true, statBonus);
+                    statBundle.AddBonusStat("attackSpeed", true, statBonus);
+                    statBundle.AddBonusStat("moveSpeed", true, statBonus);
+                    statBundle.AddBonusStat("regen", true, statBonus);
 
                     GetComponent<BonusStatHandler>().AddBonusStatBundle(statBundle);
                 }
