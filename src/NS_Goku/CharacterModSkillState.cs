@@ -249,7 +249,7 @@ namespace NS_Goku
             base.characterMotor.moveDirection = this.moveVector;
             _ = base.isGrounded;
 
-            base.characterDirection.moveVector = (bool)characterBody && characterBody.shouldAim ? this.aimDirection : this.moveVector;
+            base.characterDirection.moveVector = characterBody && characterBody.shouldAim ? this.aimDirection : this.moveVector;
             if (base.isAuthority)
             {
                 if (allowJump)
@@ -281,7 +281,7 @@ namespace NS_Goku
 
         private void MainStateProcessJump()
         {
-            if (characterMotor != null && jumpInputReceived && (bool)characterBody && characterMotor.jumpCount < characterBody.maxJumpCount)
+            if (characterMotor != null && jumpInputReceived && characterBody && characterMotor.jumpCount < characterBody.maxJumpCount)
             {
                 int itemCount = characterBody.inventory.GetItemCount(ItemIndex.JumpBoost);
                 float horizontalBonus = 1f;
@@ -293,7 +293,7 @@ namespace NS_Goku
                 }
                 else if (itemCount > 0f && characterBody.isSprinting)
                 {
-                    float jumpBoostTime = Mathf.Sqrt(10f * (float)itemCount / (characterBody.acceleration * characterMotor.airControl));
+                    float jumpBoostTime = Mathf.Sqrt(10f * itemCount / (characterBody.acceleration * characterMotor.airControl));
                     float moveSpeedTime = characterBody.moveSpeed / (characterBody.acceleration * characterMotor.airControl);
                     horizontalBonus = (jumpBoostTime + moveSpeedTime) / moveSpeedTime;
                 }

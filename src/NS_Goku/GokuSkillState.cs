@@ -253,7 +253,7 @@ namespace NS_Goku
         {
             characterMotor.moveDirection = moveVector;
             bool motorIsGrounded = isGrounded;
-            characterDirection.moveVector = ((bool)characterBody && characterBody.shouldAim) ? aimDirection : moveVector;
+            characterDirection.moveVector = (characterBody && characterBody.shouldAim) ? aimDirection : moveVector;
             if (isAuthority)
             {
                 MainStateProcessJump();
@@ -294,7 +294,7 @@ namespace NS_Goku
                 }
                 else if (itemCount > 0.0f && characterBody.isSprinting)
                 {
-                    float jumpBoostTime = Mathf.Sqrt(10f * (float)itemCount / (characterBody.acceleration * characterMotor.airControl));
+                    float jumpBoostTime = Mathf.Sqrt(10f * itemCount / (characterBody.acceleration * characterMotor.airControl));
                     float moveSpeedTime = characterBody.moveSpeed / (characterBody.acceleration * characterMotor.airControl);
                     horizontalBonus = (jumpBoostTime + moveSpeedTime) / moveSpeedTime;
                 }
