@@ -216,9 +216,7 @@ namespace NS_Goku
 
             CharacterMainPlugin.NetServerRequestAnimFloat.Invoke(netFloatContainer, m_thisUser);
 
-            float duration = base.characterDirection.modelAnimator.runtimeAnimatorController.animationClips.Where(x => x.name.ToLower().Equals(clipName.ToLower())).First().length / speed;
-
-            return duration;
+            return base.characterDirection.modelAnimator.runtimeAnimatorController.animationClips.Where(x => x.name.ToLower().Equals(clipName.ToLower())).First().length / speed;
         }
 
         protected void ProcessMainStateMovement(bool allowJump = true)
@@ -247,7 +245,6 @@ namespace NS_Goku
         private void MainStateHandleMovements(bool allowJump = true)
         {
             base.characterMotor.moveDirection = this.moveVector;
-            _ = base.isGrounded;
 
             base.characterDirection.moveVector = characterBody && characterBody.shouldAim ? this.aimDirection : this.moveVector;
             if (base.isAuthority)

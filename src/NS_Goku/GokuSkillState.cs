@@ -252,7 +252,6 @@ namespace NS_Goku
         private void MainStateHandleMovements()
         {
             characterMotor.moveDirection = moveVector;
-            bool motorIsGrounded = isGrounded;
             characterDirection.moveVector = (characterBody && characterBody.shouldAim) ? aimDirection : moveVector;
             if (isAuthority)
             {
