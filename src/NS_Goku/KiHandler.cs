@@ -14,9 +14,9 @@ namespace NS_Goku
 
         private float[] m_bonusKiSkillArray = { 1.0f, 10f, 15f, 30.0f };
 
-        private float m_maxKi = 100f;
+        private float m_maxKi = m_baseMaxKi;
         private float m_currentKi;
-        private float m_kiRegenPerSec = 1f;
+        private float m_kiRegenPerSec = m_baseKiRegenPerSec;
 
         private const float m_baseMaxKi = 100;
         private const float m_addMaxKiPerLevel = 25f;
