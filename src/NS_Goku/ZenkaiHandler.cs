@@ -12,9 +12,9 @@ namespace NS_Goku
         private Vector2 m_zenkaiIconScaledSize = Vector2.zero;
         private Vector2 m_zenkaiCounterScaledPosition = Vector2.zero;
 
-        private readonly Vector2 m_zenkaiIconPercentPosition = new Vector3(0.282f, 0.8958f);
-        private readonly Vector2 m_zenkaiIconPercentSize = new Vector3(0.0500f, 0f);
-        private readonly Vector2 m_zenkaiCounterPercentPosition = new Vector3(0.282f, 0.9300f);
+        private readonly Vector2 m_zenkaiIconPercentPosition = new Vector2(0.282f, 0.8958f);
+        private readonly Vector2 m_zenkaiIconPercentSize = new Vector2(0.0500f, 0f);
+        private readonly Vector2 m_zenkaiCounterPercentPosition = new Vector2(0.282f, 0.9300f);
         private const string m_bsbName = "ZenkaiBoost";
         public static int GetZenkaiBoostCounter()
         {
