@@ -346,7 +346,7 @@ namespace NS_Goku
                             var keyHeld = Input.GetKey(CharacterMainPlugin.Input_UniqueDownKey);
                             var keyDown = Input.GetKeyDown(CharacterMainPlugin.Input_UniqueDownKey);
 
-                            var specialSkillSlot = skillLocator.FindSkillByFamilyName(CharacterMainPlugin.CharacterFamilyNames[5]);
+                            var specialSkillSlot = skillLocator.FindSkillByFamilyName(CharacterMainPlugin.CharacterFamilyNames[CharacterMainPlugin.UniqueSkillFamilyIndex]);
                             retValue |= CharacterMainPlugin.MainStatePerformInput_HandleSkill(specialSkillSlot, keyHeld, keyDown);
                         }
                     }
@@ -1265,7 +1265,7 @@ namespace NS_Goku
         public static MiniRpcLib.Action.IRpcAction<SpiritBombDataContainer> NetServerSpiritBombData = null;
         public static MiniRpcLib.Action.IRpcAction<SpiritBombDataContainer> NetClientSpiritBombData = null;
 
-        public static string[] CharacterFamilyNames = new string[6];
+        public static string[] CharacterFamilyNames = new string[NumOfSkillFamilies];
 
         #region A2.5 - Networking Functions
         private void RegisterNetworking()
@@ -1568,8 +1568,8 @@ namespace NS_Goku
             CharacterFamilyNames[1] = "GokuSecondarySkillFamily";
             CharacterFamilyNames[2] = "GokuUtilitySkillFamily";
             CharacterFamilyNames[3] = "GokuSpecialSkillFamily";
-            CharacterFamilyNames[4] = "GokuBonusSkillFamily";
-            CharacterFamilyNames[5] = "GokuUniqueSkillFamily";
+            CharacterFamilyNames[BonusSkillFamilyIndex] = "GokuBonusSkillFamily";
+            CharacterFamilyNames[UniqueSkillFamilyIndex] = "GokuUniqueSkillFamily";
 
             #region Passive
             //Register Passive
@@ -1622,7 +1622,7 @@ namespace NS_Goku
 
             #region Other Skills
             //Bonus skill family, not part of the loadout
-            SkillFamily BonusSkillFamily_SephPrefab = CreateSkillFamily(1, null, CharacterFamilyNames[4]);
+            SkillFamily BonusSkillFamily_SephPrefab = CreateSkillFamily(1, null, CharacterFamilyNames[BonusSkillFamilyIndex]);
             Register_SpiritbombExplodeSkill(BonusSkillFamily_SephPrefab, 0);
 
             //Add the Spirit Bomb Explode GenericSkill to the BodyPrefab
@@ -1636,7 +1636,7 @@ namespace NS_Goku
             if (CharacterMainPlugin.ENABLE_UNIQUE_SKILLS)
             {
                 /// Unique Skill
-                SkillFamily TempSkillFamily_SephPrefab = CreateSkillFamily(8, null, CharacterFamilyNames[5]);
+                SkillFamily TempSkillFamily_SephPrefab = CreateSkillFamily(8, null, CharacterFamilyNames[UniqueSkillFamilyIndex]);
 
                 GenericSkill tempSkillSlot = sephPrefab.AddComponent<GenericSkill>();
                 Reflection.SetFieldValue(tempSkillSlot, "_skillFamily", TempSkillFamily_SephPrefab);
