@@ -1759,7 +1759,7 @@ namespace NS_Goku
             var skillDef = CreateNewModdedSkillDef(typeof(InstantTransmissionSkill), "Instant Transmission", InstantTransmissionSkill.GetSkillDescription(),
                 Assets.UtilitySkillIcon,
                 true,
-                25f);
+                InstantTransmissionSkill.BaseKiCost);
             AddSkillToSkillFamily(skillFamily, skillVariantIdx, skillDef);
         }
         void Register_KamehamehaSkill(SkillFamily skillFamily, int skillVariantIdx)
@@ -1767,7 +1767,7 @@ namespace NS_Goku
             var skillDef = CreateNewModdedSkillDef(typeof(KamehamehaSkill), "Kamehameha", KamehamehaSkill.GetSkillDescription(),
                 Assets.KamehamehaSkillIcon,
                 true,
-                30f);
+                KamehamehaSkill.BaseKiCost);
             AddSkillToSkillFamily(skillFamily, skillVariantIdx, skillDef);
         }
         void Register_SpiritbombSkill(SkillFamily skillFamily, int skillVariantIdx)
@@ -1775,7 +1775,7 @@ namespace NS_Goku
             var skillDef = CreateNewModdedSkillDef(typeof(SpiritbombSkill), "Spirit Bomb", SpiritbombSkill.GetSkillDescription(),
                 Assets.SpiritBombIcon,
                 true,
-                60f);
+                SpiritbombSkill.BaseKiCost);
             AddSkillToSkillFamily(skillFamily, skillVariantIdx, skillDef);
         }
         void Register_SpiritbombExplodeSkill(SkillFamily skillFamily, int skillVariantIdx)
@@ -1783,7 +1783,7 @@ namespace NS_Goku
             var skillDef = CreateNewModdedSkillDef(typeof(SpiritbombExplodeSkill), "Spirit Bomb Explode", SpiritbombExplodeSkill.GetSkillDescription(),
                 Assets.SpiritbombExplodeIcon,
                 true,
-                60f);
+                SpiritbombExplodeSkill.BaseKiCost);
             AddSkillToSkillFamily(skillFamily, skillVariantIdx, skillDef);
         }
         void Register_AngryKamehamehaSkill(SkillFamily skillFamily, int skillVariantIdx)
@@ -1823,7 +1823,7 @@ namespace NS_Goku
             var skillDef = CreateNewModdedSkillDef(typeof(GodFistKamehamehaSkill), GodFistKamehamehaSkill.SkillName, GodFistKamehamehaSkill.GetSkillDescription(),
                 Assets.GodFistKamehamehaSkillIcon,
                 true,
-                300f);
+                GodFistKamehamehaSkill.BaseKiCost);
             AddSkillToSkillFamily(skillFamily, skillVariantIdx, skillDef);
         }
         void Register_GodlyDisplaySkill(SkillFamily skillFamily, int skillVariantIdx)
@@ -1839,7 +1839,7 @@ namespace NS_Goku
             var skillDef = CreateNewModdedSkillDef(typeof(KamehamehaX10Skill), "Kamehameha x10", KamehamehaX10Skill.GetSkillDescription(),
                 Assets.KamehamehaX10SkillIcon,
                 true,
-                60f);
+                KamehamehaX10Skill.BaseKiCost);
             AddSkillToSkillFamily(skillFamily, skillVariantIdx, skillDef);
         }
         void Register_BlackKamehamehaSkill(SkillFamily skillFamily, int skillVariantIdx)
@@ -1847,7 +1847,7 @@ namespace NS_Goku
             var skillDef = CreateNewModdedSkillDef(typeof(BlackKamehamehaSkill), "Black Kamehameha", BlackKamehamehaSkill.GetSkillDescription(),
                 Assets.BlackKamehamehaSkillIcon,
                 true,
-                70f);
+                BlackKamehamehaSkill.BaseKiCost);
             AddSkillToSkillFamily(skillFamily, skillVariantIdx, skillDef);
         }
 
