@@ -439,7 +439,7 @@ namespace NS_Goku
             {
 
 
-                if (self.body != null && !self.body.HasBuff((BuffIndex)CustomBuffs.PoweringUp_BuffIndex) && !self.body.HasBuff((BuffIndex)BuffIndex.DeathMark))
+                if (self.body != null && !self.body.HasBuff((BuffIndex)CustomBuffs.PoweringUp_BuffIndex) && !self.body.HasBuff(BuffIndex.DeathMark))
                 {
                     //Bypass dodge if damage hits a special damage type, used for KiDash
                     if (damageInfo != null && damageInfo.damageType.HasFlag((DamageType)DamageTypes.NoDodge))
@@ -1538,7 +1538,7 @@ namespace NS_Goku
                 {
                     if (!string.IsNullOrEmpty(m_gokuUIHeader.headerName))
                     {
-                        var headerObject = (m_gokuUIHeader.headerButton).gameObject;
+                        var headerObject = m_gokuUIHeader.headerButton.gameObject;
                         var gokuHeaderButton = headerObject.GetComponent<HGButton>();
                         var gokuHeaderButtonText = headerObject.transform.Find("ButtonText").GetComponent<HGTextMeshProUGUI>();
                         headerObject.GetComponent<LanguageTextMeshController>().token = m_gokuUIHeader_NAME;
@@ -1551,7 +1551,7 @@ namespace NS_Goku
                 {
                     if (!string.IsNullOrEmpty(m_gokuUIHeader.headerName))
                     {
-                        var headerObject = (m_gokuUIHeader.headerButton).gameObject;
+                        var headerObject = m_gokuUIHeader.headerButton.gameObject;
                         var gokuHeaderButtonText = headerObject.GetComponent<LanguageTextMeshController>().token = "Overview";
                     }
 
@@ -1658,7 +1658,7 @@ namespace NS_Goku
         {
             var skillFamilyCreated = ScriptableObject.CreateInstance<SkillFamily>();
             skillFamilyCreated.defaultVariantIndex = 0;
-            ((ScriptableObject)skillFamilyCreated).name = familyName;
+            skillFamilyCreated.name = familyName;
             skillFamilyCreated.variants = new SkillFamily.Variant[numSkills];
 
             LoadoutAPI.AddSkillFamily(skillFamilyCreated);
