@@ -1552,7 +1552,7 @@ namespace NS_Goku
                     if (!string.IsNullOrEmpty(m_gokuUIHeader.headerName))
                     {
                         var headerObject = m_gokuUIHeader.headerButton.gameObject;
-                        var gokuHeaderButtonText = headerObject.GetComponent<LanguageTextMeshController>().token = "Overview";
+                        headerObject.GetComponent<LanguageTextMeshController>().token = "Overview";
                     }
 
                     CharacterMainPlugin.ShowTrainingUI = false;
@@ -1901,8 +1901,7 @@ namespace NS_Goku
         }
         public static GameObject SpawnGO(GameObject fx, Vector3 pos, Quaternion rotation)
         {
-            var gameObject = UnityEngine.Object.Instantiate<GameObject>(fx, pos, rotation);
-            return gameObject;
+            return UnityEngine.Object.Instantiate<GameObject>(fx, pos, rotation);
         }
 
         //Wwise Sound code
