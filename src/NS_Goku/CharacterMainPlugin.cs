@@ -605,7 +605,7 @@ namespace NS_Goku
             {
                 foreach (NetworkUser networkUser in NetworkUser.readOnlyInstancesList)
                 {
-                    if ((!(arg1 != null)) || (!(arg1.netId == networkUser.netId)))
+                    if (arg1 == null || arg1.netId != networkUser.netId)
                     {
                         NetClientRequestAnimBool.Invoke(arg2, networkUser);
                     }
@@ -630,7 +630,7 @@ namespace NS_Goku
             {
                 foreach (NetworkUser networkUser in NetworkUser.readOnlyInstancesList)
                 {
-                    if ((!(arg1 != null)) || (!(arg1.netId == networkUser.netId)))
+                    if (arg1 == null || arg1.netId != networkUser.netId)
                     {
                         NetClientRequestAnimFloat.Invoke(arg2, networkUser);
                     }
@@ -655,7 +655,7 @@ namespace NS_Goku
             {
                 foreach (NetworkUser networkUser in NetworkUser.readOnlyInstancesList)
                 {
-                    if ((!(arg1 != null)) || (!(arg1.netId == networkUser.netId)))
+                    if (arg1 == null || arg1.netId != networkUser.netId)
                     {
                         NetClientRequestAnimTrigger.Invoke(arg2, networkUser);
                     }
@@ -688,7 +688,7 @@ namespace NS_Goku
             {
                 foreach (NetworkUser networkUser in NetworkUser.readOnlyInstancesList)
                 {
-                    if ((!(arg1 != null)) || (!(arg1.netId == networkUser.netId)))
+                    if (arg1 == null || arg1.netId != networkUser.netId)
                     {
                         NetClientRequestAnimatorPlayAnimation.Invoke(arg2, networkUser);
                     }
@@ -712,7 +712,7 @@ namespace NS_Goku
             {
                 foreach (NetworkUser networkUser in NetworkUser.readOnlyInstancesList)
                 {
-                    if ((!(arg1 != null)) || (!(arg1.netId == networkUser.netId)))
+                    if (arg1 == null || arg1.netId != networkUser.netId)
                     {
                         NetClientRequestGameObjectSpawn.Invoke(arg2, networkUser);
                     }
@@ -742,7 +742,7 @@ namespace NS_Goku
             {
                 foreach (NetworkUser networkUser in NetworkUser.readOnlyInstancesList)
                 {
-                    if ((!(arg1 != null)) || (!(arg1.netId == networkUser.netId)))
+                    if (arg1 == null || arg1.netId != networkUser.netId)
                     {
                         NetClientBodyChangeMain.Invoke(arg2, networkUser);
                     }
@@ -766,7 +766,7 @@ namespace NS_Goku
             {
                 foreach (NetworkUser networkUser in NetworkUser.readOnlyInstancesList)
                 {
-                    if ((!(arg1 != null)) || (!(arg1.netId == networkUser.netId)))
+                    if (arg1 == null || arg1.netId != networkUser.netId)
                     {
                         NetClientBodyChangeKaioken.Invoke(arg2, networkUser);
                     }
@@ -790,7 +790,7 @@ namespace NS_Goku
             {
                 foreach (NetworkUser networkUser in NetworkUser.readOnlyInstancesList)
                 {
-                    if ((!(arg1 != null)) || (!(arg1.netId == networkUser.netId)))
+                    if (arg1 == null || arg1.netId != networkUser.netId)
                     {
                         NetClientTransformationAura.Invoke(arg2, networkUser);
                     }
