@@ -580,148 +580,148 @@ namespace NS_Goku
 
         #region A1.A - Network Functions
         [Server]
-        private void RPCHandleServerDamage(RoR2.NetworkUser arg1, ServerDamageContainer arg2)
+        private void RPCHandleServerDamage(RoR2.NetworkUser sender, ServerDamageContainer message)
         {
             try
             {
-                arg2.DealDamage();
+                message.DealDamage();
             }
             catch (Exception) { }
         }
         [Server]
-        private void RPCHandleServerBuff(RoR2.NetworkUser arg1, ServerBuffContainer arg2)
+        private void RPCHandleServerBuff(RoR2.NetworkUser sender, ServerBuffContainer message)
         {
             try
             {
-                arg2.Execute();
+                message.Execute();
             }
             catch (Exception) { }
         }
 
         [Server]
-        private void RPCHandleServerAnimBool(RoR2.NetworkUser arg1, ClientAnimatorBoolContainer arg2)
+        private void RPCHandleServerAnimBool(RoR2.NetworkUser sender, ClientAnimatorBoolContainer message)
         {
             try
             {
                 foreach (NetworkUser networkUser in NetworkUser.readOnlyInstancesList)
                 {
-                    if (arg1 == null || arg1.netId != networkUser.netId)
+                    if (sender == null || sender.netId != networkUser.netId)
                     {
-                        NetClientRequestAnimBool.Invoke(arg2, networkUser);
+                        NetClientRequestAnimBool.Invoke(message, networkUser);
                     }
                 }
             }
             catch (Exception) { }
         }
         [Client]
-        private void RPCHandleClientAnimBool(RoR2.NetworkUser arg1, ClientAnimatorBoolContainer arg2)
+        private void RPCHandleClientAnimBool(RoR2.NetworkUser user, ClientAnimatorBoolContainer message)
         {
             try
             {
-                arg2.Execute();
+                message.Execute();
             }
             catch (Exception) { }
         }
 
         [Server]
-        private void RPCHandleServerAnimFloat(RoR2.NetworkUser arg1, ClientAnimatorFloatContainer arg2)
+        private void RPCHandleServerAnimFloat(RoR2.NetworkUser sender, ClientAnimatorFloatContainer message)
         {
             try
             {
                 foreach (NetworkUser networkUser in NetworkUser.readOnlyInstancesList)
                 {
-                    if (arg1 == null || arg1.netId != networkUser.netId)
+                    if (sender == null || sender.netId != networkUser.netId)
                     {
-                        NetClientRequestAnimFloat.Invoke(arg2, networkUser);
+                        NetClientRequestAnimFloat.Invoke(message, networkUser);
                     }
                 }
             }
             catch (Exception) { }
         }
         [Client]
-        private void RPCHandleClientAnimFloat(RoR2.NetworkUser arg1, ClientAnimatorFloatContainer arg2)
+        private void RPCHandleClientAnimFloat(RoR2.NetworkUser user, ClientAnimatorFloatContainer message)
         {
             try
             {
-                arg2.Execute();
+                message.Execute();
             }
             catch (Exception) { }
         }
 
         [Server]
-        private void RPCHandleServerAnimTrigger(RoR2.NetworkUser arg1, ClientAnimatorTriggerContainer arg2)
+        private void RPCHandleServerAnimTrigger(RoR2.NetworkUser sender, ClientAnimatorTriggerContainer message)
         {
             try
             {
                 foreach (NetworkUser networkUser in NetworkUser.readOnlyInstancesList)
                 {
-                    if (arg1 == null || arg1.netId != networkUser.netId)
+                    if (sender == null || sender.netId != networkUser.netId)
                     {
-                        NetClientRequestAnimTrigger.Invoke(arg2, networkUser);
+                        NetClientRequestAnimTrigger.Invoke(message, networkUser);
                     }
                 }
             }
             catch (Exception) { }
         }
         [Client]
-        private void RPCHandleClientAnimTrigger(RoR2.NetworkUser arg1, ClientAnimatorTriggerContainer arg2)
+        private void RPCHandleClientAnimTrigger(RoR2.NetworkUser user, ClientAnimatorTriggerContainer message)
         {
             try
             {
-                arg2.Execute();
+                message.Execute();
             }
             catch (Exception) { }
         }
         [Client]
-        private void RPCHandleClientAnimatorPlayAnimation(RoR2.NetworkUser arg1, AnimatorPlayAnimationContainer arg2)
+        private void RPCHandleClientAnimatorPlayAnimation(RoR2.NetworkUser user, AnimatorPlayAnimationContainer message)
         {
             try
             {
-                arg2.Execute();
+                message.Execute();
             }
             catch (Exception) { }
         }
         [Server]
-        private void RPCHandleServerAnimatorPlayAnimation(RoR2.NetworkUser arg1, AnimatorPlayAnimationContainer arg2)
+        private void RPCHandleServerAnimatorPlayAnimation(RoR2.NetworkUser sender, AnimatorPlayAnimationContainer message)
         {
             try
             {
                 foreach (NetworkUser networkUser in NetworkUser.readOnlyInstancesList)
                 {
-                    if (arg1 == null || arg1.netId != networkUser.netId)
+                    if (sender == null || sender.netId != networkUser.netId)
                     {
-                        NetClientRequestAnimatorPlayAnimation.Invoke(arg2, networkUser);
+                        NetClientRequestAnimatorPlayAnimation.Invoke(message, networkUser);
                     }
                 }
             }
             catch (Exception) { }
         }
         [Client]
-        private void RPCHandleClientGameObjectSpawn(RoR2.NetworkUser arg1, GameObjectSpawnContainer arg2)
+        private void RPCHandleClientGameObjectSpawn(RoR2.NetworkUser user, GameObjectSpawnContainer message)
         {
             try
             {
-                arg2.Execute();
+                message.Execute();
             }
             catch (Exception) { }
         }
         [Server]
-        private void RPCHandleServerGameObjectSpawn(RoR2.NetworkUser arg1, GameObjectSpawnContainer arg2)
+        private void RPCHandleServerGameObjectSpawn(RoR2.NetworkUser sender, GameObjectSpawnContainer message)
         {
             try
             {
                 foreach (NetworkUser networkUser in NetworkUser.readOnlyInstancesList)
                 {
-                    if (arg1 == null || arg1.netId != networkUser.netId)
+                    if (sender == null || sender.netId != networkUser.netId)
                     {
-                        NetClientRequestGameObjectSpawn.Invoke(arg2, networkUser);
+                        NetClientRequestGameObjectSpawn.Invoke(message, networkUser);
                     }
                 }
             }
             catch (Exception) { }
         }
         [Client]
-        private void RPCHandleClientBodyChangeMain(RoR2.NetworkUser arg1, BodyChangeMainContainer arg2)
+        private void RPCHandleClientBodyChangeMain(RoR2.NetworkUser user, BodyChangeMainContainer message)
         {
             if (RoR2Application.isInSinglePlayer)
             {
@@ -731,68 +731,68 @@ namespace NS_Goku
             try
             {
                 DebugLog("RPCHandleClientBodyChangeMain");
-                arg2.Execute();
+                message.Execute();
             }
             catch (Exception) { }
         }
         [Server]
-        private void RPCHandleServerBodyChangeMain(RoR2.NetworkUser arg1, BodyChangeMainContainer arg2)
+        private void RPCHandleServerBodyChangeMain(RoR2.NetworkUser sender, BodyChangeMainContainer message)
         {
             try
             {
                 foreach (NetworkUser networkUser in NetworkUser.readOnlyInstancesList)
                 {
-                    if (arg1 == null || arg1.netId != networkUser.netId)
+                    if (sender == null || sender.netId != networkUser.netId)
                     {
-                        NetClientBodyChangeMain.Invoke(arg2, networkUser);
+                        NetClientBodyChangeMain.Invoke(message, networkUser);
                     }
                 }
             }
             catch (Exception) { }
         }
         [Client]
-        private void RPCHandleClientBodyChangeKaioken(RoR2.NetworkUser arg1, BodyChangeKaiokenContainer arg2)
+        private void RPCHandleClientBodyChangeKaioken(RoR2.NetworkUser user, BodyChangeKaiokenContainer message)
         {
             try
             {
-                arg2.Execute();
+                message.Execute();
             }
             catch (Exception) { }
         }
         [Server]
-        private void RPCHandleServerBodyChangeKaioken(RoR2.NetworkUser arg1, BodyChangeKaiokenContainer arg2)
+        private void RPCHandleServerBodyChangeKaioken(RoR2.NetworkUser sender, BodyChangeKaiokenContainer message)
         {
             try
             {
                 foreach (NetworkUser networkUser in NetworkUser.readOnlyInstancesList)
                 {
-                    if (arg1 == null || arg1.netId != networkUser.netId)
+                    if (sender == null || sender.netId != networkUser.netId)
                     {
-                        NetClientBodyChangeKaioken.Invoke(arg2, networkUser);
+                        NetClientBodyChangeKaioken.Invoke(message, networkUser);
                     }
                 }
             }
             catch (Exception) { }
         }
         [Client]
-        private void RPCHandleClientTransformationAura(RoR2.NetworkUser arg1, TransformationAuraContainer arg2)
+        private void RPCHandleClientTransformationAura(RoR2.NetworkUser user, TransformationAuraContainer message)
         {
             try
             {
-                arg2.Execute();
+                message.Execute();
             }
             catch (Exception) { }
         }
         [Server]
-        private void RPCHandleServerTransformationAura(RoR2.NetworkUser arg1, TransformationAuraContainer arg2)
+        private void RPCHandleServerTransformationAura(RoR2.NetworkUser sender, TransformationAuraContainer message)
         {
             try
             {
                 foreach (NetworkUser networkUser in NetworkUser.readOnlyInstancesList)
                 {
-                    if (arg1 == null || arg1.netId != networkUser.netId)
+                    if (sender == null || sender.netId != networkUser.netId)
                     {
-                        NetClientTransformationAura.Invoke(arg2, networkUser);
+                        NetClientTransformationAura.Invoke(message, networkUser);
                     }
                 }
             }
@@ -800,22 +800,22 @@ namespace NS_Goku
         }
 
         [Client]
-        private void RPCHandleClientSpiritBombData(RoR2.NetworkUser arg1, SpiritBombDataContainer arg2)
+        private void RPCHandleClientSpiritBombData(RoR2.NetworkUser user, SpiritBombDataContainer message)
         {
             try
             {
-                arg2.Execute();
+                message.Execute();
             }
             catch (Exception) { }
         }
         [Server]
-        private void RPCHandleServerSpiritBombData(RoR2.NetworkUser arg1, SpiritBombDataContainer arg2)
+        private void RPCHandleServerSpiritBombData(RoR2.NetworkUser sender, SpiritBombDataContainer message)
         {
             try
             {
                 foreach (NetworkUser networkUser in NetworkUser.readOnlyInstancesList)
                 {
-                    NetClientSpiritBombData.Invoke(arg2, networkUser);
+                    NetClientSpiritBombData.Invoke(message, networkUser);
                 }
             }
             catch (Exception) { }
