@@ -271,15 +271,15 @@ namespace NS_Goku
             Type rowType = R2API.Utils.Reflection.GetNestedTypeCached(typeof(LoadoutPanelController), "Row");
             object rows = self.GetType().GetField("rows", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(self);
 
-            CharacterBody component = BodyCatalog.GetBodyPrefabBodyComponent(currentDisplayData.bodyIndex);
-            if (component != null)
+            CharacterBody characterBody = BodyCatalog.GetBodyPrefabBodyComponent(currentDisplayData.bodyIndex);
+            if (characterBody != null)
             {
-                List<GenericSkill> genericSkills = GetComponentsCache<GenericSkill>.GetGameObjectComponents(component.gameObject);
+                List<GenericSkill> genericSkills = GetComponentsCache<GenericSkill>.GetGameObjectComponents(characterBody.gameObject);
                 for (int i = 0; i < 4; i++)
                 {
                     GenericSkill skillSlot = genericSkills[i];
-                    object value = rowType.GetMethod("FromSkillSlot", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).Invoke("FromSkillSlot", new object[] { self, currentDisplayData.bodyIndex, i, skillSlot });
-                    (rows as IList).Add(value);
+                    object row = rowType.GetMethod("FromSkillSlot", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).Invoke("FromSkillSlot", new object[] { self, currentDisplayData.bodyIndex, i, skillSlot });
+                    (rows as IList).Add(row);
                 }
             }
         }
