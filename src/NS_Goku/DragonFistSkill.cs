@@ -57,10 +57,10 @@ namespace NS_Goku
                 m_calculatedVelocity = (m_startingDirection * Mathf.Max(MovementMult, base.characterBody.moveSpeed));
                 base.characterDirection.forward = m_calculatedVelocity.normalized;
 
-                Vector3 normalized = Vector3.Cross(Vector3.up, m_startingDirection);
-                Vector3 axis = normalized.normalized;
-                Vector3 vector = Quaternion.AngleAxis(90f, axis) * m_startingDirection;
-                m_characterModelSwap.SetHipRotationVector(vector, m_startingDirection.y < 0f);
+                Vector3 crossDirection = Vector3.Cross(Vector3.up, m_startingDirection);
+                Vector3 axis = crossDirection.normalized;
+                Vector3 hipRotationVector = Quaternion.AngleAxis(90f, axis) * m_startingDirection;
+                m_characterModelSwap.SetHipRotationVector(hipRotationVector, m_startingDirection.y < 0f);
 
                 base.characterMotor.Motor.ForceUnground();
                 var w = new Wave();
@@ -165,8 +165,8 @@ namespace NS_Goku
                             {
                                 m_endingSkill = true;
                                 
-                                ParticleSystem[] sys = m_fx.GetComponentsInChildren<ParticleSystem>();
-                                foreach (ParticleSystem p in sys)
+                                ParticleSystem[] particleSystems = m_fx.GetComponentsInChildren<ParticleSystem>();
+                                foreach (ParticleSystem p in particleSystems)
                                 {
                                     p.Stop(true, ParticleSystemStopBehavior.StopEmitting);
                                 }
@@ -249,10 +249,10 @@ namespace NS_Goku
             return Physics.OverlapSphere(position, radius, LayerIndex.entityPrecise.mask);
         }
 
-        private bool ColliderDamage(Collider[] array, float damageMulti, float coeff)
+        private bool ColliderDamage(Collider[] colliders, float damageMulti, float coeff)
         {
             bool result = false;
-            IEnumerable<Collider> enumerable = array.Where((Collider x) => x.GetComponent<HurtBox>() != null);
+            IEnumerable<Collider> enumerable = colliders.Where((Collider x) => x.GetComponent<HurtBox>() != null);
             foreach (Collider collider in enumerable)
             {
                 HurtBox component = collider.GetComponentInChildren<HurtBox>();

@@ -48,8 +48,8 @@ namespace NS_Goku
                 return;
             }
 
-            Vector3 vector = inputBank.moveVector;
-            float num = this.characterBody.moveSpeed * 1.5f;
+            Vector3 flightDirection = inputBank.moveVector;
+            float flightSpeed = this.characterBody.moveSpeed * 1.5f;
             bool hasDashed = false;
             bool isMoving = false;
             bool movingBackward = Vector3.Dot(GetAimRayDirectionXZ(), inputBank.moveVector) < -0.1f;
@@ -61,12 +61,12 @@ namespace NS_Goku
 
             base.characterMotor.Motor.ForceUnground();
 
-            if (vector != Vector3.zero)
+            if (flightDirection != Vector3.zero)
             {
-                vector += new Vector3(0, GetAimRayDirection().y * (movingBackward ? -1.0f : 1.0f), 0);
+                flightDirection += new Vector3(0, GetAimRayDirection().y * (movingBackward ? -1.0f : 1.0f), 0);
             }
 
-            Vector3 targetVelocity = vector * num;
+            Vector3 targetVelocity = flightDirection * flightSpeed;
 
             if (base.inputBank.sprint.justPressed)
             {
@@ -82,28 +82,28 @@ namespace NS_Goku
             targetVelocity.y *= 2;
             base.characterMotor.velocity = Vector3.ClampMagnitude(targetVelocity, 100);
 
-            base.characterDirection.moveVector = vector;
+            base.characterDirection.moveVector = flightDirection;
 
-            if (vector != Vector3.zero)
+            if (flightDirection != Vector3.zero)
             {
-                Vector3 axis = Vector3.Cross(Vector3.up, vector.normalized).normalized;
-                Vector3 hipRotationVector = Quaternion.AngleAxis(90f, axis) * vector.normalized;
+                Vector3 axis = Vector3.Cross(Vector3.up, flightDirection.normalized).normalized;
+                Vector3 hipRotationVector = Quaternion.AngleAxis(90f, axis) * flightDirection.normalized;
 
-                m_characterModelSwap.SetHipRotationVector(hipRotationVector, vector.normalized.y < 0.0f);
+                m_characterModelSwap.SetHipRotationVector(hipRotationVector, flightDirection.normalized.y < 0.0f);
             }
             else
             {
                 m_characterModelSwap.SetHipRotationVector(Vector3.zero, false);
             }
 
-            if (m_currentFlightFX != null && vector != Vector3.zero)
+            if (m_currentFlightFX != null && flightDirection != Vector3.zero)
             {
-                Vector3 fxDir = vector.normalized * 2;
+                Vector3 fxDir = flightDirection.normalized * 2;
                 m_currentFlightFX.transform.position = transform.position + fxDir + new Vector3(0, 0.25f, 0);
                 m_currentFlightFX.transform.rotation = Quaternion.LookRotation(fxDir, Vector3.up);
             }
 
-            if (vector != Vector3.zero)
+            if (flightDirection != Vector3.zero)
             {
                 if (!IsCurrentAnimationStateRunning(m_flightForward_animStateName, 0)
                     && !IsCurrentlyTransitioningState(0))
@@ -206,11 +206,11 @@ namespace NS_Goku
             return m_isBoosting;
         }
 
-        private void SetIsBoosting(bool val)
+        private void SetIsBoosting(bool isBoosting)
         {
-            if (m_isBoosting != val)
+            if (m_isBoosting != isBoosting)
             {
-                m_isBoosting = val;
+                m_isBoosting = isBoosting;
                 OnBoostChanged();
             }
         }

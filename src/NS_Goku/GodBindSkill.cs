@@ -147,19 +147,19 @@ namespace NS_Goku
             return Physics.OverlapBox(position, new Vector3(size, size, size * 3.6f), Quaternion.LookRotation(GetAimRayDirection()), LayerIndex.entityPrecise.mask);
         }
 
-        private bool ColliderDamage(Collider[] array, float damageMulti, float coeff)
+        private bool ColliderDamage(Collider[] colliders, float damageMulti, float coeff)
         {
             bool result = false;
-            List<HurtBoxGroup> array2 = new List<HurtBoxGroup>();
-            IEnumerable<Collider> enumerable = array.Where((Collider x) => x.GetComponent<HurtBox>() != null);
+            List<HurtBoxGroup> hitGroups = new List<HurtBoxGroup>();
+            IEnumerable<Collider> enumerable = colliders.Where((Collider x) => x.GetComponent<HurtBox>() != null);
             foreach (Collider collider in enumerable)
             {
                 HurtBox component = collider.GetComponentInChildren<HurtBox>();
-                if (component == null || component.healthComponent == base.healthComponent || array2.Where((HurtBoxGroup x) => x == component.hurtBoxGroup).Count() > 0 || component.teamIndex == teamComponent.teamIndex)
+                if (component == null || component.healthComponent == base.healthComponent || hitGroups.Where((HurtBoxGroup x) => x == component.hurtBoxGroup).Count() > 0 || component.teamIndex == teamComponent.teamIndex)
                 {
                     continue;
                 }
-                array2.Add(component.hurtBoxGroup);
+                hitGroups.Add(component.hurtBoxGroup);
                 var normalDamageInfo = new DamageInfo
                 {
                     damage = damageStat * damageMulti,
@@ -177,7 +177,7 @@ namespace NS_Goku
 
                 result = true;
             }
-            if (array2 == null)
+            if (hitGroups == null)
             {
                 return false;
             }

@@ -202,11 +202,11 @@ namespace NS_Goku
 
         private List<HurtBox> CollectEnemies(float radius)
         {
-            var collection1 = Physics.OverlapSphere(transform.position, radius, LayerIndex.entityPrecise.mask).Where(x => x.GetComponent<HurtBox>());
+            var hurtBoxColliders = Physics.OverlapSphere(transform.position, radius, LayerIndex.entityPrecise.mask).Where(x => x.GetComponent<HurtBox>());
 
             List<HurtBox> hurtList = new List<HurtBox>();
             List<HurtBoxGroup> hurtBoxGroupList = new List<HurtBoxGroup>();
-            foreach (Collider collider in collection1)
+            foreach (Collider collider in hurtBoxColliders)
             {
                 HurtBox hurtBox = collider.GetComponentInChildren<HurtBox>();
                 if (hurtBox == null || hurtBox.healthComponent == healthComponent)

@@ -58,16 +58,16 @@ namespace NS_Goku {
         }
 
         void FireKiblast(bool isRight) {
-            Vector3 centerHandsPosition = isRight ? m_handRightBone.position : m_handLeftBone.position;
-            Quaternion quat = Util.QuaternionSafeLookRotation(GetAimRayDirection());
-            quat = quat * Quaternion.Euler(UnityEngine.Random.Range(-ProjectileSpread, ProjectileSpread), UnityEngine.Random.Range(-ProjectileSpread, ProjectileSpread), UnityEngine.Random.Range(-ProjectileSpread, ProjectileSpread));
+            Vector3 handPosition = isRight ? m_handRightBone.position : m_handLeftBone.position;
+            Quaternion rotation = Util.QuaternionSafeLookRotation(GetAimRayDirection());
+            rotation = rotation * Quaternion.Euler(UnityEngine.Random.Range(-ProjectileSpread, ProjectileSpread), UnityEngine.Random.Range(-ProjectileSpread, ProjectileSpread), UnityEngine.Random.Range(-ProjectileSpread, ProjectileSpread));
 
             int projectileIndex = ProjectileCatalog.FindProjectileIndex(KiblastProjectileName);
             GameObject prefab = ProjectileCatalog.GetProjectilePrefab(projectileIndex);
             if (prefab != null) {
                 ProjectileManager.instance.FireProjectile(prefab, 
-                    centerHandsPosition, 
-                    quat,
+                    handPosition, 
+                    rotation,
                     base.gameObject, 
                     damageStat * SkillDamageMult, 
                     1f,
@@ -83,7 +83,7 @@ namespace NS_Goku {
             aimDir.y = 0f;
             var fxRotation = Quaternion.LookRotation(aimDir, Vector3.up) * Quaternion.Euler(0f, 0f, 0f);
 
-            CharacterMainPlugin.SpawnFX(Assets.KiBlastFireFX, centerHandsPosition, fxRotation, 1f).transform.SetParent(base.transform);
+            CharacterMainPlugin.SpawnFX(Assets.KiBlastFireFX, handPosition, fxRotation, 1f).transform.SetParent(base.transform);
 
             Wave wave = new Wave {
                 amplitude = 0.12f,
@@ -147,12 +147,12 @@ namespace NS_Goku {
                     m_timePerAttack = GetAnimationTime(AnimationName_KiBlastBarrage);
                     m_attackTimer = m_timePerAttack;
 
-                    bool flag = m_targetRotationY == 270f;
+                    bool firedRightLast = m_targetRotationY == 270f;
 
-                    PlayAnimationNetworked(flag ? FireAnimationStateName : FireAnimationStateName2, 0f, 1);
-                    m_targetRotationY = !flag ? 270f : 90f;
+                    PlayAnimationNetworked(firedRightLast ? FireAnimationStateName : FireAnimationStateName2, 0f, 1);
+                    m_targetRotationY = !firedRightLast ? 270f : 90f;
 
-                    FireKiblast(!flag);
+                    FireKiblast(!firedRightLast);
                 }
                 else {
                     m_attackTimer -= Time.deltaTime;

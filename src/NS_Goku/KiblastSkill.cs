@@ -109,17 +109,17 @@ namespace NS_Goku
 
         private void FireKiblast(bool isRight)
         {
-            Vector3 vector = Vector3.zero;
+            Vector3 firePosition = Vector3.zero;
             if (transform.Find("ModelBase") != null)
             {
-                vector = transform.position + new Vector3(0f, 1f, 0f) + base.characterDirection.forward / 2f;
+                firePosition = transform.position + new Vector3(0f, 1f, 0f) + base.characterDirection.forward / 2f;
             }
 
             Quaternion rotation = Util.QuaternionSafeLookRotation(GetAimRayDirection());
             GameObject projectilePrefab = ProjectileCatalog.GetProjectilePrefab(ProjectileCatalog.FindProjectileIndex(KiblastProjectileName));
             if (projectilePrefab != null)
             {
-                ProjectileManager.instance.FireProjectile(projectilePrefab, vector, rotation, base.gameObject, damageStat * kiblastBaseDamageMult, 1f, Util.CheckRoll(critStat, base.characterBody.master), DamageColorIndex.Default, null, kiblastProjectileSpeed);
+                ProjectileManager.instance.FireProjectile(projectilePrefab, firePosition, rotation, base.gameObject, damageStat * kiblastBaseDamageMult, 1f, Util.CheckRoll(critStat, base.characterBody.master), DamageColorIndex.Default, null, kiblastProjectileSpeed);
                 PlaySoundEvent(base.characterBody.gameObject, Sounds.kiblast_fire, 100);
             }
 

@@ -196,17 +196,17 @@ namespace NS_Goku
             return Physics.OverlapSphere(position, radius, LayerIndex.entityPrecise.mask).Where(x => Mathf.Abs(x.ClosestPoint(transform.position).y - transform.position.y) <= maxYDiff).ToArray();
         }
 
-        private bool ColliderDamage(Collider[] array, float damageMulti, float coeff)
+        private bool ColliderDamage(Collider[] colliders, float damageMulti, float coeff)
         {
-            IEnumerable<Collider> source = array.Where((Collider x) => x.GetComponent<HurtBox>() != null);
-            List<HurtBoxGroup> list = new List<HurtBoxGroup>();
+            IEnumerable<Collider> source = colliders.Where((Collider x) => x.GetComponent<HurtBox>() != null);
+            List<HurtBoxGroup> hitGroups = new List<HurtBoxGroup>();
             foreach (Collider item in source)
             {
                 HurtBox hurtBox2 = item.GetComponentInChildren<HurtBox>();
 
-                if (hurtBox2 != null && hurtBox2.healthComponent != base.healthComponent && list.Where((HurtBoxGroup x) => x == hurtBox2.hurtBoxGroup).Count() <= 0 && hurtBox2.teamIndex != base.teamComponent.teamIndex)
+                if (hurtBox2 != null && hurtBox2.healthComponent != base.healthComponent && hitGroups.Where((HurtBoxGroup x) => x == hurtBox2.hurtBoxGroup).Count() <= 0 && hurtBox2.teamIndex != base.teamComponent.teamIndex)
                 {
-                    list.Add(hurtBox2.hurtBoxGroup);
+                    hitGroups.Add(hurtBox2.hurtBoxGroup);
                     
                     var serverDamageContainer = new ServerDamageContainer(new DamageInfo
                     {
@@ -224,12 +224,12 @@ namespace NS_Goku
                 }
             }
 
-            if (list == null)
+            if (hitGroups == null)
             {
                 return false;
             }
 
-            return list.Count > 0;
+            return hitGroups.Count > 0;
         }
 
         public override void OnExit()

@@ -73,7 +73,7 @@ namespace NS_Goku
         {
             if (m_spiritbombHandler.m_currentSpiritBombProjectile != null)
             {
-                float frequency = 400;
+                float shakeRadius = 400;
 
                 Wave wave = new Wave
                 {
@@ -81,7 +81,7 @@ namespace NS_Goku
                     frequency = 180,
                     cycleOffset = 0,
                 };
-                GameObject go = ShakeEmitter.CreateSimpleShakeEmitter(m_spiritbombHandler.m_currentSpiritBombProjectile.transform.position, wave, 1.1f, frequency * m_spiritbombHandler.m_latestScaleValue, false).gameObject;
+                GameObject go = ShakeEmitter.CreateSimpleShakeEmitter(m_spiritbombHandler.m_currentSpiritBombProjectile.transform.position, wave, 1.1f, shakeRadius * m_spiritbombHandler.m_latestScaleValue, false).gameObject;
                 Object.Destroy(go, 5);
             }
         }

@@ -212,19 +212,19 @@ namespace NS_Goku
             return colliders;
         }
 
-        private bool ColliderDamage(Collider[] array, float damageMulti, float coeff)
+        private bool ColliderDamage(Collider[] colliders, float damageMulti, float coeff)
         {
-            IEnumerable<Collider> q = array.Where((Collider x) => x.GetComponent<HurtBox>() != null);
-            List<HurtBoxGroup> list = new List<HurtBoxGroup>();
+            IEnumerable<Collider> q = colliders.Where((Collider x) => x.GetComponent<HurtBox>() != null);
+            List<HurtBoxGroup> hitGroups = new List<HurtBoxGroup>();
             foreach (Collider component in q)
             {
                 HurtBox hurtBox2 = component.GetComponentInChildren<HurtBox>();
-                if (!(hurtBox2 == null) && !(hurtBox2.healthComponent == this.healthComponent) && list.Where((HurtBoxGroup x) => x == hurtBox2.hurtBoxGroup).Count() <= 0 && hurtBox2.teamIndex != this.teamComponent.teamIndex)
+                if (!(hurtBox2 == null) && !(hurtBox2.healthComponent == this.healthComponent) && hitGroups.Where((HurtBoxGroup x) => x == hurtBox2.hurtBoxGroup).Count() <= 0 && hurtBox2.teamIndex != this.teamComponent.teamIndex)
                 {
                     HealthComponent healthComponent = hurtBox2.healthComponent;
-                    list.Add(hurtBox2.hurtBoxGroup);
+                    hitGroups.Add(hurtBox2.hurtBoxGroup);
 
-                    CharacterMainPlugin.ServerDamageContainer navigationDamageClassCont = new CharacterMainPlugin.ServerDamageContainer(
+                    CharacterMainPlugin.ServerDamageContainer serverDamageContainer = new CharacterMainPlugin.ServerDamageContainer(
                         new DamageInfo()
                         {
                             damage = this.damageStat * damageMulti,
@@ -236,17 +236,17 @@ namespace NS_Goku
                         hurtBox2.healthComponent.gameObject
                     );
 
-                    CharacterMainPlugin.NetRequestDoDamage.Invoke(navigationDamageClassCont, null);
+                    CharacterMainPlugin.NetRequestDoDamage.Invoke(serverDamageContainer, null);
 
                     var closestPoint = hurtBox2.collider.ClosestPoint(base.transform.position);
                     CharacterMainPlugin.SpawnFX(Assets.HitFX, closestPoint, Quaternion.identity, 1);
                 }
             }
-            if (list == null)
+            if (hitGroups == null)
             {
                 return false;
             }
-            return list.Count() > 0;
+            return hitGroups.Count() > 0;
         }
 
         public override void OnExit()
