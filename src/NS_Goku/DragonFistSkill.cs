@@ -36,7 +36,7 @@ namespace NS_Goku
 
         public static string GetSkillDescription()
         {
-            return string.Format(CharacterMainPlugin.CreateKiCostDescription(BaseKiCost.ToString("n0")) + "\nCharge forward and unleash a Fiery Dragon Fist, Dealing " + CharacterMainPlugin.CreateDamageDescription(GetDisplayBaseDamage()) + " to every enemy hit!");
+            return CharacterMainPlugin.CreateKiCostDescription(BaseKiCost.ToString("n0")) + "\nCharge forward and unleash a Fiery Dragon Fist, Dealing " + CharacterMainPlugin.CreateDamageDescription(GetDisplayBaseDamage()) + " to every enemy hit!";
         }
 
         public static string GetDisplayBaseDamage()

@@ -26,9 +26,9 @@ namespace NS_Goku
         private float m_attackTimer; 
         public static string GetSkillDescription()
         {
-            return string.Format(CharacterMainPlugin.CreateKiCostDescription(BaseKiCost.ToString("n0")) + "\nrapidly teleport and strike all nearby enemies dealing " + CharacterMainPlugin.CreateDamageDescription(GetDisplayBaseDamage()) + "!\n"
+            return CharacterMainPlugin.CreateKiCostDescription(BaseKiCost.ToString("n0")) + "\nrapidly teleport and strike all nearby enemies dealing " + CharacterMainPlugin.CreateDamageDescription(GetDisplayBaseDamage()) + "!\n"
                 + "Finishes off with a powerful roar dealing " + CharacterMainPlugin.CreateDamageDescription(GetDisplayRoarDamage()) + " to all nearby enemies!\n" 
-                + CharacterMainPlugin.ColorText("The number of strikes increases based on attack speed", "#03f4fc"));
+                + CharacterMainPlugin.ColorText("The number of strikes increases based on attack speed", "#03f4fc");
         }
 
         public static string GetDisplayBaseDamage() 

@@ -113,11 +113,10 @@ namespace NS_Goku {
         }
 
         public static string GetSkillDescription() {
-            return string.Format(CharacterMainPlugin.CreateKiCostDescription("25") + "\n"
+            return CharacterMainPlugin.CreateKiCostDescription("25") + "\n"
                 + "Focus on your target and teleport!\n"
                 + "Distance increases per level!\n"
-                + CharacterMainPlugin.ColorText("Bonus Distance only applies with a target", "#03f4fc")
-                );
+                + CharacterMainPlugin.ColorText("Bonus Distance only applies with a target", "#03f4fc");
         }
 
         public override void OnExit() {

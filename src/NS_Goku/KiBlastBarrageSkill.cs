@@ -37,8 +37,8 @@ namespace NS_Goku {
         private float m_currentDirectionY = 90f;
         private float m_targetRotationY = 90f;
         public static string GetSkillDescription() {
-            return string.Format(CharacterMainPlugin.CreateKiCostDescription(BaseKiCost.ToString("n0")) +
-                "\n" + "Unleash an Barrage of Ki Blasts, Dealing " + CharacterMainPlugin.CreateDamageDescription(GetDisplayBaseDamage()) + " with each one!");
+            return CharacterMainPlugin.CreateKiCostDescription(BaseKiCost.ToString("n0")) +
+                "\n" + "Unleash an Barrage of Ki Blasts, Dealing " + CharacterMainPlugin.CreateDamageDescription(GetDisplayBaseDamage()) + " with each one!";
         }
         public static string GetDisplayBaseDamage() {
             return 205f.ToString();

@@ -47,7 +47,7 @@ namespace NS_Goku
 
         public static string GetSkillDescription()
         {
-            return string.Format(CreateKiCostDescription("6") + "\nFire off a speedy Double Ki Blast! \nDealing " + CreateDamageDescription(GetDisplayBaseDamage()) + " for each one!\n", Array.Empty<object>());
+            return CreateKiCostDescription("6") + "\nFire off a speedy Double Ki Blast! \nDealing " + CreateDamageDescription(GetDisplayBaseDamage()) + " for each one!\n";
         }
 
         public static string GetDisplayBaseDamage()

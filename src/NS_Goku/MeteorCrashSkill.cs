@@ -148,7 +148,7 @@ namespace NS_Goku
         }
         public static string GetSkillDescription()
         {
-            return string.Format(CreateKiCostDescription(m_startKiCost.ToString()) + "\nRapidly unleash a barrage of strikes! \nDealing " + CreateDamageDescription((m_damagePerHitPercent * 100f).ToString()) + " for each one!\n" + ColorText("Holding this skill drains ", "#03f4fc") + ColorText(m_kiCostPerSecond + " Ki ", "#03bcff") + ColorText("per second.", "#03f4fc"), Array.Empty<object>());
+            return CreateKiCostDescription(m_startKiCost.ToString()) + "\nRapidly unleash a barrage of strikes! \nDealing " + CreateDamageDescription((m_damagePerHitPercent * 100f).ToString()) + " for each one!\n" + ColorText("Holding this skill drains ", "#03f4fc") + ColorText(m_kiCostPerSecond + " Ki ", "#03bcff") + ColorText("per second.", "#03f4fc");
         }
 
         private void OnMeteorCrashFinish()

@@ -24,9 +24,9 @@ namespace NS_Goku
 
         public static string GetSkillDescription()
         {
-            return string.Format(CharacterMainPlugin.CreateKiCostDescription(BaseKiCost.ToString("n0")) 
+            return CharacterMainPlugin.CreateKiCostDescription(BaseKiCost.ToString("n0")) 
                 + "\nExplodes an existing spirit bomb!" 
-                + "\n" + CharacterMainPlugin.ColorText("*Only used when Spirit Bomb selected!", "#03f4fc"));
+                + "\n" + CharacterMainPlugin.ColorText("*Only used when Spirit Bomb selected!", "#03f4fc");
         }
         
         public void AttemptExplodeSpiritBomb()

@@ -157,9 +157,9 @@ namespace NS_Goku
 
         public static string GetSkillDescription()
         {
-            return string.Format("Unleashes a trio of kicks! \n" +
+            return "Unleashes a trio of kicks! \n" +
                 "Dealing " + CharacterMainPlugin.CreateDamageDescription(GetDisplayBaseDamage()) + " each!\n" +
-                "Gain " + CharacterMainPlugin.ColorText((m_kiGainPercentPerHit * 100.0f).ToString() + "% Ki", "#03bcff") + " Per Hit!");
+                "Gain " + CharacterMainPlugin.ColorText((m_kiGainPercentPerHit * 100.0f).ToString() + "% Ki", "#03bcff") + " Per Hit!";
         }
 
         private void DoAttack()
