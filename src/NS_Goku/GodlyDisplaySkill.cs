@@ -227,7 +227,7 @@ namespace NS_Goku
             DamageInfo damageInfo = new DamageInfo();
             damageInfo.damage = damageStat * damageMulti;
             damageInfo.attacker = gameObject;
-            damageInfo.procCoefficient = 1f * coeff;
+            damageInfo.procCoefficient = coeff;
             damageInfo.position = hurtBox.transform.position;
             damageInfo.crit = RollCrit();
             damageInfo.damageType = DamageType.Stun1s;

@@ -50,7 +50,7 @@ namespace NS_Goku {
 
         Vector3 GetCentreHandsPosition() {
             if (HasValidHandBones()) {
-                return (((Component)m_handRightBone).transform.position + ((Component)m_handLeftBone).transform.position) / 2f;
+                return (m_handRightBone.transform.position + m_handLeftBone.transform.position) / 2f;
             }
             else {
                 return Vector3.zero;
@@ -81,7 +81,7 @@ namespace NS_Goku {
 
             Vector3 aimDir = GetAimRayDirection();
             aimDir.y = 0f;
-            var fxRotation = Quaternion.LookRotation(aimDir, Vector3.up) * Quaternion.Euler(0f, 0f, 0f);
+            var fxRotation = Quaternion.LookRotation(aimDir, Vector3.up);
 
             CharacterMainPlugin.SpawnFX(Assets.KiBlastFireFX, handPosition, fxRotation, 1f).transform.SetParent(base.transform);
 

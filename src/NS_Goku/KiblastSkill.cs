@@ -86,7 +86,7 @@ namespace NS_Goku
 
                 ProcessMainStateMovement();
 
-                if (base.fixedAge >= m_currentAnimDuration * 1f)
+                if (base.fixedAge >= m_currentAnimDuration)
                 {
                     outer.SetNextStateToMain();
                     return;
@@ -127,7 +127,7 @@ namespace NS_Goku
             dir.y = 0; //makes the fx face flat
 
             var handPosition = isRight ? m_handRightBone.position : m_handLeftBone.position;
-            var lookRotation = Quaternion.LookRotation(dir, Vector3.up) * Quaternion.Euler(0, 0, 0);
+            var lookRotation = Quaternion.LookRotation(dir, Vector3.up);
             var instance = SpawnFX(Assets.KiBlastFireFX, handPosition, lookRotation, 1f);
             instance.transform.SetParent(transform);
         }

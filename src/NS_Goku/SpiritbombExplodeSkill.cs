@@ -77,7 +77,7 @@ namespace NS_Goku
 
                 Wave wave = new Wave
                 {
-                    amplitude = Mathf.Min(1 * m_spiritbombHandler.m_latestScaleValue, 3),
+                    amplitude = Mathf.Min(m_spiritbombHandler.m_latestScaleValue, 3),
                     frequency = 180,
                     cycleOffset = 0,
                 };
