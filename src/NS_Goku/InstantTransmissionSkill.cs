@@ -41,9 +41,7 @@ namespace NS_Goku {
         }
 
         protected virtual Vector3 GetAimDirectionVector() {
-            var aimRay = GetAimRay();
-            Vector3 output = aimRay.direction;
-            return output;
+            return GetAimRay().direction;
         }
         public override void OnEnter() {
             base.OnEnter();
@@ -66,10 +64,8 @@ namespace NS_Goku {
                 float teleportDistance = baseTeleportRange + ((characterBody.level - 1) * teleportRangeAddPerLevel);
 
                 Vector3 origin = GetAimRay().origin;
-                Vector3 direction = startingAimDirection;
-                float maxDistance = teleportDistance;
 
-                if (Physics.Raycast(origin, direction, out RaycastHit hitInfo, maxDistance, LayerIndex.world.mask)) {
+                if (Physics.Raycast(origin, startingAimDirection, out RaycastHit hitInfo, teleportDistance, LayerIndex.world.mask)) {
                     targetEndLocation = hitInfo.point;
                     m_targetSet = true;
                 }

@@ -124,8 +124,7 @@ namespace NS_Goku {
             base.FixedUpdate();
 
             if (isAuthority) {
-                Vector3 dir;
-                dir = CharacterMainPlugin.RotateAroundPoint(Vector3.zero, GetAimRayDirection(), Quaternion.Euler(0f, m_currentDirectionY, 0f));
+                Vector3 dir = CharacterMainPlugin.RotateAroundPoint(Vector3.zero, GetAimRayDirection(), Quaternion.Euler(0f, m_currentDirectionY, 0f));
 
                 m_characterModelSwap.SetChestTargetLookAt(transform.position + dir * 10f);
 

@@ -168,8 +168,7 @@ namespace NS_Goku {
 
                 CharacterMainPlugin.StopSoundEvent(ref m_KiChargeSoundEventID);
 
-                string bsbName = m_bsbName;
-                GetBonusStatHandler().RemoveBonusStatBundle(in bsbName);
+                GetBonusStatHandler().RemoveBonusStatBundle(m_bsbName);
 
                 Destroy(m_shakeEmitter.gameObject);
             }

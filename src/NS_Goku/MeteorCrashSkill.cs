@@ -239,9 +239,7 @@ namespace NS_Goku
                 PlayAnimationNetworked(IdleAnimationStateName, 0.15f, 0);
                 base.characterMotor.useGravity = true;
                 if (m_loopingFX != null) EntityState.Destroy(m_loopingFX);
-                BonusStatHandler bonusStatHandler = GetBonusStatHandler();
-                string bsbName = m_bsbName;
-                bonusStatHandler.RemoveBonusStatBundle(in bsbName);
+                GetBonusStatHandler().RemoveBonusStatBundle(m_bsbName);
             }
             base.OnExit();
         }

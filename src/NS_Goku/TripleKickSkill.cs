@@ -208,8 +208,7 @@ namespace NS_Goku
 
         private Collider[] CollectEnemies(float radius, Vector3 position, float maxYDiff)
         {
-            Collider[] colliders = Physics.OverlapSphere(position, radius, LayerIndex.entityPrecise.mask).Where(x => Mathf.Abs(x.ClosestPoint(base.transform.position).y - base.transform.position.y) <= maxYDiff).ToArray();
-            return colliders;
+            return Physics.OverlapSphere(position, radius, LayerIndex.entityPrecise.mask).Where(x => Mathf.Abs(x.ClosestPoint(base.transform.position).y - base.transform.position.y) <= maxYDiff).ToArray();
         }
 
         private bool ColliderDamage(Collider[] colliders, float damageMulti, float coeff)
