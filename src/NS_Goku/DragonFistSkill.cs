@@ -63,15 +63,12 @@ namespace NS_Goku
                 m_characterModelSwap.SetHipRotationVector(hipRotationVector, m_startingDirection.y < 0f);
 
                 base.characterMotor.Motor.ForceUnground();
-                var w = new Wave();
+                var w = new Wave
                 {
-                    {
-                        w.amplitude = 0.4f;
-                        w.frequency = 50f;
-                        w.cycleOffset = 0f;
-                    }
-                }
-                ;
+                    amplitude = 0.4f,
+                    frequency = 50f,
+                    cycleOffset = 0f
+                };
                 ShakeEmitter.CreateSimpleShakeEmitter(transform.position, w, 1.8f, 100f, true);
             }
         }
@@ -194,15 +191,12 @@ namespace NS_Goku
                         
                     if (ColliderDamage(collectedHurtBoxes, SkillDamageMult, 1f))
                     {
-                        var w = new Wave();
+                        var w = new Wave
                         {
-                            {
-                                w.amplitude = 0.2f;
-                                w.frequency = 50f;
-                                w.cycleOffset = 0f;
-                            }
-                        }
-                        ;
+                            amplitude = 0.2f,
+                            frequency = 50f,
+                            cycleOffset = 0f
+                        };
 
                         ShakeEmitter.CreateSimpleShakeEmitter(transform.position, w, 0.15f, 100f, true);
                     }                    

@@ -82,15 +82,12 @@ namespace NS_Goku
 
                         ColliderDamage(collectedHurtBoxes, SkillDamageMult, 1f);
 
-                        var w = new Wave();
+                        var w = new Wave
                         {
-                            {
-                                w.amplitude = 0.2f;
-                                w.frequency = 50f;
-                                w.cycleOffset = 0f;
-                            }
-                        }
-                        ;
+                            amplitude = 0.2f,
+                            frequency = 50f,
+                            cycleOffset = 0f
+                        };
 
                         ShakeEmitter.CreateSimpleShakeEmitter(transform.position, w, 0.25f, 100f, true);
 

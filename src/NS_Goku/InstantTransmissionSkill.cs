@@ -97,10 +97,8 @@ namespace NS_Goku {
                 this.characterMotor.velocity = Vector3.zero;
 
                 if (fixedAge > m_duration) {
-                    {
-                        outer.SetNextStateToMain();
-                        return;
-                    }
+                    outer.SetNextStateToMain();
+                    return;
                 }
             }
         }
