@@ -21,7 +21,7 @@ namespace NS_Goku
         private const float RoarSkillDuration = 0.9f; 
         private const float RoarDamageMult = 10f; 
         private const float m_baseAttackTimerMax = 0.3f; 
-        private float m_attackTimerMax = 0.3f;
+        private float m_attackTimerMax = m_baseAttackTimerMax;
 
         private float m_attackTimer; 
         public static string GetSkillDescription()
@@ -33,12 +33,12 @@ namespace NS_Goku
 
         public static string GetDisplayBaseDamage() 
         {
-            return (SkillDamageMult * 100f).ToString(); 
+            return (SkillDamageMult * baseDamageMult).ToString(); 
         }
 
         public static string GetDisplayRoarDamage()
         {
-            return (RoarDamageMult * 100f).ToString(); 
+            return (RoarDamageMult * baseDamageMult).ToString(); 
         }
 
         private string StartAnimationStateName = "GodlyDisplay_Skill_0"; 
@@ -77,7 +77,7 @@ namespace NS_Goku
         }
         private const int animStartID = 1;
         private const int animEndID = 2;
-        private int animID = 1; 
+        private int animID = animStartID; 
 
         public override void Update()
         {

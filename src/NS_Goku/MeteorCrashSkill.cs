@@ -144,11 +144,11 @@ namespace NS_Goku
 
         public static string GetDisplayBaseDamage()
         {
-            return ((m_damagePerHitPercent * 100f).ToString());
+            return (m_damagePerHitPercent * baseDamageMult).ToString();
         }
         public static string GetSkillDescription()
         {
-            return CreateKiCostDescription(m_startKiCost.ToString()) + "\nRapidly unleash a barrage of strikes! \nDealing " + CreateDamageDescription((m_damagePerHitPercent * 100f).ToString()) + " for each one!\n" + ColorText("Holding this skill drains ", "#03f4fc") + ColorText(m_kiCostPerSecond + " Ki ", "#03bcff") + ColorText("per second.", "#03f4fc");
+            return CreateKiCostDescription(m_startKiCost.ToString()) + "\nRapidly unleash a barrage of strikes! \nDealing " + CreateDamageDescription((m_damagePerHitPercent * baseDamageMult).ToString()) + " for each one!\n" + ColorText("Holding this skill drains ", "#03f4fc") + ColorText(m_kiCostPerSecond + " Ki ", "#03bcff") + ColorText("per second.", "#03f4fc");
         }
 
         private void OnMeteorCrashFinish()

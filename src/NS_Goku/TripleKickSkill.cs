@@ -152,7 +152,7 @@ namespace NS_Goku
 
         public static string GetDisplayBaseDamage()
         {
-            return (groundedDamage * 100).ToString();
+            return (groundedDamage * baseDamageMult).ToString();
         }
 
         public static string GetSkillDescription()
