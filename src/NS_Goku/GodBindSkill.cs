@@ -62,7 +62,7 @@ namespace NS_Goku
             {
                 m_characterModelSwap.SetChestTargetLookAt(transform.position + GetAimRayDirection() * 10f);
 
-                Vector3 fxPos = transform.position + new Vector3(0, 0.5f, 0) + GetAimRayDirection() * MinSkillTime;
+                Vector3 fxPos = transform.position + new Vector3(0, 0.5f, 0) + GetAimRayDirection() * 1.5f;
 
                 if (m_startFX != null)
                 {

@@ -107,7 +107,7 @@ namespace NS_Goku
                             Wave wave = new Wave 
                             {
                                 amplitude = 0.1f,
-                                frequency = SkillRange,
+                                frequency = 50f,
                                 cycleOffset = 0f
                             };
                             ShakeEmitter.CreateSimpleShakeEmitter(transform.position, wave, 0.1f, SkillRange, true);
@@ -178,7 +178,7 @@ namespace NS_Goku
             Wave wave = new Wave
             {
                 amplitude = 0.4f,
-                frequency = SkillRange,
+                frequency = 50f,
                 cycleOffset = 0f
             };
             ShakeEmitter.CreateSimpleShakeEmitter(transform.position, wave, RoarSkillDuration, SkillRange, true);

@@ -86,7 +86,7 @@ namespace NS_Goku {
             yield return new WaitForSeconds(currentAnimDuration * 0.25f);
             DoTeleport(startingAimDirection, this.targetEndLocation, m_targetSet);
 
-            yield return new WaitForSeconds(currentAnimDuration * m_fastDuration);
+            yield return new WaitForSeconds(currentAnimDuration * 0.2f);
 
             CharacterMainPlugin.SpawnFX(Assets.InstantTransmissionFX, transform.position, Quaternion.identity, 2f);
         }
