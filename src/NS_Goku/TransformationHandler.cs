@@ -900,7 +900,7 @@ namespace NS_Goku
                     
                     if (GetCharacterDirection() != null && GetCharacterDirection().modelAnimator != null)
                     {
-                        GetCharacterDirection().modelAnimator.CrossFade("UltraInstinct_Transform", m_minTimeHeldToKaiokenTransform, 0);
+                        GetCharacterDirection().modelAnimator.CrossFade("UltraInstinct_Transform", 0.8f, 0);
                     }
 
                     // screen shake
