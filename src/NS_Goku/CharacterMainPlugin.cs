@@ -568,7 +568,7 @@ namespace NS_Goku
         }
 
         /// <summary>
-        /// A4 - NETWORKING :
+        /// NETWORKING :
         ///     This section of the code is used to network animation playing, body changes and effects so that when owner players trigger them,
         ///     the other players can also see them.
         /// RPC Handling:
@@ -578,7 +578,7 @@ namespace NS_Goku
         // Message Send Routes
 
 
-        #region A1.A - Network Functions
+        #region Network Functions
         [Server]
         private void RPCHandleServerDamage(RoR2.NetworkUser sender, ServerDamageContainer message)
         {
@@ -1267,7 +1267,7 @@ namespace NS_Goku
 
         public static string[] CharacterFamilyNames = new string[NumOfSkillFamilies];
 
-        #region A2.5 - Networking Functions
+        #region Networking Functions
         private void RegisterNetworking()
         {
             var Instance = MiniRpcLib.MiniRpc.CreateInstance(MODUID);
@@ -1368,10 +1368,10 @@ namespace NS_Goku
         }
         #endregion
         /// <summary>
-        /// A3.1 - RegisterModelSwap and RegisterCharacter():
+        /// RegisterModelSwap and RegisterCharacter():
         ///     The classes used to add in the main character aspects that are required for each character
         /// </summary>
-        #region A3.1 - RegisterModelSwap(), RegisterCharacter()
+        #region RegisterModelSwap(), RegisterCharacter()
         private void RegisterModelSwap(GameObject sephPrefab, GameObject sephDisplayPrefab)
         {
             //Gets all skinned mesh renderers
@@ -1853,7 +1853,7 @@ namespace NS_Goku
 
         #endregion
 
-        #region A3.7 - RegisterCharacter() + RegisterStats()
+        #region RegisterCharacter() + RegisterStats()
 
         //This sets the base values, which will be modified later.
         // Register the character stats
@@ -1959,7 +1959,7 @@ namespace NS_Goku
         }
 
         /// <summary>
-        /// A4 - HELPERS FOR PROJECTILES :
+        /// HELPERS FOR PROJECTILES :
         /// </summary>
 
         public static void InitProjectileImpactData(ref GameObject newProjectileGO, bool singleTarget, float colliderRadius)
@@ -2090,7 +2090,7 @@ namespace NS_Goku
         }
 
         /// <summary>
-        /// A6 - INPUT HELPER METHODS
+        /// INPUT HELPER METHODS
         /// </summary>
         private static T CopyComponent<T>(T original, GameObject destination) where T : UnityEngine.Component
         {
