@@ -170,7 +170,7 @@ namespace NS_Goku
                         ResetMainStateMovement();
                         FireKamehameha();
                     }
-                    else if (m_canInstantTransmission > 0 && inputBank.skill3.justPressed && (GetKiHandler().GetCurrentKi() >= 25) )
+                    else if (m_canInstantTransmission > 0 && inputBank.skill3.justPressed && (GetKiHandler().GetCurrentKi() >= InstantTransmissionSkill.BaseKiCost) )
                     {
                         RaycastHit raycastHit;
                         Vector3 teleportPosition = Vector3.zero;
@@ -183,7 +183,7 @@ namespace NS_Goku
                         this.DoTeleport(GetAimRayDirection(), teleportPosition, raycastSuccess);
                         m_characterModelSwap.Invoke("RemoveHideBodyCounter", 0.1f);
                         m_canInstantTransmission--;
-                        GetKiHandler().AddCurrentKi(-25);
+                        GetKiHandler().AddCurrentKi(-InstantTransmissionSkill.BaseKiCost);
                     }
                 }
                 else

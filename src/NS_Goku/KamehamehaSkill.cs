@@ -172,7 +172,7 @@ namespace NS_Goku
                         ResetMainStateMovement();
                         FireKamehameha();
                     }
-                    else if (m_canInstantTransmission > 0 && inputBank.skill3.justPressed && GetKiHandler().GetCurrentKi() >= 25f)
+                    else if (m_canInstantTransmission > 0 && inputBank.skill3.justPressed && GetKiHandler().GetCurrentKi() >= InstantTransmissionSkill.BaseKiCost)
                     {
                         Ray realAimRay = GetAimRay();
                         Vector3 teleportPos = Vector3.zero;
@@ -186,7 +186,7 @@ namespace NS_Goku
 
                         m_characterModelSwap.Invoke("RemoveHideBodyCounter", 0.1f);
                         this.m_canInstantTransmission--;
-                        GetKiHandler().AddCurrentKi(-25f);
+                        GetKiHandler().AddCurrentKi(-InstantTransmissionSkill.BaseKiCost);
                         return;
                     }
                 }

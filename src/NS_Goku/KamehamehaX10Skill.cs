@@ -181,7 +181,7 @@ namespace NS_Goku
                     }
                     else if(m_canInstantTransmission > 0
                         && inputBank.skill3.justPressed
-                        && GetKiHandler().GetCurrentKi() >= 25f)
+                        && GetKiHandler().GetCurrentKi() >= InstantTransmissionSkill.BaseKiCost)
                     {
                         Vector3 point = Vector3.zero;
                         bool hit = false;
@@ -196,7 +196,7 @@ namespace NS_Goku
                         m_characterModelSwap.Invoke("RemoveHideBodyCounter", 0.1f);
 
                         m_canInstantTransmission--;
-                        GetKiHandler().AddCurrentKi(-25f);
+                        GetKiHandler().AddCurrentKi(-InstantTransmissionSkill.BaseKiCost);
                     }
                 }
                 else
