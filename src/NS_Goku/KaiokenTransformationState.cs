@@ -30,9 +30,9 @@ namespace NS_Goku
 		{
 			return m_strainPerSecond;
 		}
-		public override BonusStatBundle GenerateBonusStateBundle()
+		public override BonusStatBundle GenerateBonusStatBundle()
 		{
-			BonusStatBundle bsb = base.GenerateBonusStateBundle();
+			BonusStatBundle bsb = base.GenerateBonusStatBundle();
 			bsb.AddBonusStat("attackSpeed", true, GetAttackSpeedPercentBonus());
 			bsb.AddBonusStat("moveSpeed", true, GetMoveSpeedPercentBonus());
 			return bsb;

@@ -92,9 +92,9 @@ namespace NS_Goku
 		{
 			return m_uniqueSkillName;
 		}
-		public override BonusStatBundle GenerateBonusStateBundle()
+		public override BonusStatBundle GenerateBonusStatBundle()
 		{
-			BonusStatBundle bsb = base.GenerateBonusStateBundle();
+			BonusStatBundle bsb = base.GenerateBonusStatBundle();
 			bsb.AddBonusStat("armor", true, GetArmorPercentBonus());
 			bsb.AddBonusStat("regen", true, GetHealthRegenPercentBonus());
 			return bsb;

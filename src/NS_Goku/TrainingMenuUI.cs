@@ -196,7 +196,7 @@ namespace NS_Goku {
                             heightPosInfo += heightIncrease;
                         }
 
-                        BonusStatBundle tBonusBundle = mTransformationState.GenerateBonusStateBundle();
+                        BonusStatBundle tBonusBundle = mTransformationState.GenerateBonusStatBundle();
                         for (int i = 0; i < tBonusBundle.GetBonusStatsCount(); i++) {
                             GUI.Box(new Rect(infoPos.x, heightPosInfo, menuSize.x, 20), tBonusBundle.GetBonusStat(i).GetStatDisplay(), CreateDisplayInfoTextGUIStyle());
                             heightPosInfo += heightIncrease;

@@ -564,7 +564,7 @@ namespace NS_Goku
             if (bonusStatHandler != null)
             {
                 bonusStatHandler.RemoveBonusStatBundle(newRuntimeState.GetTransformationBonusStatBundleName());
-                bonusStatHandler.AddBonusStatBundle( newRuntimeState.GenerateBonusStateBundle() );
+                bonusStatHandler.AddBonusStatBundle( newRuntimeState.GenerateBonusStatBundle() );
             }
 
             // recalc stats

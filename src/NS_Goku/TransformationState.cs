@@ -84,7 +84,7 @@ namespace NS_Goku
 		{
 			return "TRANSFORMATION_" + this.GetTransformationType().ToString() + "_BONUS";
 		}
-		public virtual BonusStatBundle GenerateBonusStateBundle()
+		public virtual BonusStatBundle GenerateBonusStatBundle()
 		{
 			BonusStatBundle bsb = new BonusStatBundle(GetTransformationBonusStatBundleName());
 			bsb.AddBonusStat("damage", true, GetDamagePercentBonus());
