@@ -561,7 +561,7 @@ namespace NS_Goku
                 m_trainingMenuUI.DrawTrainingMenuUI();
             }
 
-            if (m_skinSelectionUI.CheckDrawTrainingMenuUI())
+            if (m_skinSelectionUI.CheckDrawSkinSelectionUI())
             {
                 m_skinSelectionUI.DrawSkinSelectionUI();
             }

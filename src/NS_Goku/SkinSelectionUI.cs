@@ -26,7 +26,7 @@ namespace NS_Goku {
 
         public int m_currentlySelectedHeaderIdx = 0;
 
-        public bool CheckDrawTrainingMenuUI() {
+        public bool CheckDrawSkinSelectionUI() {
             bool checkDisplay = CharacterMainPlugin.ShowSkinSelectionUI && m_currentlySelectedHeaderIdx == (int)CHeaderSectionIDs.SKINS;
 
             if (m_isCurrentlyDisplaying != checkDisplay) {
