@@ -592,7 +592,7 @@ namespace NS_Goku
                 {
                     if(CharacterMainPlugin.ENABLE_UNIQUE_SKILLS)
                     {
-                        GenericSkill special = GetComponent<SkillLocator>().FindSkillByFamilyName(CharacterMainPlugin.CharacterFamilyNames[5]);
+                        GenericSkill special = GetComponent<SkillLocator>().FindSkillByFamilyName(CharacterMainPlugin.CharacterFamilyNames[CharacterMainPlugin.UniqueSkillFamilyIndex]);
                         foreach( SkillFamily.Variant variant in special.skillFamily.variants )
                         {
                             if( variant.skillDef.skillName == casted2.GetUniqueSkillName() )
