@@ -36,7 +36,6 @@ namespace NS_Goku
         int m_delayedTransformationStateIdx = -1;
         float m_transformationButtonTimeHeld = 0.0f;
         const float m_maxTimeHeldToMainTransform = 0.3f;
-        const float m_minTimeHeldToKaiokenTransform = 0.8f;
         bool m_startingKaioken = false;
 
         public float GetPowerLevel()
