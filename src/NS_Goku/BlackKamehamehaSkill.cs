@@ -47,7 +47,7 @@ namespace NS_Goku
                 CharacterMainPlugin.CreateKiCostDescription(BaseKiCost.ToString("n0")) + "\n" +
                     string.Format("Charge and unleash a godly Black Kamehameha, Dealing {0} over the course of the blast!" +
                     " \nConsume additional Ki and increase damage by {1} per second of charging!" +
-                    "\n" + CharacterMainPlugin.ColorText("Ki consumption gradually increases the longer you charge!", "#03f4fc"), CharacterMainPlugin.CreateDamageDescription(GetDisplayBaseDamage()), CharacterMainPlugin.CreateDamageDescription(BlackKamehamehaSkill.GetDisplayDamagePerCharge()))
+                    "\n" + CharacterMainPlugin.ColorText("Ki consumption gradually increases the longer you charge!", CharacterMainPlugin.EXTRAINFO_HEX_COLOUR), CharacterMainPlugin.CreateDamageDescription(GetDisplayBaseDamage()), CharacterMainPlugin.CreateDamageDescription(BlackKamehamehaSkill.GetDisplayDamagePerCharge()))
 ;
         }
 

@@ -29,7 +29,7 @@ namespace NS_Goku
 
         public static string GetSkillDescription()
         {
-            return CharacterMainPlugin.CreateKiCostDescription(BaseKiCost.ToString("n0")) + "\nChannel the Saiyan God's power and deal " + CharacterMainPlugin.CreateDamageDescription(GetDisplayBaseDamage()) + " and stun per pulse!\n" + CharacterMainPlugin.ColorText("Extend the duration at the cost of ", "#03f4fc") + CharacterMainPlugin.ColorText(KiDrainRatePerSecond.ToString() + " Ki per second!", "#03bcff");
+            return CharacterMainPlugin.CreateKiCostDescription(BaseKiCost.ToString("n0")) + "\nChannel the Saiyan God's power and deal " + CharacterMainPlugin.CreateDamageDescription(GetDisplayBaseDamage()) + " and stun per pulse!\n" + CharacterMainPlugin.ColorText("Extend the duration at the cost of ", CharacterMainPlugin.EXTRAINFO_HEX_COLOUR) + CharacterMainPlugin.ColorText(KiDrainRatePerSecond.ToString() + " Ki per second!", CharacterMainPlugin.KI_HEX_COLOUR);
         }
 
         public static string GetDisplayBaseDamage()

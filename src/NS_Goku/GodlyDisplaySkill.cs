@@ -28,7 +28,7 @@ namespace NS_Goku
         {
             return CharacterMainPlugin.CreateKiCostDescription(BaseKiCost.ToString("n0")) + "\nrapidly teleport and strike all nearby enemies dealing " + CharacterMainPlugin.CreateDamageDescription(GetDisplayBaseDamage()) + "!\n"
                 + "Finishes off with a powerful roar dealing " + CharacterMainPlugin.CreateDamageDescription(GetDisplayRoarDamage()) + " to all nearby enemies!\n" 
-                + CharacterMainPlugin.ColorText("The number of strikes increases based on attack speed", "#03f4fc");
+                + CharacterMainPlugin.ColorText("The number of strikes increases based on attack speed", CharacterMainPlugin.EXTRAINFO_HEX_COLOUR);
         }
 
         public static string GetDisplayBaseDamage() 

@@ -110,7 +110,7 @@ namespace NS_Goku {
             return CharacterMainPlugin.CreateKiCostDescription("25") + "\n"
                 + "Focus on your target and teleport!\n"
                 + "Distance increases per level!\n"
-                + CharacterMainPlugin.ColorText("Bonus Distance only applies with a target", "#03f4fc");
+                + CharacterMainPlugin.ColorText("Bonus Distance only applies with a target", CharacterMainPlugin.EXTRAINFO_HEX_COLOUR);
         }
 
         public override void OnExit() {

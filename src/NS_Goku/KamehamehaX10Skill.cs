@@ -37,7 +37,7 @@ namespace NS_Goku
             return CharacterMainPlugin.CreateKiCostDescription(BaseKiCost.ToString("n0")) + "\n"
                + "Charge and unleash a powerful Kamehameha x10, Dealing " + CharacterMainPlugin.CreateDamageDescription(GetDisplayBaseDamage()) 
                + " over the course of the blast! \nConsume additional Ki and increase damage by " + CharacterMainPlugin.CreateDamageDescription(GetDisplayDamagePerCharge()) + " per second of charging!\n" 
-               + CharacterMainPlugin.ColorText("Ki consumption gradually increases the longer you charge!", "#03f4fc");
+               + CharacterMainPlugin.ColorText("Ki consumption gradually increases the longer you charge!", CharacterMainPlugin.EXTRAINFO_HEX_COLOUR);
         }
 
         public static string GetDisplayBaseDamage()

@@ -55,9 +55,9 @@ namespace NS_Goku {
         public const float m_baseArmorAdd = 100f;
 
         public static string GetSkillDescription() {
-            return "Regenerates " + CharacterMainPlugin.ColorText(GetDisplayKiIncreasePerSecond() + "% Ki ", "#03bcff") + "Per Second" + "\n" +
-                CharacterMainPlugin.ColorText("Mitigates strain, allowing for extended Kaioken usage.", "#03f4fc") + "\n" +
-                CharacterMainPlugin.ColorText("Using in excess or in the air reduces effectiveness", "#03f4fc");
+            return "Regenerates " + CharacterMainPlugin.ColorText(GetDisplayKiIncreasePerSecond() + "% Ki ", CharacterMainPlugin.KI_HEX_COLOUR) + "Per Second" + "\n" +
+                CharacterMainPlugin.ColorText("Mitigates strain, allowing for extended Kaioken usage.", CharacterMainPlugin.EXTRAINFO_HEX_COLOUR) + "\n" +
+                CharacterMainPlugin.ColorText("Using in excess or in the air reduces effectiveness", CharacterMainPlugin.EXTRAINFO_HEX_COLOUR);
         }
         private ShakeEmitter m_shakeEmitter;
         public override void OnEnter() {

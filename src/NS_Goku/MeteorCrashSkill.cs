@@ -148,7 +148,7 @@ namespace NS_Goku
         }
         public static string GetSkillDescription()
         {
-            return CreateKiCostDescription(m_startKiCost.ToString()) + "\nRapidly unleash a barrage of strikes! \nDealing " + CreateDamageDescription((m_damagePerHitPercent * baseDamageMult).ToString()) + " for each one!\n" + ColorText("Holding this skill drains ", "#03f4fc") + ColorText(m_kiCostPerSecond + " Ki ", "#03bcff") + ColorText("per second.", "#03f4fc");
+            return CreateKiCostDescription(m_startKiCost.ToString()) + "\nRapidly unleash a barrage of strikes! \nDealing " + CreateDamageDescription((m_damagePerHitPercent * baseDamageMult).ToString()) + " for each one!\n" + ColorText("Holding this skill drains ", EXTRAINFO_HEX_COLOUR) + ColorText(m_kiCostPerSecond + " Ki ", KI_HEX_COLOUR) + ColorText("per second.", EXTRAINFO_HEX_COLOUR);
         }
 
         private void OnMeteorCrashFinish()

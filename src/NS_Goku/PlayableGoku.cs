@@ -110,10 +110,10 @@ namespace NS_Goku
                 " and increase overall damage by " +
                 CreateDamageDescription(GetDisplayDamagePerCharge()) +
                 " per second of charging!" +
-                "\n" + ColorText("Ki consumption gradually increases the longer you charge!", "#03f4fc") + "\n\n" +
-                ColorText("Once unleashed, For an additional ", "#03f4fc") +
-                ColorText(BaseKiCost.ToString() + " Ki", "#03bcff") +
-                ColorText(", You can explode the Spirit Bomb, Dealing ", "#03f4fc") +
+                "\n" + ColorText("Ki consumption gradually increases the longer you charge!", EXTRAINFO_HEX_COLOUR) + "\n\n" +
+                ColorText("Once unleashed, For an additional ", EXTRAINFO_HEX_COLOUR) +
+                ColorText(BaseKiCost.ToString() + " Ki", KI_HEX_COLOUR) +
+                ColorText(", You can explode the Spirit Bomb, Dealing ", EXTRAINFO_HEX_COLOUR) +
                 CreateDamageDescription(GetDisplayBaseDamage());
         }
 

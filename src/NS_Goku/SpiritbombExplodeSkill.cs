@@ -26,7 +26,7 @@ namespace NS_Goku
         {
             return CharacterMainPlugin.CreateKiCostDescription(BaseKiCost.ToString("n0")) 
                 + "\nExplodes an existing spirit bomb!" 
-                + "\n" + CharacterMainPlugin.ColorText("*Only used when Spirit Bomb selected!", "#03f4fc");
+                + "\n" + CharacterMainPlugin.ColorText("*Only used when Spirit Bomb selected!", CharacterMainPlugin.EXTRAINFO_HEX_COLOUR);
         }
         
         public void AttemptExplodeSpiritBomb()

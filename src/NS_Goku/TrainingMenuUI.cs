@@ -180,16 +180,16 @@ namespace NS_Goku {
                 TransformationState mTransformationState = TransformationBank.GetLoadedTransformation(TransformationBank.GetChosenRuntimeTransformationIndex(m_selectedTransformationIndex));
                 if (mTransformationState != null) {
                     //normal display info, transformation name
-                    GUI.Box(new Rect(titlePos.x, titlePos.y, menuSize.x, 20), CharacterMainPlugin.ColorText(mTransformationState.GetName(), "#FF5400"), CreateDisplayTitleTextGUIStyle());
+                    GUI.Box(new Rect(titlePos.x, titlePos.y, menuSize.x, 20), CharacterMainPlugin.ColorText(mTransformationState.GetName(), CharacterMainPlugin.TRANSFORMATION_HEX_COLOUR), CreateDisplayTitleTextGUIStyle());
                     if (mTransformationState.GetTransformationType() == ETransformationType.MAIN) {
                         MainTransformationState mState = mTransformationState as MainTransformationState;
                         if (mState != null) {
                             //power level requirement
-                            GUI.Box(new Rect(infoPos.x, heightPosInfo, menuSize.x, 20), "Power Level Needed: " + CharacterMainPlugin.ColorText(mState.GetPowerLevelRequirementToUnlock().ToString("n0"), "#03f4fc"), CreateDisplayInfoTextGUIStyle());
+                            GUI.Box(new Rect(infoPos.x, heightPosInfo, menuSize.x, 20), "Power Level Needed: " + CharacterMainPlugin.ColorText(mState.GetPowerLevelRequirementToUnlock().ToString("n0"), CharacterMainPlugin.EXTRAINFO_HEX_COLOUR), CreateDisplayInfoTextGUIStyle());
                             heightPosInfo += heightIncrease;
 
                             //add ki drain
-                            GUI.Box(new Rect(infoPos.x, heightPosInfo, menuSize.x, 20), "Ki Drain: " + CharacterMainPlugin.ColorText(mState.GetKiDrain().ToString("n0") + " Per Second", "#03bcff"), CreateDisplayInfoTextGUIStyle());
+                            GUI.Box(new Rect(infoPos.x, heightPosInfo, menuSize.x, 20), "Ki Drain: " + CharacterMainPlugin.ColorText(mState.GetKiDrain().ToString("n0") + " Per Second", CharacterMainPlugin.KI_HEX_COLOUR), CreateDisplayInfoTextGUIStyle());
                             heightPosInfo += heightIncrease;
 
                             GUI.Box(new Rect(infoPos.x, heightPosInfo, menuSize.x, 20), "Charge Power: " + CharacterMainPlugin.ColorText("+" + KingUtil.MultToPercent(mState.GetChargeMultMod() - 1f).ToString("n0") + "%", "#E5C962"), CreateDisplayInfoTextGUIStyle());
@@ -219,7 +219,7 @@ namespace NS_Goku {
                             }
                         }
                         heightPosInfo += heightIncrease * 1.2f;
-                        GUI.Box(new Rect(infoPos.x, heightPosInfo, menuSize.x, 20), CharacterMainPlugin.ColorText(uniqueSkillName, "#097CFF"), CreateDisplayInfoTextGUIStyle()); //skill name
+                        GUI.Box(new Rect(infoPos.x, heightPosInfo, menuSize.x, 20), CharacterMainPlugin.ColorText(uniqueSkillName, CharacterMainPlugin.SKILL_HEX_COLOUR), CreateDisplayInfoTextGUIStyle()); //skill name
 
                         if (uniqueSkillHasInfo) {
                             heightPosInfo += heightIncrease * 1.2f;

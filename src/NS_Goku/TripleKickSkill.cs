@@ -159,7 +159,7 @@ namespace NS_Goku
         {
             return "Unleashes a trio of kicks! \n" +
                 "Dealing " + CharacterMainPlugin.CreateDamageDescription(GetDisplayBaseDamage()) + " each!\n" +
-                "Gain " + CharacterMainPlugin.ColorText((m_kiGainPercentPerHit * 100.0f).ToString() + "% Ki", "#03bcff") + " Per Hit!";
+                "Gain " + CharacterMainPlugin.ColorText((m_kiGainPercentPerHit * 100.0f).ToString() + "% Ki", CharacterMainPlugin.KI_HEX_COLOUR) + " Per Hit!";
         }
 
         private void DoAttack()
