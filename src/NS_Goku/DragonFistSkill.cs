@@ -246,27 +246,27 @@ namespace NS_Goku
         private bool ColliderDamage(Collider[] colliders, float damageMulti, float coeff)
         {
             bool result = false;
-            IEnumerable<Collider> enumerable = colliders.Where((Collider x) => x.GetComponent<HurtBox>() != null);
-            foreach (Collider collider in enumerable)
+            IEnumerable<Collider> collidersWithHurtBox = colliders.Where((Collider x) => x.GetComponent<HurtBox>() != null);
+            foreach (Collider collider in collidersWithHurtBox)
             {
-                HurtBox component = collider.GetComponentInChildren<HurtBox>();
-                if (component == null || component.healthComponent == base.healthComponent || m_alreadyDamaged.Where((HurtBoxGroup x) => x == component.hurtBoxGroup).Count() > 0 || component.teamIndex == teamComponent.teamIndex)
+                HurtBox hurtBox = collider.GetComponentInChildren<HurtBox>();
+                if (hurtBox == null || hurtBox.healthComponent == base.healthComponent || m_alreadyDamaged.Where((HurtBoxGroup x) => x == hurtBox.hurtBoxGroup).Count() > 0 || hurtBox.teamIndex == teamComponent.teamIndex)
                 {
                     continue;
                 }
-                m_alreadyDamaged.Add(component.hurtBoxGroup);
+                m_alreadyDamaged.Add(hurtBox.hurtBoxGroup);
                 var normalDamageInfo = new DamageInfo
                 {
                     damage = damageStat * damageMulti,
                     attacker = base.gameObject,
                     procCoefficient = coeff,
-                    position = component.transform.position,
+                    position = hurtBox.transform.position,
                     crit = base.RollCrit()
                 };
-                CharacterMainPlugin.ServerDamageContainer Ncontainer = new CharacterMainPlugin.ServerDamageContainer(normalDamageInfo, component.healthComponent.gameObject);
+                CharacterMainPlugin.ServerDamageContainer Ncontainer = new CharacterMainPlugin.ServerDamageContainer(normalDamageInfo, hurtBox.healthComponent.gameObject);
                 CharacterMainPlugin.NetRequestDoDamage.Invoke(Ncontainer, null);
 
-                Vector3 impactPos = component.collider.ClosestPoint(transform.position);
+                Vector3 impactPos = hurtBox.collider.ClosestPoint(transform.position);
                 CharacterMainPlugin.SpawnFX(Assets.DragonFistImpactFX, impactPos, Quaternion.identity, 1f);
 
                 result = true;

@@ -148,28 +148,28 @@ namespace NS_Goku
         {
             bool result = false;
             List<HurtBoxGroup> hitGroups = new List<HurtBoxGroup>();
-            IEnumerable<Collider> enumerable = colliders.Where((Collider x) => x.GetComponent<HurtBox>() != null);
-            foreach (Collider collider in enumerable)
+            IEnumerable<Collider> collidersWithHurtBox = colliders.Where((Collider x) => x.GetComponent<HurtBox>() != null);
+            foreach (Collider collider in collidersWithHurtBox)
             {
-                HurtBox component = collider.GetComponentInChildren<HurtBox>();
-                if (component == null || component.healthComponent == base.healthComponent || hitGroups.Where((HurtBoxGroup x) => x == component.hurtBoxGroup).Count() > 0 || component.teamIndex == teamComponent.teamIndex)
+                HurtBox hurtBox = collider.GetComponentInChildren<HurtBox>();
+                if (hurtBox == null || hurtBox.healthComponent == base.healthComponent || hitGroups.Where((HurtBoxGroup x) => x == hurtBox.hurtBoxGroup).Count() > 0 || hurtBox.teamIndex == teamComponent.teamIndex)
                 {
                     continue;
                 }
-                hitGroups.Add(component.hurtBoxGroup);
+                hitGroups.Add(hurtBox.hurtBoxGroup);
                 var normalDamageInfo = new DamageInfo
                 {
                     damage = damageStat * damageMulti,
                     attacker = base.gameObject,
                     procCoefficient = coeff,
-                    position = component.transform.position,
+                    position = hurtBox.transform.position,
                     crit = base.RollCrit(),
                     damageType = DamageType.Stun1s
                 };
-                CharacterMainPlugin.ServerDamageContainer Ncontainer = new CharacterMainPlugin.ServerDamageContainer(normalDamageInfo, component.healthComponent.gameObject);
+                CharacterMainPlugin.ServerDamageContainer Ncontainer = new CharacterMainPlugin.ServerDamageContainer(normalDamageInfo, hurtBox.healthComponent.gameObject);
                 CharacterMainPlugin.NetRequestDoDamage.Invoke(Ncontainer, null);
 
-                Vector3 impactPos = component.collider.ClosestPoint(transform.position);
+                Vector3 impactPos = hurtBox.collider.ClosestPoint(transform.position);
                 CharacterMainPlugin.SpawnFX(Assets.DragonFistImpactFX, impactPos, Quaternion.identity, 1f);
 
                 result = true;

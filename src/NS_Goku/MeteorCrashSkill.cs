@@ -198,28 +198,28 @@ namespace NS_Goku
 
         private bool ColliderDamage(Collider[] colliders, float damageMulti, float coeff)
         {
-            IEnumerable<Collider> source = colliders.Where((Collider x) => x.GetComponent<HurtBox>() != null);
+            IEnumerable<Collider> collidersWithHurtBox = colliders.Where((Collider x) => x.GetComponent<HurtBox>() != null);
             List<HurtBoxGroup> hitGroups = new List<HurtBoxGroup>();
-            foreach (Collider item in source)
+            foreach (Collider collider in collidersWithHurtBox)
             {
-                HurtBox hurtBox2 = item.GetComponentInChildren<HurtBox>();
+                HurtBox hurtBox = collider.GetComponentInChildren<HurtBox>();
 
-                if (hurtBox2 != null && hurtBox2.healthComponent != base.healthComponent && hitGroups.Where((HurtBoxGroup x) => x == hurtBox2.hurtBoxGroup).Count() <= 0 && hurtBox2.teamIndex != base.teamComponent.teamIndex)
+                if (hurtBox != null && hurtBox.healthComponent != base.healthComponent && hitGroups.Where((HurtBoxGroup x) => x == hurtBox.hurtBoxGroup).Count() <= 0 && hurtBox.teamIndex != base.teamComponent.teamIndex)
                 {
-                    hitGroups.Add(hurtBox2.hurtBoxGroup);
+                    hitGroups.Add(hurtBox.hurtBoxGroup);
                     
                     var serverDamageContainer = new ServerDamageContainer(new DamageInfo
                     {
                         damage = damageStat * damageMulti,
                         attacker = base.gameObject,
                         procCoefficient = coeff,
-                        position = hurtBox2.transform.position,
+                        position = hurtBox.transform.position,
                         crit = base.RollCrit()
-                    }, hurtBox2.healthComponent.gameObject);
+                    }, hurtBox.healthComponent.gameObject);
 
                     NetRequestDoDamage.Invoke(serverDamageContainer, null);
 
-                    var closestHitPoint = hurtBox2.collider.ClosestPoint(transform.position);
+                    var closestHitPoint = hurtBox.collider.ClosestPoint(transform.position);
                     SpawnFX(Assets.HitFX, closestHitPoint, Quaternion.identity, 1f);
                 }
             }

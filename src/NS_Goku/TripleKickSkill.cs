@@ -213,15 +213,15 @@ namespace NS_Goku
 
         private bool ColliderDamage(Collider[] colliders, float damageMulti, float coeff)
         {
-            IEnumerable<Collider> q = colliders.Where((Collider x) => x.GetComponent<HurtBox>() != null);
+            IEnumerable<Collider> collidersWithHurtBox = colliders.Where((Collider x) => x.GetComponent<HurtBox>() != null);
             List<HurtBoxGroup> hitGroups = new List<HurtBoxGroup>();
-            foreach (Collider component in q)
+            foreach (Collider collider in collidersWithHurtBox)
             {
-                HurtBox hurtBox2 = component.GetComponentInChildren<HurtBox>();
-                if (!(hurtBox2 == null) && !(hurtBox2.healthComponent == this.healthComponent) && hitGroups.Where((HurtBoxGroup x) => x == hurtBox2.hurtBoxGroup).Count() <= 0 && hurtBox2.teamIndex != this.teamComponent.teamIndex)
+                HurtBox hurtBox = collider.GetComponentInChildren<HurtBox>();
+                if (!(hurtBox == null) && !(hurtBox.healthComponent == this.healthComponent) && hitGroups.Where((HurtBoxGroup x) => x == hurtBox.hurtBoxGroup).Count() <= 0 && hurtBox.teamIndex != this.teamComponent.teamIndex)
                 {
-                    HealthComponent healthComponent = hurtBox2.healthComponent;
-                    hitGroups.Add(hurtBox2.hurtBoxGroup);
+                    HealthComponent healthComponent = hurtBox.healthComponent;
+                    hitGroups.Add(hurtBox.hurtBoxGroup);
 
                     CharacterMainPlugin.ServerDamageContainer serverDamageContainer = new CharacterMainPlugin.ServerDamageContainer(
                         new DamageInfo()
@@ -229,15 +229,15 @@ namespace NS_Goku
                             damage = this.damageStat * damageMulti,
                             attacker = base.gameObject,
                             procCoefficient = coeff,
-                            position = hurtBox2.transform.position,
+                            position = hurtBox.transform.position,
                             crit = base.RollCrit()
                         },
-                        hurtBox2.healthComponent.gameObject
+                        hurtBox.healthComponent.gameObject
                     );
 
                     CharacterMainPlugin.NetRequestDoDamage.Invoke(serverDamageContainer, null);
 
-                    var closestPoint = hurtBox2.collider.ClosestPoint(base.transform.position);
+                    var closestPoint = hurtBox.collider.ClosestPoint(base.transform.position);
                     CharacterMainPlugin.SpawnFX(Assets.HitFX, closestPoint, Quaternion.identity, 1);
                 }
             }
