@@ -169,7 +169,7 @@ namespace NS_Goku {
             Vector2 titlePos = CharacterMainPlugin.GetScreenSizeScaled(new Vector2(m_transformationDisplayTitlePosX, m_transformationList_PosPercentY));       //position we use for the transformation titles
             Vector2 infoPos = CharacterMainPlugin.GetScreenSizeScaled(new Vector2(m_transformationDisplayTitlePosX, m_transformationList_PosPercentY + .035f));          //position we use for drawing the transformation infos (same position with small gap to the right from title)
             Vector2 displayInfoSize = CharacterMainPlugin.GetScreenSizeScaled(new Vector2(.22f, 0));           //size box we display transformation info on 
-            Vector2 menuSize = CharacterMainPlugin.GetScreenSizeScaled(new Vector2(m_transformationAddMoreMenu_PosPercentY, 0));                 //for skills - sizeish menu we use to determine renders of skill info
+            Vector2 menuSize = CharacterMainPlugin.GetScreenSizeScaled(new Vector2(.2f, 0));                 //for skills - sizeish menu we use to determine renders of skill info
             Vector2 textureSize = CharacterMainPlugin.GetScreenSizeScaled(new Vector2(.035f, 0));         //for skills - size texture render of unique skill
             textureSize.y = textureSize.x;
             float heightIncrease = CharacterMainPlugin.GetScreenSizeScaled(new Vector2(0, .014f)).y * ((float)Screen.height / CharacterMainPlugin.REFERENCE_WIDTH_HEIGHT.y); //increases the height of a gui box when displaying transformation info
