@@ -3,7 +3,7 @@ using static PlayableGoku.Tests.GameHost;
 
 namespace PlayableGoku.Tests
 {
-    // Jobs 19 to 23: Goku's primary, secondary and utility skills played against a GolemBody (480 health, armor 20,
+    // Goku's primary, secondary and utility skills played against a GolemBody (480 health, armor 20,
     // so a hit takes damage x 100 / 120).
     public class SkillTests
     {

@@ -4,7 +4,7 @@ using static PlayableGoku.Tests.GameHost;
 
 namespace PlayableGoku.Tests
 {
-    // The special skills (jobs 24-26) played against a GolemBody (480 health, armor 20: damage taken x 100 / 120).
+    // The special skills played against a GolemBody (480 health, armor 20: damage taken x 100 / 120).
     public class SpecialSkillTests
     {
         private const string SpiritBombRun = "menu\nselect Goku\nloadout special Spirit Bomb\nready\n";

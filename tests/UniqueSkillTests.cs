@@ -6,7 +6,7 @@ using static PlayableGoku.Tests.GameHost;
 
 namespace PlayableGoku.Tests
 {
-    // Jobs 27 to 34: the unique key (V) fires the unique skill of the form Goku is in, against GolemBody monsters (480
+    // The unique key (V) fires the unique skill of the form Goku is in, against GolemBody monsters (480
     // health, armor 20: a hit takes damage x 100 / 120, and they regenerate 1 a second).
     public class UniqueSkillTests
     {
