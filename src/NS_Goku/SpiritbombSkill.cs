@@ -112,7 +112,7 @@ namespace NS_Goku
                 " per second of charging!" +
                 "\n" + ColorText("Ki consumption gradually increases the longer you charge!", EXTRAINFO_HEX_COLOUR) + "\n\n" +
                 ColorText("Once unleashed, For an additional ", EXTRAINFO_HEX_COLOUR) +
-                ColorText(BaseKiCost.ToString() + " Ki", KI_HEX_COLOUR) +
+                ColorText(SpiritbombExplodeSkill.BaseKiCost.ToString() + " Ki", KI_HEX_COLOUR) +
                 ColorText(", You can explode the Spirit Bomb, Dealing ", EXTRAINFO_HEX_COLOUR) +
                 CreateDamageDescription(GetDisplayBaseDamage());
         }
