@@ -245,14 +245,14 @@ namespace NS_Goku
 
             //Create New Projectile Networked : KiBlast
             var KiBlastProjectileClone = PrefabAPI.InstantiateClone(Resources.Load<GameObject>("prefabs/projectiles/MageLightningBombProjectile"), "KiBlastProjectile");
-            InitProjectileImpactData(ref KiBlastProjectileClone, true, 0.8f);
+            InitProjectileImpactData(ref KiBlastProjectileClone, true, KiblastSkill.kibastCollisionRadius);
             CreateNewProjectile("KiBlastProjectile", DamageType.Generic, KiBlastProjectileClone, Assets.KiblastGO, Assets.KiblastExplosion_FX);
 
 
             //Create New Projectile Networked : SPIRITBOMB
             var SpiritBombProjectileClone = PrefabAPI.InstantiateClone(Resources.Load<GameObject>("prefabs/projectiles/MageLightningBombProjectile"), "SpiritbombProjectile");
             SpiritBombProjectileClone.AddComponent<SpiritBombProjectile>();
-            InitProjectileImpactData(ref SpiritBombProjectileClone, false, 4.0f);
+            InitProjectileImpactData(ref SpiritBombProjectileClone, false, SpiritbombSkill.spiritbombBaseCollisionRadius);
             CreateNewProjectile("SpiritbombProjectile", DamageType.Generic, SpiritBombProjectileClone, Assets.SpiritbombGO, Assets.SpiritbombExplosionFX);
         }
 

@@ -235,7 +235,7 @@ namespace NS_Goku
                 {
                     result = true;
                 }
-                if(m_currentSpiritBombProjectile.GetLifeTime() <= 3f)
+                if(m_currentSpiritBombProjectile.GetLifeTime() <= SpiritbombExplodeSkill.minTimeRequired)
                 {
                     result = false;
                 }

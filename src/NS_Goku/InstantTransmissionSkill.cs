@@ -107,7 +107,7 @@ namespace NS_Goku {
         }
 
         public static string GetSkillDescription() {
-            return CharacterMainPlugin.CreateKiCostDescription("25") + "\n"
+            return CharacterMainPlugin.CreateKiCostDescription(BaseKiCost.ToString("n0")) + "\n"
                 + "Focus on your target and teleport!\n"
                 + "Distance increases per level!\n"
                 + CharacterMainPlugin.ColorText("Bonus Distance only applies with a target", CharacterMainPlugin.EXTRAINFO_HEX_COLOUR);

@@ -119,17 +119,17 @@ namespace NS_Goku
 
         public static string GetDisplayBaseDamage()
         {
-            return (spiritbombBaseDamageMult * 100f).ToString();
+            return (spiritbombBaseDamageMult * baseDamageMult).ToString();
         }
 
         public static string GetDisplayDamagePerCharge()
         {
-            return (spiritbombDamageChargeAddMult * 100f).ToString();
+            return (spiritbombDamageChargeAddMult * baseDamageMult).ToString();
         }
 
         public static string GetDisplayProximityDamage()
         {
-            return ((spiritbombBaseDamageMult * m_proximityDamageMult) * 100f).ToString(); 
+            return ((spiritbombBaseDamageMult * m_proximityDamageMult) * baseDamageMult).ToString(); 
         }
 
         private float GetTotalSpiritbombDamageMult()

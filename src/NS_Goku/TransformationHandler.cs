@@ -42,7 +42,7 @@ namespace NS_Goku
         {
             return m_powerLevel;
         }
-        float m_powerLevel = 1000.0f;
+        float m_powerLevel = m_basePowerLevel;
         public const float m_powerLevelInternalMult = 100;
         public const float m_basePowerLevel = 1000.0f;
         float m_recalculatePowerLevelTime = 1.0f;
